@@ -1,0 +1,31 @@
+using FendaRio.Protocol;
+using System.Collections.Generic;
+using System.Text;
+using System.Windows;
+
+namespace FendaRio.views.Reward {
+    public class FlagComparer : IComparer<studentInfo> {
+        /// <summary>
+        /// Sorts by awarded from highest to lowest, then by the first ASCII byte of index in
+        /// ascending order, then by uid in ascending order. If either side is null, the two count
+        /// as equal.
+        /// </summary>
+        public int Compare(studentInfo x, studentInfo y) {
+            if (x == null || y == null)
+                return 0;
+            if ((y.awarded - x.awarded) != 0)
+                return y.awarded - x.awarded;
+            else {
+                byte[] num1 = new byte[1];
+                num1 = ASCIIEncoding.ASCII.GetBytes(x.index);
+                int iValue1 = num1[0];
+                num1 = ASCIIEncoding.ASCII.GetBytes(y.index);
+                int iValue2 = num1[0];
+                if ((iValue1 - iValue2) != 0)
+                    return iValue1 - iValue2;
+                else
+                    return x.uid - y.uid;
+            }
+        }
+    }
+}
