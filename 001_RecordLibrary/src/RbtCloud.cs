@@ -15,12 +15,10 @@ namespace RecordLibrary
         public string source;
         string block_key;
 
-        string host_url = "https://trails.robotpen.cn/";
+        internal static string host_url = "https://trails.robotpen.cn/";
 
         string deviceType = "34";
         string direct = "0";
-
-        List<RecogPoint> pointList;
 
         CloudCallBack onCloudCallback;
         public RbtCloud(string uId, string uSecrect, string uSource)
@@ -48,13 +46,13 @@ namespace RecordLibrary
             {
                 return;
             }
-            pointList = data;
             if (data.Count == 0)
             {
                 return;
             }
-            System.Threading.Thread thread = new System.Threading.Thread(requestAppendNote);
-            thread.Start(onCloudCallback);
+            // The points go to the thread with it, so a next call cannot swap them before it reads them.
+            System.Threading.Thread thread = new System.Threading.Thread(() => requestAppendNote(onCloudCallback, data));
+            thread.Start();
         }
 
         public void requestCreateNote(object callObj)
@@ -107,7 +105,7 @@ namespace RecordLibrary
             callBack(result);
         }
 
-        public void requestAppendNote(object callObj)
+        public void requestAppendNote(object callObj, List<RecogPoint> pointList)
         {
             string trails = getTrailsJson(pointList);
 

@@ -16,7 +16,10 @@ namespace RecordLibrary
     public class Record
     {
         #region User
-        private const string TRAILS_URL = "https://trails.pen-cloud.example/";
+        // The hosts are settable (sign-in, recognition websocket, cloud note copy) so that a caller can
+        // point them at another server; these values are the defaults.
+        public static string TRAILS_URL = "https://trails.pen-cloud.example/";
+        public static string CLOUD_URL { get { return RbtCloud.host_url; } set { RbtCloud.host_url = value; } }
         private string m_userId;
         private string m_secrect;
         private string m_source;
@@ -29,6 +32,8 @@ namespace RecordLibrary
         //获取app_key
         private AuthorizationInfo GetAppKey(string userId, string userSecret)
         {
+            // Cleared first: pairs left from an earlier initRecord would enter the signature.
+            parameterList.Clear();
             parameterList.Add(string.Format("user_key={0}", userId));
             DateTime epochStart = new System.DateTime(1970, 1, 1);
             TimeSpan timeSpan = DateTime.Now - epochStart;
@@ -73,7 +78,7 @@ namespace RecordLibrary
 
         #region Socket
         private List<string> parameterList = new List<string>();//接口参数
-        private const string WEBSOCKET_URL = "wss://hwr.recognition.example/api/v3.0/recognition/ws/";
+        public static string WEBSOCKET_URL = "wss://hwr.recognition.example/api/v3.0/recognition/ws/";
         private WebSocket mWebSocket;
         private string mKey;
         private string mLanguage;
@@ -333,7 +338,7 @@ namespace RecordLibrary
         {
             if (!isSuccess) return false;
 
-            List<MyScriptOperation_Start_Math.Input_Component> inputComp = InputComponent(data);
+            List<Input_Component_0> inputComp = InputComponent(data);
             string str = string.Empty;
             // If an earlier result supplied an InstanceId, the strokes are sent as a continuation
             // of that instance. Otherwise a start message carries the parameters: LaTeX output for
@@ -349,12 +354,12 @@ namespace RecordLibrary
                 else
                 {
                     MyScriptOperation_Continue_Text text = new MyScriptOperation_Continue_Text("", "", "", InstanceId);
-                    MyScriptOperation_Start_Text.OStart_inputUnit inputUnit = new MyScriptOperation_Start_Text.OStart_inputUnit
+                    OStart_inputUnit inputUnit = new OStart_inputUnit
                     {
                         textInputType = "MULTI_LINE_TEXT",
                         components = inputComp
                     };
-                    List<MyScriptOperation_Start_Text.OStart_inputUnit> inputUnits = new List<MyScriptOperation_Start_Text.OStart_inputUnit>();
+                    List<OStart_inputUnit> inputUnits = new List<OStart_inputUnit>();
                     inputUnits.Add(inputUnit);
                     text.inputUnits = inputUnits;
                     str = SerializeHelper.JsonSerializer(text);
@@ -366,7 +371,7 @@ namespace RecordLibrary
                 {
                     MyScriptOperation_Start_Math math = new MyScriptOperation_Start_Math("", "", "");
                     math.components = inputComp;
-                    MyScriptOperation_Start_Math.OStart_parameter parameter = new MyScriptOperation_Start_Math.OStart_parameter
+                    OStart_parameter_Math parameter = new OStart_parameter_Math
                     {
                         resultTypes = new List<string> { "LATEX" },
                         columnarOperation = false,
@@ -378,16 +383,16 @@ namespace RecordLibrary
                 else
                 {
                     MyScriptOperation_Start_Text text = new MyScriptOperation_Start_Text("", "", "");
-                    MyScriptOperation_Start_Text.OStart_inputUnit inputUnit = new MyScriptOperation_Start_Text.OStart_inputUnit
+                    OStart_inputUnit inputUnit = new OStart_inputUnit
                     {
                         textInputType = "MULTI_LINE_TEXT",
                         components = inputComp
                     };
-                    MyScriptOperation_Start_Text.OStart_parameter_Text parameter_Text = new MyScriptOperation_Start_Text.OStart_parameter_Text
+                    OStart_parameter_Text parameter_Text = new OStart_parameter_Text
                     {
                         language = mLanguage
                     };
-                    List<MyScriptOperation_Start_Text.OStart_inputUnit> inputUnits = new List<MyScriptOperation_Start_Text.OStart_inputUnit>();
+                    List<OStart_inputUnit> inputUnits = new List<OStart_inputUnit>();
                     inputUnits.Add(inputUnit);
                     text.inputUnits = inputUnits;
                     text.textParameter = parameter_Text;
@@ -399,11 +404,11 @@ namespace RecordLibrary
             return true;
         }
 
-        List<MyScriptOperation_Start_Math.Input_Component> InputComponent(List<RecogPoint> data)
+        List<Input_Component_0> InputComponent(List<RecogPoint> data)
         {
-            List<MyScriptOperation_Start_Math.Input_Component> inputList = new List<MyScriptOperation_Start_Math.Input_Component>();
+            List<Input_Component_0> inputList = new List<Input_Component_0>();
             int count = data.Count;
-            MyScriptOperation_Start_Math.Input_Component input = new MyScriptOperation_Start_Math.Input_Component();
+            Input_Component_0 input = new Input_Component_0();
             for (int i = 0; i < count; i++)
             {
                 RecogPoint rPoint = data[i];
@@ -419,9 +424,9 @@ namespace RecordLibrary
                     {
                         // A clone goes into the list because input is replaced right after, so the
                         // list keeps the stroke as it stood.
-                        MyScriptOperation_Start_Math.Input_Component input1 = (MyScriptOperation_Start_Math.Input_Component)input.Clone();
+                        Input_Component_0 input1 = (Input_Component_0)input.Clone();
                         inputList.Add(input1);
-                        input = new MyScriptOperation_Start_Math.Input_Component();
+                        input = new Input_Component_0();
                     }
 
                     input.type = "stroke";

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Runtime.Serialization.Json;
+using RecordLibrary;
+using AccessInfo = RecordLibrary.AuthorizationInfo;
 
 namespace quarora
 {
@@ -14,8 +16,9 @@ namespace quarora
     /// </summary>
     class RbtCloud
     {
-        private const string TRAILS_URL = "https://trails.notecloud.example/";
-        string host_url = "https://trails.notecloud.example/";
+        // Settable so that a caller can point the client at another server; these are the defaults.
+        public static string TRAILS_URL = "https://trails.notecloud.example/";
+        public static string host_url = "https://trails.notecloud.example/";
 
         public string userId;
         public string userSecret;
@@ -758,13 +761,13 @@ namespace quarora
                 parameterList.Add(String.Format("block_key={0}", block_key));
                 parameterList.Add(String.Format("source={0}", source));
                 parameterList.Add(String.Format("language={0}", language));
-                parameterList.Add(String.Format("areas ={0}", base_str));
+                parameterList.Add(String.Format("areaStr={0}", base_str));
 
                 parameterList = parameterList.OrderBy(p => p).ToList();
                 string parameters = String.Join("&", parameterList.ToArray());
                 parameters = MyMethods.UrlEncode(parameters, System.Text.Encoding.UTF8);
 
-                string url = MyMethods.UrlEncode(host_url + "notes/item_recog", System.Text.Encoding.UTF8);
+                string url = MyMethods.UrlEncode(host_url + "blocks/recog", System.Text.Encoding.UTF8);
                 string method = "POST";
                 string keySecret = "";
 
@@ -785,7 +788,7 @@ namespace quarora
 
                 string data = SerializeHelper.JsonSerializer<PostStartRecog>(postModel);
 
-                string resultPost = MyMethods.HttpPostData(host_url + "/blocks/recog", base64Str, data);
+                string resultPost = MyMethods.HttpPostData(host_url + "blocks/recog", base64Str, data);
 
                 SetResultCallBackInfo setResultInfo = new SetResultCallBackInfo();
                 setResultInfo.key = 13;

@@ -40,7 +40,7 @@ namespace FendaRio.Common
         }
 
 
-        public static string DESDecrypt( string decryptString, string decryptKey, byte[] iv)
+        public static string DESDecrypt( string decryptString, string decryptKey, byte[] iv = null)
         {
             if (string.IsNullOrEmpty( decryptString ))
             {

@@ -66,6 +66,10 @@ namespace FendaRio.Common
 	ERASER = 0x00001000,
 	SEPERATOR = 0x00002000,
 	/// <summary>
+	/// 最大化时浮标面板的样式，普通面板的工具栏不能带这一位
+	/// </summary>
+	OPENORCLOSEFLOAT1 = 0x00004000,
+	/// <summary>
 	/// Not a separate bit: 0x2001 is SEPERATOR | DRAG, so a test against END also matches either of
 	/// those.
 	/// </summary>

@@ -1,4 +1,3 @@
-using FendaRio.Server.Model;
 using FendaRio.ViewModel;
 using System.Collections.Generic;
 namespace FendaRio.Common

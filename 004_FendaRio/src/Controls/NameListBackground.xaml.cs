@@ -1,5 +1,4 @@
 using FendaRio.Common;
-using FendaRio.Controls.Countdown;
 using FendaRio.views;
 using FendaRio.views.TimerControl;
 using System.Windows;

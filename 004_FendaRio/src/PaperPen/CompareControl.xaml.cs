@@ -1,4 +1,3 @@
-using FendaRio.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-using PaperSDKDemo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,9 +10,7 @@ using DrawingPoint = System.Windows.Point;
 using PictureSize = System.Windows.Size;
 using FendaRio.views;
 using FendaRio.Controls;
-using FendaRio.output;
 using FendaRio.Common;
-using FendaRio.HttpRequest;
 using FendaRio.ViewModel;
 namespace FendaRio.PaperPen
 {

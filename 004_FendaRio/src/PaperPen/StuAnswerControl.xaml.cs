@@ -13,8 +13,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using FendaRio.Common;
 using FendaRio.Controls;
-using FendaRio.ControlView;
-using FendaRio.Message;
 using FendaRio.Models;
 using FendaRio.PaperPen;
 using FendaRio.Protocol;

@@ -168,5 +168,41 @@ namespace FendaRio.Properties {
 		this["CommonAPIVer"] = value;
 	    }
 	}
+
+	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+	[global::System.Configuration.UserScopedSettingAttribute()]
+	[global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8090")]
+	public string oss {
+	    get {
+		return ((string)(this["oss"]));
+	    }
+	    set {
+		this["oss"] = value;
+	    }
+	}
+
+	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+	[global::System.Configuration.UserScopedSettingAttribute()]
+	[global::System.Configuration.DefaultSettingValueAttribute("")]
+	public string OSSkey {
+	    get {
+		return ((string)(this["OSSkey"]));
+	    }
+	    set {
+		this["OSSkey"] = value;
+	    }
+	}
+
+	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+	[global::System.Configuration.UserScopedSettingAttribute()]
+	[global::System.Configuration.DefaultSettingValueAttribute("")]
+	public string OSSsecret {
+	    get {
+		return ((string)(this["OSSsecret"]));
+	    }
+	    set {
+		this["OSSsecret"] = value;
+	    }
+	}
     }
 }

@@ -63,7 +63,7 @@ namespace FendaRio.Protocol
                 }
                 catch (WelnetorException exc)
                 {
-                    Common.logHelper.Error(this.GetType(), "", exc);
+                    FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                    // For WelnetorException the callback gets the exception's own status and intend
                    // codes plus its message text.
                    callback(exc.Status, exc.Intend, exc.Message);
@@ -71,7 +71,7 @@ namespace FendaRio.Protocol
                 catch (Exception exc)
                 {
                     Console.WriteLine(exc.Message);
-                    Common.logHelper.Error(this.GetType(), "", exc);
+                    FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                     // -1 and -4 are the codes passed back for any other failure, with the
                     // exception object as the payload.
                     callback(-1, -4, exc);

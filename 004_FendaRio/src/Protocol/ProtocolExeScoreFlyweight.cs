@@ -84,17 +84,17 @@ namespace FendaRio.Protocol
                     if (exc.Message.Contains("网络异常"))
                     {
 
-                        var cmd = new Common.CmdMessagePack(this.GetType(), typeof(PaperPen.StuAnswerControl), "", exc.Message);
+                        var cmd = new FendaRio.Common.CmdMessagePack(this.GetType(), typeof(PaperPen.StuAnswerControl), "", exc.Message);
                         GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(cmd, "NETWORK_ERROR");
                     }
 
-                    Common.logHelper.Error(this.GetType(), "", exc);
+                    FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                     callback(exc.Status, exc.Intend, exc.Message);
                 }
                 catch (Exception exc)
                 {
                    Console.WriteLine(exc.Message);
-                    Common.logHelper.Error(this.GetType(), "", exc);
+                    FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                     callback?.Invoke(-1, -4, exc);
                 }
 

@@ -106,7 +106,7 @@ namespace FendaRio.Protocol
                     catch (Exception ex)
                     {
                         System.Console.WriteLine(ex.Message);
-                        Common.logHelper.Error(this.GetType(), "", ex);
+                        FendaRio.Common.logHelper.Error(this.GetType(), "", ex);
                         // Every failure (network, JSON parsing, a missing "status", "data",
                         // "intend" or "biz" token, or a bad intend value) reaches the callback as
                         // status -1 and intends -1, with the exception as the payload.

@@ -1,5 +1,6 @@
 using FendaRio.Common;
 using System.Collections.Generic;
+using ListLevel = FendaRio.Protocol.RetBeginClass.DataLevel.ListLevel;
 
 namespace FendaRio.Protocol
 {

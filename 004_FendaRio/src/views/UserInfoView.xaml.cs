@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using log4net.Core;
-using FendaRio.Http.HttpLibrary;
 using FendaRio.Protocol;
 using FendaRio.Common;
 

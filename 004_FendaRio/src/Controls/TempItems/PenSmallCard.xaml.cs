@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using FendaRio.Common;
 using System.Windows.Ink;
-using FendaRio.Model.Questionresult;
-using FendaRio.Model.Subject;
 using FendaRio.ViewModel;
 using FendaRio.Model;
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using FendaRio.Probe;
 using GalaSoft.MvvmLight.Messaging;
 using FendaRio.Common;
 using FendaRio.Controls;

@@ -1,0 +1,17 @@
+namespace FendaRio.Common
+{
+    /// <summary>
+    /// 下载OSS资源，完成（或失败）后回调；失败由OSSDownLoader记录
+    /// </summary>
+    public class OSSManager
+    {
+        public delegate void FinishCallback();
+
+        public static void GetFileFromOSS(string bucket, string key, string strLocalSavePath,
+            OSSDownLoader.streamProgressCallback callback, FinishCallback finish)
+        {
+            OSSDownLoader.GetFileFromOSS(bucket, key, strLocalSavePath, callback, ex => { }, ex => { });
+            finish();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// PLACEHOLDER: to be written by its owner
+namespace FendaRio.Controls.TempItems
+{
+    public class TempSubject : System.Windows.Window
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// PLACEHOLDER: to be written by its owner
+namespace FendaRio.PaperPen
+{
+    public class AnswerDrawControl : System.Windows.Controls.UserControl
+    {
+    }
+}
