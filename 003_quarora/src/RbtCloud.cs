@@ -964,7 +964,7 @@ namespace quarora
         /// 0x00 right after a 0x11 point. Every other point is dropped, so an empty or all-up list
         /// yields an empty string.
         /// </summary>
-        private string getTrailsBase64(List<RecogPoint> _pointList)
+        internal string getTrailsBase64(List<RecogPoint> _pointList)
         {
             List<byte> pointBytes = new List<byte>();
 

@@ -274,6 +274,7 @@ namespace FendaRio
                 // MappingFinish.
                 if (lastMappingCount >= 3)
                 {    
+                    timerCheckMappingStatus.Stop();
                     MappingFinish();
                 }
                 else
@@ -609,14 +610,18 @@ namespace FendaRio
             {
                 if (isFirstMapping)
                 {
+                    // The message box is not modal, so the window stays open until the teacher
+                    // chooses "退出课程".
+                    e.Cancel = true;
                     MessageBoxResult result = views.WelnetorMessageBox.ShowMessage("不进行手写板匹配，将不能正常授课，建议您去匹配", "去匹配", "退出课程", (int)Common.MESSAGE_TYPE.INFORMATION);
                     views.WelnetorMessageBox.welnetorBox.GetResult = delegate()
                     {
                         if (views.WelnetorMessageBox.GetStatus() != MessageBoxResult.OK && views.WelnetorMessageBox.GetStatus() != MessageBoxResult.None)
                         {
+                            NormalClose = true;
+                            Close();
                             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send("", "FORM_STOPMAPPING");
                         }
-                        else e.Cancel = true;
                     };
                 }
             }

@@ -17,8 +17,10 @@ namespace Server
     {
         public static void Main(string[] args)
         {
-            Start(int.Parse(args[0]));
-            Console.WriteLine("listening on 127.0.0.1:" + args[0]);
+            // 8090 is the port FendaRio's shipped config.ini points at.
+            int port = args.Length > 0 ? int.Parse(args[0]) : 8090;
+            Start(port);
+            Console.WriteLine("listening on 127.0.0.1:" + port);
             Thread.Sleep(Timeout.Infinite);
         }
 

@@ -36,6 +36,9 @@ namespace FendaRio.Common
             items.sys.url = values.TryGetValue("sys.url", out value) ? value : "";
             items.robot.width = values.TryGetValue("robot.width", out value) ? int.Parse(value) : 0;
             items.robot.height = values.TryGetValue("robot.height", out value) ? int.Parse(value) : 0;
+            items.cloud.url = values.TryGetValue("cloud.url", out value) ? value : "";
+            items.cloud.user = values.TryGetValue("cloud.user", out value) ? value : "";
+            items.cloud.secret = values.TryGetValue("cloud.secret", out value) ? value : "";
             return items;
         }
     }
@@ -47,6 +50,7 @@ namespace FendaRio.Common
     {
         public SysItem sys = new SysItem();
         public RobotItem robot = new RobotItem();
+        public CloudItem cloud = new CloudItem();
 
         /// <summary>
         /// [sys] url：服务器地址
@@ -63,6 +67,16 @@ namespace FendaRio.Common
         {
             public int width;
             public int height;
+        }
+
+        /// <summary>
+        /// [cloud] 笔迹识别云：地址（空时用程序自带的地址）和账号
+        /// </summary>
+        public class CloudItem
+        {
+            public string url;
+            public string user;
+            public string secret;
         }
     }
 }

@@ -1031,7 +1031,7 @@ namespace FendaRio.Controls
                
                 case "video":
                     {
-                        BarState = 0x50;
+                        BarState = 0x70;
                         width = 730;
                         height = 534;
                         break;

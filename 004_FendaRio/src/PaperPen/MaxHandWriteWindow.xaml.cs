@@ -45,7 +45,7 @@ namespace FendaRio.PaperPen
             ShowExpandGuider();
 
             this.controlBar.SetParent(this);
-            controlBar.Styletype = StyleType.SELECT | StyleType.PEN | StyleType.ERASER | StyleType.CLEAR | StyleType.UNDO | StyleType.PUBLISH | StyleType.RETURN;
+            controlBar.Styletype = (uint)(StyleType.SELECT | StyleType.PEN | StyleType.ERASER | StyleType.RETURN);
             // The order string sets the button order for the tools chosen above. It is repeated
             // whenever handwriting is shown again.
             controlBar.Sort("0123465");
@@ -146,7 +146,7 @@ namespace FendaRio.PaperPen
 
                 this.controlBar.progress.DataContext = v;
                 this.grid.Children.Add(handwriteCon);
-                this.controlBar.Styletype = StyleType.SELECT | StyleType.PEN | StyleType.ERASER | StyleType.CLEAR | StyleType.UNDO | StyleType.PUBLISH | StyleType.RETURN;
+                this.controlBar.Styletype = (uint)(StyleType.SELECT | StyleType.PEN | StyleType.ERASER | StyleType.RETURN);
                 this.controlBar.Sort("0123465");
 
                 if (this.expand != null) expand(1);

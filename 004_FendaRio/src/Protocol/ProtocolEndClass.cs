@@ -63,6 +63,9 @@ namespace FendaRio.Protocol
                 }
                 catch (WelnetorException exc)
                 {
+                    // A network failure reopens the end-class prompt's OK button.
+                    if (exc.Intend == -2)
+                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new FendaRio.Common.CmdMessagePack(GetType(), null, "", exc.Message), "NETWORK_ERROR");
                     FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                    // For WelnetorException the callback gets the exception's own status and intend
                    // codes plus its message text.

@@ -11,8 +11,8 @@ namespace FendaRio.Protocol
     using System.Collections.Generic;
 
     /// <summary>
-    /// Sends one pen answer to the server. The private fields carry the wire names, and one of them
-    /// is spelled "mehtod", which is the key the server receives.
+    /// Sends one pen answer to the server. The form carries the public properties' names (so
+    /// "method"); the private fields' JsonProperty names, "mehtod" among them, are not sent.
     /// </summary>
     class ProtocolPenAnsSubmit : RequestBase
     {
@@ -175,7 +175,6 @@ namespace FendaRio.Protocol
       /// </summary>
       public class RetPenAnsSubmit : ReceiveBase
     {
-        [JsonProperty(PropertyName = "data")]
         private RetPenAnsSubmit.Data _data;
         public RetPenAnsSubmit.Data data
         {
@@ -184,11 +183,9 @@ namespace FendaRio.Protocol
         }
         public class Data
         {
-            [JsonProperty(PropertyName = "status")]
             private string _status;
             [JsonProperty(PropertyName = "ret")]
             private string _result;
-            [JsonProperty(PropertyName = "score")]
             private string _score;
             public string status
             {

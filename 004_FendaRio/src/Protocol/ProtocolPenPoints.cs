@@ -123,7 +123,6 @@ namespace FendaRio.Protocol
     /// </summary>
     public class RetPenPoints : ReceiveBase
     {
-        [JsonProperty(PropertyName="msg")]
         private Data _msg;
 
         public Data msg

@@ -54,12 +54,14 @@ namespace FendaRio.Protocol
                     catch (WelnetorException ex)
                     {
                         // An intend of -2 also tells WindowCourse that the pull failed, through
-                        // the "CmdFromContainer" channel. This happens before the callback runs,
-                        // and only on the async path.
+                        // the "CmdFromContainer" channel, and the end-class prompt, through
+                        // "NETWORK_ERROR". This happens before the callback runs, and only on the
+                        // async path.
                         if (ex.Intend == -2)
                         {
                             CmdMessagePack cmsg = new CmdMessagePack(GetType(), typeof(WindowCourse), "", "PullFail");
                             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(cmsg, "CmdFromContainer");
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(cmsg, "NETWORK_ERROR");
                         }
                         logHelper.Error(GetType(), "", ex);
                         callback(ex.Status, ex.Intend, ex.Message);

@@ -157,4 +157,57 @@ namespace FendaRio.Protocol
             }
         }
     }
+
+    /// <summary>
+    /// 手写题题目内容，作为que发送
+    /// </summary>
+    public class ParamHandWrite
+    {
+        public string title { get; set; }
+
+        public ParamHandWrite(string _title)
+        {
+            title = _title;
+        }
+
+        public string ToJsonString()
+        {
+            return JsonConvert.SerializeObject(this);
+        }
+    }
+
+    /// <summary>
+    /// 选择题题目内容，作为que发送
+    /// </summary>
+    public class ParamChoices
+    {
+        public string title { get; set; }
+        public string imageurl { get; set; }
+        public string num1 { get; set; }
+        public string num2 { get; set; }
+
+        public ParamChoices(string _title, string _imageurl, string _num1, string _num2)
+        {
+            title = _title;
+            imageurl = _imageurl;
+            num1 = _num1;
+            num2 = _num2;
+        }
+
+        public string ToJsonString()
+        {
+            return JsonConvert.SerializeObject(this);
+        }
+    }
+
+    //服务器返回数据，msg为作答ID
+    public class RetProtocolTempPractice : ReceiveBase
+    {
+        public Data data { get; set; }
+
+        public class Data
+        {
+            public string msg { get; set; }
+        }
+    }
 }

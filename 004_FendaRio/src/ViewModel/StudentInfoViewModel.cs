@@ -12,8 +12,8 @@ namespace FendaRio.ViewModel
         private string userid;
         private string username;
         private string avator;
-        private string awarded = "0";
-        private string maxAward = "0";
+        private string awarded;
+        private string maxAward;
         private string thisTimeAwarded = "0";
         private string oneTimeAwarded = "0";
 

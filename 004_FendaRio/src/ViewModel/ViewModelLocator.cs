@@ -27,6 +27,7 @@ namespace FendaRio.ViewModel
 
             SimpleIoc.Default.Register<ZGMediaResource>();
             SimpleIoc.Default.Register<ZGCourse>();
+            SimpleIoc.Default.Register<NetControlViewModel>();
         }
 
         public static void Cleanup()

@@ -77,7 +77,6 @@ namespace FendaRio.views
             this.controlBar.SetMinPic();
             this.controlBar.SetParent(this);
             this.controlBar.SetBorderRadious();
-            Canvas.SetLeft(controlBar, SystemParameters.PrimaryScreenWidth / 2);
             if (showPaintBrush)
             {
                 this.controlBar.Styletype = 16209;
@@ -291,6 +290,8 @@ namespace FendaRio.views
             dDeviceWidth = System.Windows.SystemParameters.PrimaryScreenWidth;
 
             this.windowInkcanvas.EraserShape = new System.Windows.Ink.EllipseStylusShape(44, 44);
+            // The bar is centred by its own centre, which needs its width after layout.
+            Canvas.SetLeft(controlBar, dDeviceWidth / 2 - controlBar.ActualWidth / 2);
         }
 
         #region 手热式图片处理

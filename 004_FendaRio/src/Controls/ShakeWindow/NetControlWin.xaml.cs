@@ -31,6 +31,7 @@ namespace FendaRio.Controls.ShakeWindow
 		public NetControlWin(WindowCourse parent)
 		{
 			InitializeComponent();
+			DataContext = inst;
 			m_parent = parent;
 		}
 

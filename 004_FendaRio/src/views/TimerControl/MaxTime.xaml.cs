@@ -49,6 +49,7 @@ namespace FendaRio.views.TimerControl
             }
             else
             {
+                m_parent.ChangeNumColor(Color.FromRgb(0x66, 0x66, 0x66));
                 this.Close();
                 m_parent.ReSet();
             }

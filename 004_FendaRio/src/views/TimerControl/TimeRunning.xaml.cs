@@ -129,7 +129,11 @@ namespace FendaRio.views.TimerControl
                     timeRunning = false;
                     this.Visibility = Visibility.Collapsed;
                     if (maxWin != null)
+                    {
+                        // Restore the grey digit colour before leaving full screen.
+                        ChangeNumColor(Color.FromRgb(0x66, 0x66, 0x66));
                         maxWin.Close();
+                    }
                     // The TimeEnd instance is not kept here.
                     TimeEnd end = new TimeEnd(m_parent);
                 }

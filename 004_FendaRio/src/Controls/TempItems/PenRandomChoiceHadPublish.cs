@@ -1,7 +1,0 @@
-// PLACEHOLDER: to be written by its owner
-namespace FendaRio.Controls.TempItems
-{
-    public class PenRandomChoiceHadPublish : System.Windows.Window
-    {
-    }
-}

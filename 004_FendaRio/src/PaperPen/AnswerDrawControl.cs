@@ -1,7 +1,0 @@
-// PLACEHOLDER: to be written by its owner
-namespace FendaRio.PaperPen
-{
-    public class AnswerDrawControl : System.Windows.Controls.UserControl
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// PLACEHOLDER: to be written by its owner
-namespace FendaRio.views
-{
-    public class MainViews : System.Windows.Window
-    {
-    }
-}

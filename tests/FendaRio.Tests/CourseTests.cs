@@ -1,0 +1,136 @@
+using System.Linq;
+using FendaRio.Common;
+using FendaRio.Protocol;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace FendaRio.Tests
+{
+    /// <summary>Signing in, choosing a class and package, beginning, publishing, collecting and ending class, through the client's requests.</summary>
+    [Collection("server")]
+    public class CourseTests
+    {
+        private readonly ServerFixture server;
+
+        public CourseTests(ServerFixture server)
+        {
+            this.server = server;
+            Session.Start(server);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWithItsIntend()
+        {
+            int status, intend;
+            NormalError error = new Login("teacher01", "wrong").Send(out status, out intend, "/wisepc/login/login") as NormalError;
+            Assert.Equal(1, status);
+            Assert.Equal(10009, intend);
+            Assert.Equal("10009", error.Data.intend);
+        }
+
+        [Fact]
+        public void QRLoginWaitsForTheScan()
+        {
+            RetQRCode code = (RetQRCode)Session.Reply(new ProtocolQRCode().SendAsync).Item3;
+            Assert.Equal(code.data.qrtoken, HttpRequest._QRToken);
+            var before = Session.Reply(new ProtocolQRToken().SendAsync);
+            Assert.Equal("0", ((RetQRToken)before.Item3).data.status);
+            Assert.Equal("0", ((RetQRCodeLose)Session.Reply(new ProtocolQRCodeLose().SendAsync).Item3).data.code);
+
+            new System.Net.WebClient().DownloadString(server.Url + code.data.url + "&uid=1001");
+            RetQRToken after = JsonConvert.DeserializeObject<RetQRToken>(HttpRequest.PostUrl("/wisepc/login/getscanlogintoken", new ProtocolQRToken()));
+            Assert.Equal("1", after.data.status);
+            Assert.Equal("1001", after.data.uid);
+        }
+
+        [Fact]
+        public void ProfileClassesAndPagedPackages()
+        {
+            Assert.Equal("王老师", new UserInfo().Send().data.realName);
+            RetClasslist classes = (RetClasslist)Session.Reply(new Classlist().SendAsync).Item3;
+            Assert.Equal(new[] { "11", "12" }, classes.data.Select(c => c.id));
+
+            RetPackageList first = (RetPackageList)Session.Reply(new ProtocolGetClassPackageList(1).SendAsync).Item3;
+            Assert.Equal("1", first.data.page.totalPage);
+            Assert.Equal("1", first.data.data.Single(p => p.id == "502").package);
+            // A page past the last is reported as no data.
+            var past = Session.Reply(new ProtocolGetClassPackageList(2).SendAsync);
+            Assert.Equal(0, past.Item1);
+            Assert.Equal(-3, past.Item2);
+        }
+
+        [Fact]
+        public void UpdateCheckSaysWhetherTheUpdateIsForced()
+        {
+            PublicResHttpRequest.Init(server.Url, "1.0", "windows", "test-device");
+            RetCheckUpdate update = (RetCheckUpdate)Session.Reply(new ProtocolCheckUpdate().SendAsync).Item3;
+            Assert.Equal("1.3.1", update.data.latestversion);
+            Assert.False(update.NeedForceUpdate());
+        }
+
+        [Fact]
+        public void PublishCollectAndEndClass()
+        {
+            // Publishing before the class has begun is refused with 20010, which the window
+            // answers by beginning the class again.
+            var early = Session.Reply(new PushSubject("605", "k605", "50212").SendAsync);
+            Assert.Equal(Tuple(1, 20010), Tuple(early.Item1, early.Item2));
+
+            RetBeginClass begin = (RetBeginClass)Session.Reply(new ProtocolBeginClass("12", "502").SendAsync).Item3;
+            Assert.Equal("50212", begin.data.classBag);
+            Assert.Equal(new[] { "ans", "choice" }, begin.data.list.Select(r => r.type));
+
+            string ansId = ((RetPushSubject)Session.Reply(new PushSubject("612", "k612", begin.data.classBag).SendAsync).Item3).data.msg;
+            // ProtocolGetExaming, PullSubject and ProtocolExeScore name WPF types in their
+            // callbacks, which Mono can't load, so their requests are sent here as they send them.
+            RetExaming examing = JsonConvert.DeserializeObject<RetExaming>(HttpRequest.PostUrl("/wisepc/index/ajexeres", new ProtocolGetExaming(ansId)));
+            Assert.Equal(2, int.Parse(examing.data.totaluser) - int.Parse(examing.data.submitcount));
+            Assert.Equal(0, (int)JObject.Parse(HttpRequest.PostUrl("/wisepc/index/ajpull", new PullSubject(ansId, begin.data.classBag)))["status"]);
+            RetExamScore score = JsonConvert.DeserializeObject<RetExamScore>(HttpRequest.PostUrl("/wisepc/index/exescore", new ProtocolExeScore(ansId, begin.data.classBag, "1")));
+            Assert.Equal(new[] { "2011", "2012" }, score.data.list.Select(s => s.uid));
+            Assert.All(score.data.list, s => Assert.Equal("1", s.status));
+
+            var end = Session.Reply(EndClassFlyweight.GetFlyweight(begin.data.classBag, "12").SendAsync);
+            Assert.True(((RetEndClass)end.Item3).data.duration >= 0);
+            // The same end-class request again within its interval is not sent at all.
+            Assert.Null(EndClassFlyweight.GetFlyweight(begin.data.classBag, "12"));
+        }
+
+        private static System.Tuple<int, int> Tuple(int a, int b)
+        {
+            return System.Tuple.Create(a, b);
+        }
+
+        [Fact]
+        public void ResourceDownloadsFromTheObjectStoreWithProgress()
+        {
+            Properties.Settings.Default.oss = server.Url;
+            string path = System.IO.Path.GetTempFileName();
+            long transferred = 0, total = -1;
+            bool finished = false;
+            OSSManager.GetFileFromOSS("res", "sample.txt", path, (sender, args) => { transferred = args.TransferredBytes; total = args.TotalBytes; }, () => finished = true);
+            Assert.True(finished);
+            Assert.Equal(total, transferred);
+            Assert.Equal(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "objects/res/sample.txt")), System.IO.File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void EndClassStatesGoOnlyWhereTheyMay()
+        {
+            StateManeger machine = new StateManeger();
+            machine.InitState(new Open(null));
+            // Open can't jump straight to collecting: the state stays where it was.
+            Assert.Equal(STATUS.OPEN, machine.NextState(STATUS.COLLECTING).status);
+            Assert.Equal(STATUS.PRECOLLECT, machine.NextState(STATUS.PRECOLLECT).status);
+            Assert.Equal(STATUS.COLLECTING, machine.NextState(STATUS.COLLECTING).status);
+            State close = machine.NextState(STATUS.CLOSE);
+            Assert.Equal(STATUS.CLOSE, close.status);
+            Assert.Equal(STATUS.COLLECTING, close.prev.status);
+
+            machine.InitState(new Open(null));
+            Assert.Equal(STATUS.ENDING, machine.NextState(STATUS.ENDING).status);
+            Assert.Equal(STATUS.CLOSE, machine.NextState(STATUS.CLOSE).status);
+        }
+    }
+}
