@@ -56,6 +56,10 @@ namespace FendaRio.views
 
         private RetBeginClass begin;
         private Timer stuTimer = new Timer(3000);
+        /// <summary>
+        /// 纸笔课程的手写板匹配，第一次取到学生名单时打开
+        /// </summary>
+        private ConnectGuideView connectGuide = null;
 
         public WindowCourse(RetBeginClass begin)
         {
@@ -95,6 +99,14 @@ namespace FendaRio.views
                     Dispatcher.InvokeAsync(BeginClassAgain);
             });
             Messenger.Default.Register<CmdMessagePack>(this, "HIDEDRAWGROUP", pack => Dispatcher.InvokeAsync(() => ShowDrawGroup("visible" == pack.msg as string)));
+            // 老师不匹配手写板，选择退出课程
+            Messenger.Default.Register<string>(this, "FORM_STOPMAPPING", msg => Dispatcher.InvokeAsync(() => AutoEndClass()));
+            Messenger.Default.Register<CmdMessagePack>(this, "UPDATE_MAPPINGDATA", pack => Dispatcher.InvokeAsync(() =>
+            {
+                CommonToast toast = new CommonToast();
+                toast.Owner = this;
+                toast.ShowToastSuccess("手写板匹配完成");
+            }));
 
             stuTimer.Elapsed += (sender, e) => RefreshStudents();
             RefreshStudents();
@@ -122,8 +134,33 @@ namespace FendaRio.views
             {
                 studentTotalInfo info = ret as studentTotalInfo;
                 if (s == 0 && i == 0 && info != null)
+                {
                     padStuTotalInfo = info;
+                    if (Course.PackType == "1")
+                        Dispatcher.InvokeAsync(OpenConnectGuide);
+                }
             });
+        }
+
+        /// <summary>
+        /// 纸笔课程：第一次上课时打开匹配向导，否则按保存的匹配关系静默恢复
+        /// </summary>
+        private void OpenConnectGuide()
+        {
+            if (connectGuide != null)
+                return;
+            connectGuide = new ConnectGuideView();
+            connectGuide.classId = Course.ClassID;
+            // 匹配时会从名单里移走学生，所以用副本
+            connectGuide.studentList = new List<studentInfo>(padStuTotalInfo.data.studentList);
+            connectGuide.totalCount = connectGuide.studentList.Count;
+            connectGuide.StartSQL();
+            connectGuide.Mapping();
+            if (connectGuide.isFirstMapping)
+            {
+                connectGuide.Owner = this;
+                connectGuide.Show();
+            }
         }
 
         #region 资源面板
