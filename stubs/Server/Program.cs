@@ -59,6 +59,8 @@ namespace Server
                     e.Response.StatusCode = 404;
                     reply = "";
                 }
+                // Each answer closes its connection, so no client reuses one the server has dropped.
+                e.Response.KeepAlive = false;
                 if (e.Response.ContentType == null)
                     e.Response.ContentType = "application/json; charset=utf-8";
                 byte[] bytes = reply as byte[] ?? Encoding.UTF8.GetBytes((string)reply);

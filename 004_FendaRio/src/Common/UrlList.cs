@@ -15,7 +15,7 @@ namespace FendaRio.Common
             return GetPage("renderpage=question-preview&key=" + key);
         }
 
-        public static string GetH5Result(string publishid, int zoom)
+        public static string GetH5Result(string publishid, double zoom)
         {
             return GetPage("renderpage=question-result&publishid=" + publishid + "&zoom=" + zoom);
         }

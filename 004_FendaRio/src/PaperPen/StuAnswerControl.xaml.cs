@@ -1958,7 +1958,7 @@ namespace FendaRio.PaperPen
                 var webBrowser = (CefSharp.Wpf.ChromiumWebBrowser)Tool.FindBroswerByName(grid, "webBrowser");
                 if (publishid != null &&  webBrowser != null)
                 {
-                    string url = UrlList.GetH5Result(publishid, (int)zoom);
+                    string url = UrlList.GetH5Result(publishid, zoom);
                     webBrowser.Address = url;
                     ShadeMaskTool.SaveHandWrite(DataPackage.AnsID, m_lastAddress, url, ref ParentWindow.windowInkcanvas);
                     m_lastAddress = url;

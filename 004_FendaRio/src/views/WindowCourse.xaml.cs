@@ -230,7 +230,7 @@ namespace FendaRio.views
         /// </summary>
         public void OnShowHelpWindow()
         {
-            WelnetorMessageBox.ShowMessage("学生在手写板上作答，写完后按提交键提交；收取后可查看每个学生的笔迹。", "知道了", "", 0, "纸笔作答");
+            WelnetorMessageBox.ShowMessage("学生在手写板上作答，写完后按提交键提交；收取后可查看每个学生的笔迹。", "知道了", null, 0, "纸笔作答");
         }
 
         /// <summary>
