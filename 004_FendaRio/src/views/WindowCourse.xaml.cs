@@ -164,14 +164,11 @@ namespace FendaRio.views
         }
 
         #region 资源面板
-        private Point dragStart;
-
         private void listviewPackage_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             ListDefaultItem item = Tool.FindParent<ListDefaultItem>((DependencyObject)e.OriginalSource) ?? e.OriginalSource as ListDefaultItem;
             if (item == null || !item.CanDrag)
                 return;
-            dragStart = e.GetPosition(whiteBoardCanvas);
             // 拖到白板上时在放下的位置打开，只点一下时在白板中间打开
             if (DragDrop.DoDragDrop(item, item.DataContext, DragDropEffects.Copy) == DragDropEffects.None)
                 OpenResource((ClassPackageModel)item.DataContext, (whiteBoardCanvas.ActualHeight - 534) / 2, (whiteBoardCanvas.ActualWidth + sp.ActualWidth - 730) / 2);
@@ -457,6 +454,7 @@ namespace FendaRio.views
                             w.Close();
                         App.publicUserData.TeacherStatus.data.rid = "0";
                         PadStuList.SetNull();
+                        PaperPenStudentList.SetNull();
                         WindowManager.PageToWindow(this, WindowManager.PageType.kMainWindow);
                         WindowManager.UnRegisterWindow(WindowManager.PageType.kCourseWindow);
                     });
