@@ -149,6 +149,17 @@ namespace FendaRio.views
         {
             if (connectGuide != null)
                 return;
+            // 上一节纸笔课的匹配不带到这个班：在线的手写板重新算作未匹配
+            RbControlManager manager = RbControlManager.CreateInstance();
+            lock (manager.dicMappingRef)
+            {
+                foreach (mappingInfo info in manager.dicMappingRef.Values)
+                    if (info.connectType == CONNECT_TYPE.ONLINE && !manager.unMappingMacList.Contains(info.macStr))
+                        manager.unMappingMacList.Add(info.macStr);
+                manager.dicMappingRef.Clear();
+                manager.dicAlreadyMappingRef.Clear();
+                manager.alreadyMappingButDisconnectList.Clear();
+            }
             connectGuide = new ConnectGuideView();
             connectGuide.classId = Course.ClassID;
             // 匹配时会从名单里移走学生，所以用副本
