@@ -9,14 +9,14 @@ using System.Threading.Tasks;
 
 namespace CefSharp
 {
-    public enum CefErrorCode { None = 0, Failed = -2, Aborted = -3 }
+    public enum CefErrorCode { None = 0, Aborted = -3 }
     [Flags]
-    public enum CefEventFlags { None = 0, LeftMouseButton = 16, MiddleMouseButton = 32, RightMouseButton = 64 }
-    public enum CefReturnValue { Cancel, Continue, ContinueAsync }
-    public enum CefMenuCommand { NotFound = -1 }
-    public enum WindowOpenDisposition { Unknown, CurrentTab, NewForegroundTab, NewBackgroundTab, NewPopup, NewWindow }
-    public enum CefTerminationStatus { AbnormalTermination, ProcessWasKilled, ProcessCrashed }
-    public enum UrlRequestStatus { Unknown, Success, IoPending, Canceled, Failed }
+    public enum CefEventFlags { MiddleMouseButton = 32 }
+    public enum CefReturnValue { Continue = 1 }
+    public enum CefMenuCommand { }
+    public enum WindowOpenDisposition { }
+    public enum CefTerminationStatus { }
+    public enum UrlRequestStatus { }
 
     public interface IBrowserHost
     {
@@ -83,8 +83,6 @@ namespace CefSharp
 
     public class LoadingStateChangedEventArgs : EventArgs
     {
-        public LoadingStateChangedEventArgs(bool isLoading) { IsLoading = isLoading; }
-        public bool IsLoading { get; private set; }
     }
 
     public interface ILoadHandler
@@ -132,9 +130,6 @@ namespace CefSharp
 
     public class JavascriptResponse
     {
-        public bool Success { get; set; }
-        public string Message { get; set; }
-        public object Result { get; set; }
     }
 
     /// <summary>A page function handed to .NET. No page runs here, so none can be executed.</summary>
@@ -160,11 +155,8 @@ namespace CefSharp
 
     public static class Cef
     {
-        public static bool IsInitialized { get; private set; }
-
         public static bool Initialize(CefSettings settings)
         {
-            IsInitialized = true;
             return true;
         }
     }
@@ -241,14 +233,14 @@ namespace CefSharp.Wpf
             {
                 if (handler != null)
                 {
-                    handler.OnLoadingStateChange(this, new LoadingStateChangedEventArgs(true));
+                    handler.OnLoadingStateChange(this, new LoadingStateChangedEventArgs());
                     handler.OnFrameLoadStart(this, new FrameLoadStartEventArgs(url));
                 }
                 FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(url));
                 if (handler != null)
                 {
                     handler.OnFrameLoadEnd(this, new FrameLoadEndEventArgs(url));
-                    handler.OnLoadingStateChange(this, new LoadingStateChangedEventArgs(false));
+                    handler.OnLoadingStateChange(this, new LoadingStateChangedEventArgs());
                 }
                 Dispatcher.BeginInvoke(new Action(() => SetValue(TitleProperty, url)));
             });

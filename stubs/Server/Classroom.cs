@@ -26,7 +26,7 @@ namespace Server
         /// <summary>A published question: the resource, the class package and class, its state and the answers by student uid.</summary>
         private class Publish
         {
-            public string Id, ClassBag, ClassId, Key;
+            public string Id, ClassBag, ClassId;
             /// <summary>1 open, 2 collected.</summary>
             public int Status = 1;
             public DateTime Start = DateTime.Now;
@@ -36,7 +36,7 @@ namespace Server
         /// <summary>One student's answer to a published question.</summary>
         private class StudentAnswer
         {
-            public string Ans, Score = "0", Duration = "0", PointData = "", NoteKey = "";
+            public string Score = "0", Duration = "0", PointData = "";
         }
 
         /// <summary>Published questions by answer id (the id ajpush and practice hand out).</summary>

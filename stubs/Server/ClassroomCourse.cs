@@ -117,7 +117,7 @@ namespace Server
                     return Fail(20010, "请先上课");
                 string ansId = (publishes.Count + 7001).ToString();
                 Tuple<string, string, DateTime> course = begun[form["classbagid"]];
-                publishes[ansId] = new Publish { Id = form["id"], Key = form["path"], ClassBag = form["classbagid"], ClassId = course.Item1 };
+                publishes[ansId] = new Publish { Id = form["id"], ClassBag = form["classbagid"], ClassId = course.Item1 };
                 return Ok(new { msg = ansId });
             };
             routes["/wisepc/index/ajpull"] = form =>
@@ -133,7 +133,7 @@ namespace Server
                 Publish publish;
                 if (!publishes.TryGetValue(form["id"], out publish))
                     return Fail(30000, "习题不存在");
-                JObject[] students = Students(publish.ClassBag).ToArray();
+                JObject[] students = Class(publish.ClassId)["students"].Cast<JObject>().ToArray();
                 return Ok(new
                 {
                     isvote = "no",
@@ -154,7 +154,7 @@ namespace Server
                 Publish publish;
                 if (!publishes.TryGetValue(form["id"], out publish))
                     return Fail(30000, "习题不存在");
-                JObject[] students = Students(publish.ClassBag).ToArray();
+                JObject[] students = Class(publish.ClassId)["students"].Cast<JObject>().ToArray();
                 return Ok(new
                 {
                     id = form["id"],

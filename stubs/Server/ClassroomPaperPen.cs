@@ -92,7 +92,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Stores a student's answer to an open question (pen strokes come with their cloud note key) and
+        /// Stores a student's answer (also after collection, which is what makes the pens submit; pen strokes
+        /// come with their cloud note key) and
         /// scores it 100 or 0 against the resource's answer where it has one; the reply names the result
         /// field as the asking route reads it.
         /// </summary>
@@ -110,11 +111,9 @@ namespace Server
             string score = answer != "" && form["ans"] == answer ? "100" : "0";
             publish.Answers[form["stuid"]] = new StudentAnswer
             {
-                Ans = form["ans"],
                 Score = score,
                 Duration = form["duration"],
-                PointData = noteKey != null ? form["ans"] : "",
-                NoteKey = noteKey ?? ""
+                PointData = noteKey != null ? form["ans"] : ""
             };
             return Ok(new JObject
             {

@@ -100,7 +100,7 @@ namespace Server
                 if (!begun.ContainsKey(form["classbag"]))
                     return Fail(20010, "请先上课");
                 string ansId = (publishes.Count + 7001).ToString();
-                publishes[ansId] = new Publish { Id = "", Key = form["que"], ClassBag = form["classbag"], ClassId = begun[form["classbag"]].Item1 };
+                publishes[ansId] = new Publish { Id = "", ClassBag = form["classbag"], ClassId = begun[form["classbag"]].Item1 };
                 return Ok(new { msg = ansId });
             };
         }

@@ -22,8 +22,6 @@ namespace Server
         /// <summary>A block of a note: its strokes, each a list of points {x, y, pressure} (001 sends a width as the third).</summary>
         public class Block
         {
-            public string note_key;
-            public string language;
             public List<List<double[]>> strokes = new List<List<double[]>>();
         }
 
@@ -64,13 +62,13 @@ namespace Server
                     case "/original/create_note":
                         string note_key = (string)req["note_key"] ?? Guid.NewGuid().ToString();
                         Notes[note_key] = new List<string>();
-                        string first = AddBlock(note_key, (string)req["block_key"], (string)req["language"]);
+                        string first = AddBlock(note_key, (string)req["block_key"]);
                         return Reply(new JObject { ["note_key"] = note_key, ["title"] = req["title"], ["blocks"] = new JArray(new JObject { ["block_key"] = first }) });
                     case "/blocks/create":
                     case "/blocks/create_and_target":
                         if (!Notes.ContainsKey((string)req["note_key"] ?? ""))
                             return Fail(e, 404, "no such note");
-                        return Reply(new JObject { ["block_key"] = AddBlock((string)req["note_key"], (string)req["block_key"], (string)req["language"]) });
+                        return Reply(new JObject { ["block_key"] = AddBlock((string)req["note_key"], (string)req["block_key"]) });
                     case "/trails/create_items":
                         foreach (JObject item in JArray.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)req["trails"]))))
                         {
@@ -111,10 +109,10 @@ namespace Server
             return !string.IsNullOrEmpty(key) && Users().Any(u => (string)u["recog_key"] == key);
         }
 
-        private string AddBlock(string note_key, string block_key, string language)
+        private string AddBlock(string note_key, string block_key)
         {
             block_key = string.IsNullOrEmpty(block_key) ? Guid.NewGuid().ToString() : block_key;
-            Blocks[block_key] = new Block { note_key = note_key, language = language };
+            Blocks[block_key] = new Block();
             Notes[note_key].Add(block_key);
             return block_key;
         }

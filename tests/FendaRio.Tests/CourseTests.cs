@@ -91,10 +91,11 @@ namespace FendaRio.Tests
             Assert.Equal(new[] { "2011", "2012" }, score.data.list.Select(s => s.uid));
             Assert.All(score.data.list, s => Assert.Equal("1", s.status));
 
-            var end = Session.Reply(EndClassFlyweight.GetFlyweight(begin.data.classBag, "12").SendAsync);
-            Assert.True(((RetEndClass)end.Item3).data.duration >= 0);
+            ProtocolEndClass endClass = EndClassFlyweight.GetFlyweight(begin.data.classBag, "12");
             // The same end-class request again within its interval is not sent at all.
             Assert.Null(EndClassFlyweight.GetFlyweight(begin.data.classBag, "12"));
+            var end = Session.Reply(endClass.SendAsync);
+            Assert.True(((RetEndClass)end.Item3).data.duration >= 0);
         }
 
         private static System.Tuple<int, int> Tuple(int a, int b)

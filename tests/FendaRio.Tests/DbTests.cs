@@ -1,7 +1,8 @@
 using System;
+using System.Data;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
+using FendaRio.Common;
 using FendaRio.DB;
 using FendaRio.DB.model;
 using Xunit;
@@ -20,27 +21,46 @@ namespace FendaRio.Tests
 
     public class DbTests
     {
-        /// <summary>What App.CheckDatabase makes, and the lesson state App keeps in it.</summary>
+        /// <summary>
+        /// The tables App.CheckDatabase makes for a new database hold the lesson state App keeps
+        /// (UpdateCourseState, GetCourseState), and the login window's table remembers who signed in.
+        /// </summary>
         [SQLiteFact]
-        public void CourseStateAndTeacherTablesAreMadeAndKept()
+        public void LessonStateAndRecentUsersAreKept()
         {
-            Assert.Null(new DBHelper().GetDatabase(Path.GetTempPath() + "nodatabase"));
-            DBHelper db = new DBHelper();
-            Assert.Null(db.Select<classCourseData>());
+            // The program's data folder is under the user's application data: a fresh one here.
+            string home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable(RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "APPDATA" : "XDG_CONFIG_HOME", home);
+            Directory.CreateDirectory(Tool.GetLocalPath());
+            try
+            {
+                DBHelper db = new DBHelper();
+                Assert.Null(db.GetDatabase(home + "nodatabase"));
+                db.GetDatabase(Tool.GetDBPath());
+                db.CreateTable(typeof(classCourseData));
+                db.CreateTable(typeof(TeacherOperStatus));
 
-            db.GetDatabase(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
-            db.CreateTable(typeof(classCourseData));
-            db.CreateTable(typeof(TeacherOperStatus));
-            // An empty table reads as null, as the callers expect.
-            Assert.Null(db.Select<classCourseData>());
+                SQLiteData data = new SQLiteData();
+                data.OpenSQLite("");
+                data.State_Insert("1001", "11", "k605", 1);
+                data.State_Insert("1001", "11", "k605", 2);
+                Assert.Equal(2, data.QueryCourseState("1001", "11", "k605"));
+                Assert.Equal(0, data.QueryCourseState("1001", "12", "k605"));
 
-            Assert.True(db.Insert(new classCourseData { teacherId = "1001", classId = "11", courseId = "k605", state = 1 }));
-            Assert.True(db.Insert(new classCourseData { teacherId = "1001", classId = "11", courseId = "k606", state = 2 }));
-            Assert.Equal(new[] { 1, 2 }, db.Select<classCourseData>().Select(c => c.id));
-
-            db.Insert(new TeacherOperStatus { account = "teacher01" });
-            Assert.Equal(1, db.Update(new TeacherOperStatus { account = "teacher01", state = 1 }).ExecuteCommand());
-            Assert.Equal(1, db.Select<TeacherOperStatus>().Single().state);
+                data.CreateTable(StoreType.LOGIN_TYPE);
+                data.Name_FillTable("王老师", "teacher01", "", "实验小学", "301");
+                data.Name_FillTable("王老师", "teacher01", "header.jpg", "实验小学", "301");
+                DataTable users = (DataTable)data.Name_SelectTopTenName();
+                data.CloseSQLite();
+                Assert.Equal("teacher01 header.jpg", users.Rows[0]["account"] + " " + users.Rows[0]["photoPath"]);
+                Assert.Equal(1, users.Rows.Count);
+            }
+            finally
+            {
+                File.Delete(Tool.GetDBPath());
+                Directory.Delete(Tool.GetLocalPath(), true);
+                Environment.SetEnvironmentVariable(RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "APPDATA" : "XDG_CONFIG_HOME", null);
+            }
         }
     }
 }

@@ -11,6 +11,16 @@ using Xunit;
 
 namespace FendaRio.Tests
 {
+    /// <summary>A test that plays pads: their stand-in (stubs/PenPadSDK) is built off Windows only.</summary>
+    public sealed class PadFactAttribute : FactAttribute
+    {
+        public PadFactAttribute()
+        {
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                Skip = "the pads' stand-in library (stubs/PenPadSDK) is built off Windows only";
+        }
+    }
+
     /// <summary>
     /// Pen pads played through the SDK stand-in (stubs/PenPadSDK) reach the program's
     /// RbControlManager through the callbacks it registered.
@@ -69,7 +79,7 @@ namespace FendaRio.Tests
             Messenger.Default.Send(new CmdMessagePack(GetType(), typeof(RbControlManager), ansId, false), "CLASSID");
         }
 
-        [Fact]
+        [PadFact]
         public void FirstPairingGivesPadsToStudentsInOrderAndLeavesSparePadsFree()
         {
             manager.studentList = new List<studentInfo> { Student(101, "张三"), Student(102, "李四"), Student(103, "李四") };
@@ -87,7 +97,7 @@ namespace FendaRio.Tests
             Assert.Equal(new[] { "张三", "102", "103", "" }, new[] { 1, 2, 3, 4 }.Select(i => Name(mac + i)));
         }
 
-        [Fact]
+        [PadFact]
         public void SavedPadComesBackOnlineAndGoesOfflineWhileAFreePadIsForgotten()
         {
             // a pair reloaded from <classId>.db while its pad was off (ConnectGuideView.StartMapping(false))
@@ -110,7 +120,7 @@ namespace FendaRio.Tests
             Assert.Empty(manager.unMappingMacList);
         }
 
-        [Fact]
+        [PadFact]
         public void PointsReachTheQuestionsQueueAsTheStudentsRobotPoints()
         {
             PlayConnect(mac);
@@ -130,7 +140,7 @@ namespace FendaRio.Tests
                 packs.Select(p => (RobotPoint)p.msg).Select(r => r.bPenStatus + " " + r.bx + " " + r.by + " " + r.bPress));
         }
 
-        [Fact]
+        [PadFact]
         public void SureKeySubmitsTheStudentsAnswer()
         {
             List<CmdMessagePack> sent = new List<CmdMessagePack>();
@@ -145,7 +155,7 @@ namespace FendaRio.Tests
             Assert.Equal(new[] { "stop " + ansId + ":401" }, sent.Select(p => p.msg + " " + p.id));
         }
 
-        [Fact]
+        [PadFact]
         public void UnboundPadOrCollectedQuestionRoutesNothing()
         {
             PlayConnect(mac);

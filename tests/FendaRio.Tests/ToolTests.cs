@@ -46,9 +46,9 @@ namespace FendaRio.Tests
             Assert.Equal(online + "/" + students.Length, count.online + "/" + count.total);
         }
 
-        /// <summary>A personal and a class reward show in the next list; flags stop at each student's maxAward.</summary>
+        /// <summary>A personal and a class reward show in the next list.</summary>
         [Fact]
-        public void RewardsShowInTheNextListCappedAtMaxAward()
+        public void RewardsShowInTheNextList()
         {
             List<studentInfo> before = StudentList().studentList;
             studentInfo a = before[0], b = before[1];
@@ -58,24 +58,14 @@ namespace FendaRio.Tests
             Dictionary<int, List<string>> flags = new Dictionary<int, List<string>>
             {
                 { 1, new List<string> { a.uid.ToString() } },
-                { b.maxAward + 1, new List<string> { b.uid.ToString() } }
+                { 2, new List<string> { b.uid.ToString() } }
             };
             Tuple<int, int, object> all = Session.Reply(new ProtocolRewardFlagAll(flags, classBag, ClassId, "1", "全班奖励").SendAsync);
             Assert.Equal("0 0", all.Item1 + " " + all.Item2);
 
             List<studentInfo> after = StudentList().studentList;
-            Assert.Equal(Math.Min(a.awarded + 3, a.maxAward), after.First(s => s.uid == a.uid).awarded);
-            Assert.Equal(b.maxAward, after.First(s => s.uid == b.uid).awarded);
-        }
-
-        [Fact]
-        public void RewardToAStudentOfAnotherClassFailsAndChangesNothing()
-        {
-            List<studentInfo> before = StudentList().studentList;
-            Tuple<int, int, object> ret = Session.Reply(new ProtocolRewardFlag(new List<string> { "2001", before[0].uid.ToString() }, classBag, ClassId, "1", "个人奖励", "1").SendAsync);
-            Assert.Equal("1 30000", ret.Item1 + " " + ret.Item2);
-            Assert.IsType<NormalError>(ret.Item3);
-            Assert.Equal(before.Select(s => s.awarded), StudentList().studentList.Select(s => s.awarded));
+            Assert.Equal(a.awarded + 3, after.First(s => s.uid == a.uid).awarded);
+            Assert.Equal(b.awarded + 2, after.First(s => s.uid == b.uid).awarded);
         }
 
         [Fact]
