@@ -28,6 +28,13 @@ namespace quarora
         [DllImport(DllName)]
         public static extern void SetCallBack_onDeviceKeyPress(onDeviceKeyPress callback);
 
+        /// <summary>
+        /// A pad's answer while answering a choice (StartAnswer type 0 or 1): result points to
+        /// nResultSize bytes, the letters of the options chosen ("A".."D").
+        /// </summary>
+        [DllImport(DllName)]
+        public static extern void SetCallBack_onDeviceAnswerResult(onDeviceAnswerResult callback);
+
         //设置手写板上显示的名称
         [DllImport(DllName, CharSet = CharSet.Ansi)]
         public static extern int SetDeviceName(string strDeviceMac, string strDeviceName);

@@ -2,8 +2,8 @@
  * Plain stand-in for the pen pads' native SDK (a device: the real library ships with the pads and
  * is used on Windows). It takes the calls quarora.SDKInterface makes, keeps the callbacks it is
  * given, and lets a test play pads through the Play* functions: a pad connects with its MAC,
- * writes points, presses keys and disconnects, reaching the program through those same callbacks
- * (called on the caller's thread). It opens no socket. Built with gcc into libPenPadSDK.so.
+ * writes points, presses keys, answers a choice and disconnects, reaching the program through
+ * those same callbacks (called on the caller's thread). It opens no socket. Built with gcc into libPenPadSDK.so.
  */
 #include <string.h>
 
@@ -21,6 +21,8 @@ typedef void (*onDeviceDisconnect)(void *ctx, const char *mac);
 typedef void (*onOriginData)(void *ctx, const char *mac, unsigned short us, unsigned short ux,
                              unsigned short uy, unsigned short up);
 typedef void (*onDeviceKeyPress)(void *ctx, const char *mac, int key);
+typedef void (*onDeviceAnswerResult)(void *ctx, const char *mac, int resID, const char *result,
+                                     int nResultSize);
 
 #define MAX_PADS 128
 
@@ -30,6 +32,9 @@ static onAccept cbAccept;
 static onDeviceDisconnect cbDisconnect;
 static onOriginData cbOrigin;
 static onDeviceKeyPress cbKey;
+static onDeviceAnswerResult cbAnswer;
+/* the answering type StartAnswer put the pads in (0 single, 1 multiple choice, 2 handwriting), -1 none */
+static int answering = -1;
 
 static struct { char mac[32]; char name[128]; int online; } pads[MAX_PADS];
 
@@ -60,6 +65,7 @@ void SetCallBack_onAccept(onAccept cb) { cbAccept = cb; }
 void SetCallBack_onDeviceDisconnect(onDeviceDisconnect cb) { cbDisconnect = cb; }
 void SetCallBack_onOriginData(onOriginData cb) { cbOrigin = cb; }
 void SetCallBack_onDeviceKeyPress(onDeviceKeyPress cb) { cbKey = cb; }
+void SetCallBack_onDeviceAnswerResult(onDeviceAnswerResult cb) { cbAnswer = cb; }
 
 int SetDeviceName(const char *mac, const char *name)
 {
@@ -71,10 +77,10 @@ int SetDeviceName(const char *mac, const char *name)
     return 0;
 }
 
-/* The stand-in pads take any answering mode; they send points and keys whenever written on. */
-int StartAnswer(int type) { (void)type; return 0; }
-int StopAnswer(void) { return 0; }
-int EndAnswer(void) { return 0; }
+/* The stand-in pads send points and keys whenever written on; an answer only while answering a choice. */
+int StartAnswer(int type) { answering = type; return 0; }
+int StopAnswer(void) { answering = -1; return 0; }
+int EndAnswer(void) { answering = -1; return 0; }
 
 /* ---- playing pads (tests) ---- */
 
@@ -128,4 +134,10 @@ const char *PlayGetName(const char *mac)
 {
     int i = find_pad(mac, 0);
     return i < 0 ? "" : pads[i].name;
+}
+
+/* The answering type the pads are in, -1 when not answering. */
+int PlayGetAnswerType(void)
+{
+    return answering;
 }

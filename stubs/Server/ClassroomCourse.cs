@@ -114,7 +114,10 @@ namespace Server
             routes["/wisepc/index/ajpush"] = form =>
             {
                 if (!begun.ContainsKey(form["classbagid"]))
-                    return Fail(20010, "请先上课");
+                    return Fail(30000, "请先上课");
+                // One question at a time: 20010 while another of the class package is still open.
+                if (publishes.Values.Any(p => p.ClassBag == form["classbagid"] && p.Status == 1 && p.Id != "" && p.Id != form["id"]))
+                    return Fail(20010, "已有习题正在作答");
                 string ansId = (publishes.Count + 7001).ToString();
                 Tuple<string, string, DateTime> course = begun[form["classbagid"]];
                 publishes[ansId] = new Publish { Id = form["id"], ClassBag = form["classbagid"], ClassId = course.Item1 };

@@ -72,16 +72,15 @@ namespace FendaRio.Tests
         [Fact]
         public void PublishCollectAndEndClass()
         {
-            // Publishing before the class has begun is refused with 20010, which the window
-            // answers by beginning the class again.
-            var early = Session.Reply(new PushSubject("605", "k605", "50212").SendAsync);
-            Assert.Equal(Tuple(1, 20010), Tuple(early.Item1, early.Item2));
-
             RetBeginClass begin = (RetBeginClass)Session.Reply(new ProtocolBeginClass("12", "502").SendAsync).Item3;
             Assert.Equal("50212", begin.data.classBag);
             Assert.Equal(new[] { "ans", "choice" }, begin.data.list.Select(r => r.type));
 
             string ansId = ((RetPushSubject)Session.Reply(new PushSubject("612", "k612", begin.data.classBag).SendAsync).Item3).data.msg;
+            // A second question while the first is open is refused with 20010, which the classroom
+            // window reports.
+            var second = Session.Reply(new PushSubject("611", "k611", begin.data.classBag).SendAsync);
+            Assert.Equal(Tuple(1, 20010), Tuple(second.Item1, second.Item2));
             // ProtocolGetExaming, PullSubject and ProtocolExeScore name WPF types in their
             // callbacks, which Mono can't load, so their requests are sent here as they send them.
             RetExaming examing = JsonConvert.DeserializeObject<RetExaming>(HttpRequest.PostUrl("/wisepc/index/ajexeres", new ProtocolGetExaming(ansId)));

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 using FendaRio.Common;
 using FendaRio.PaperPen;
 using FendaRio.Protocol;
 using GalaSoft.MvvmLight.Messaging;
+using Newtonsoft.Json;
 using quarora;
 using Xunit;
 
@@ -23,9 +25,10 @@ namespace FendaRio.Tests
 
     /// <summary>
     /// Pen pads played through the SDK stand-in (stubs/PenPadSDK) reach the program's
-    /// RbControlManager through the callbacks it registered.
+    /// RbControlManager through the callbacks it registered. In the server's collection, as a pen
+    /// choice's answers go to the server.
     /// </summary>
-    [Collection("pads")]
+    [Collection("server")]
     public class PadTests : IDisposable
     {
         [DllImport(SDKInterface.DllName)] private static extern int PlayConnect(string mac);
@@ -33,14 +36,19 @@ namespace FendaRio.Tests
         [DllImport(SDKInterface.DllName)] private static extern int PlayKey(string mac, int key);
         [DllImport(SDKInterface.DllName)] private static extern int PlayDisconnect(string mac);
         [DllImport(SDKInterface.DllName)] private static extern IntPtr PlayGetName(string mac);
+        [DllImport(SDKInterface.DllName)] private static extern int PlayGetAnswerType();
 
+        private readonly ServerFixture server;
         private readonly RbControlManager manager = RbControlManager.CreateInstance();
         private readonly string ansId = Guid.NewGuid().ToString("N");
         // each test its own pads: the stand-in keeps them for the whole run
         private readonly string mac = Guid.NewGuid().ToString("N").Substring(0, 12);
 
-        public PadTests()
+        public PadTests(ServerFixture server)
         {
+            this.server = server;
+            // a pad joining mid-answer gets its note on the cloud
+            RbtCloud.TRAILS_URL = RbtCloud.host_url = server.Url + "/";
             // the manager is the program's singleton: every test starts with a class not yet paired
             manager.dicMappingRef.Clear();
             manager.dicAlreadyMappingRef.Clear();
@@ -100,6 +108,9 @@ namespace FendaRio.Tests
         [PadFact]
         public void SavedPadComesBackOnlineAndGoesOfflineWhileAFreePadIsForgotten()
         {
+            List<string> joined = new List<string>();
+            Messenger.Default.Register<CmdMessagePack>(this, "NOTIFYUPDATELIST", p => joined.Add(p.id));
+            StartQuestion();
             // a pair reloaded from <classId>.db while its pad was off (ConnectGuideView.StartMapping(false))
             mappingInfo saved = new mappingInfo { uid = "201", macStr = mac, username = "赵六", userid = "S0201", connectType = CONNECT_TYPE.OFFLINE };
             manager.dicMappingRef["201"] = saved;
@@ -112,6 +123,8 @@ namespace FendaRio.Tests
             Assert.Equal("赵六", Name(mac));
             Assert.Equal(new[] { mac + "f" }, manager.unMappingMacList);
             Assert.Empty(manager.alreadyMappingButDisconnectList);
+            // back in mid-answer: StuAnswerControl lists the student again, so collecting submits them
+            Assert.Equal(new[] { "201" }, joined);
 
             PlayDisconnect(mac);
             PlayDisconnect(mac + "f");
@@ -167,7 +180,13 @@ namespace FendaRio.Tests
             manager.dicMappingRef["501"] = new mappingInfo { uid = "501", connectType = CONNECT_TYPE.UNCONNECT };
 
             PlayPoint(mac, 0x11, 1, 1, 1);
+            // another question's panel closed, and one only viewed (StuAnswerControl): the pads answer on
+            manager.EndSubject("other");
+            manager.StartAnswer();
+            Assert.Equal((int)PRACTICE_TYPE.HANDWRITE, PlayGetAnswerType());
             manager.StopAnswer(ansId);
+            manager.StartAnswer();
+            Assert.Equal(-1, PlayGetAnswerType());
             PlayPoint(mac + "2", 0x11, 2, 2, 2);
 
             Assert.Null(PackPointTool.GetPacklistQueue(ansId));

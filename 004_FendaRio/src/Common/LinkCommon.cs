@@ -1,5 +1,3 @@
-using System.Net.NetworkInformation;
-
 namespace FendaRio.Common
 {
     public class LinkCommon
@@ -9,15 +7,7 @@ namespace FendaRio.Common
         /// </summary>
         public static bool IsPingIP(string ip)
         {
-            try
-            {
-                using (Ping ping = new Ping())
-                    return ping.Send(ip, 1000).Status == IPStatus.Success;
-            }
-            catch (PingException)
-            {
-                return false;
-            }
+            return ToolNetwork.CheckNetworkReachable(ip) >= 0;
         }
     }
 }

@@ -38,6 +38,8 @@ namespace FendaRio.Common
             {
                 if (value == 0xfffffff)
                     currentIndex = value;
+                else if (currentIndex == 0xfffffff && value == 0xfffffff + 1)
+                    currentIndex = 0;
                 else if (value < 0)
                     currentIndex = 0;
                 else if (value >= listStudents.Count)

@@ -194,12 +194,15 @@ namespace FendaRio.Common
         }
 
         /// <summary>
-        /// 把元素放到画布最上层，返回新的层级；已在最上层返回-1
+        /// 把元素放到画布最上层，返回新的层级；已在最上层，或刚加到画布上，返回-1
         /// </summary>
         public static int SetElementToCanvasTop(Canvas canvas, UIElement element)
         {
             if (!canvas.Children.Contains(element))
+            {
                 canvas.Children.Add(element);
+                return -1;
+            }
             int top = canvas.Children.Cast<UIElement>().Where(e => e != element).Select(Panel.GetZIndex).DefaultIfEmpty(0).Max();
             if (Panel.GetZIndex(element) > top)
                 return -1;

@@ -32,15 +32,13 @@ namespace FendaRio.PaperPen
         }
 
         /// <summary>
-        /// 换上窗口交来的浏览器（正常页、出错页）
+        /// 换上窗口交来的浏览器（正常页、出错页）；页面由调用者随后显示（OnFinishAdd、ShowResultURL）
         /// </summary>
         public void SetBrowserPage(UIElement ppt, UIElement pptError, string status)
         {
             grid.Children.RemoveRange(0, grid.Children.Count);
             grid.Children.Add(ppt);
             grid.Children.Add(pptError);
-            if (int.Parse(status) == 4)
-                ShowResultURL(DataPackage.AnsID);
         }
 
         /// <summary>
@@ -58,7 +56,7 @@ namespace FendaRio.PaperPen
         }
 
         /// <summary>
-        /// 取回学生的成绩名单
+        /// 取回学生的成绩名单；上次正在看某个学生时接着显示他
         /// </summary>
         public void GotStudentAns()
         {
@@ -74,7 +72,7 @@ namespace FendaRio.PaperPen
                         nCurrentIndex = (md != null && md.PageType == PAGE_TYPE.ColumnPage && md.CurrentIndex != 0xfffffff) ? md.CurrentIndex : -1;
                         int count = m_examScore.data.list.Count;
                         ParentWindow.ChangeBar(false, count);
-                        var tuple = Tool.GetLeftRightBtnStatus(true, nCurrentIndex, count);
+                        var tuple = nCurrentIndex >= 0 ? ShowStudent(100) : Tool.GetLeftRightBtnStatus(true, nCurrentIndex, count);
                         ParentWindow.controlBar.ShowLeftRightBtn(ref tuple);
                     });
                 }

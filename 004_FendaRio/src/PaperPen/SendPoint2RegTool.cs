@@ -17,12 +17,12 @@ namespace FendaRio.PaperPen
         {
             RegResult r = pack.msg as RegResult;
             r.MsgPack = pack;
-            RegObj obj = RegObjTool.GetRegObj(r.AnsId + ":" + r.StuId);
             ConcurrentQueue<CmdMessagePack> queue = SubmitResultTool.GetQueue(ansId);
             Task.Run(() =>
             {
                 try
                 {
+                    RegObj obj = RegObjTool.GetRegObj(r.AnsId + ":" + r.StuId);
                     if (obj != null && r.ObjPoints != null && r.ObjPoints.Count > 0)
                         RegObjTool.Recog(obj, r.ObjPoints[r.ObjPoints.Count - 1] as List<RobotPoint>);
                 }

@@ -171,7 +171,7 @@ namespace FendaRio.Properties {
 
 	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 	[global::System.Configuration.UserScopedSettingAttribute()]
-	[global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8090")]
+	[global::System.Configuration.DefaultSettingValueAttribute("")]
 	public string oss {
 	    get {
 		return ((string)(this["oss"]));

@@ -179,6 +179,9 @@ namespace FendaRio.views
                 if (s == 0 && i == 0 && token != null && token.data.status == "1")
                     Dispatcher.InvokeAsync(() =>
                     {
+                        // 同时发出的两次轮询只处理一次
+                        if (!qrTimer.IsEnabled)
+                            return;
                         qrTimer.Stop();
                         ShowLoading("登录中");
                         GetUserInfo();
@@ -204,17 +207,22 @@ namespace FendaRio.views
         {
             new UserInfo().SendAsync((int s, int i, object ret) =>
             {
+                RetUserInfo info = ret as RetUserInfo;
+                string header = "";
+                if (s == 0 && i == 0 && info != null)
+                {
+                    App.publicUserData.userInfo = info;
+                    // 下载头像不占界面线程
+                    header = SaveHeaderImage(info.data.portraitUrl);
+                }
                 Dispatcher.InvokeAsync(() =>
                 {
-                    RetUserInfo info = ret as RetUserInfo;
                     if (s != 0 || i != 0 || info == null)
                     {
                         ShowError(ret);
                         return;
                     }
-                    App.publicUserData.userInfo = info;
                     ZhugeUtil.instance.SetUID(info.data.uid);
-                    string header = SaveHeaderImage(info.data.portraitUrl);
                     SQLiteData data = new SQLiteData();
                     data.OpenSQLite("");
                     data.Name_FillTable(info.data.realName, info.data.userAccount, header, info.data.school, info.data.school_id);

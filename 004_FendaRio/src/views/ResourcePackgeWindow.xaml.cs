@@ -73,7 +73,7 @@ namespace FendaRio.views
             controlBar.progress.changeNotify = ExpandValueChange;
             controlBar.SetBorderRadious();
             // 画笔等全屏按钮 + 面板的按钮 + 小屏；题目、链接、课件由面板随后按自己的样式重设
-            controlBar.Styletype = 0x3C01 | container.controlBar.Styletype | (uint)StyleType.MAX;
+            controlBar.Styletype = 0x3C01 | container.controlBar.Styletype;
 
             controlBar.evClickSelect += CallSelect;
             controlBar.evClickPen += CallPen;

@@ -96,13 +96,16 @@ namespace FendaRio.views
             Messenger.Default.Register<CmdMessagePack>(this, "CmdContainerToMaxWindow", pack =>
             {
                 if (pack.ToClass == typeof(WindowCourse) && "CheckBeginingClass" == pack.msg as string)
-                    Dispatcher.InvokeAsync(BeginClassAgain);
+                    Dispatcher.InvokeAsync(CheckBeginingClass);
             });
             Messenger.Default.Register<CmdMessagePack>(this, "HIDEDRAWGROUP", pack => Dispatcher.InvokeAsync(() => ShowDrawGroup("visible" == pack.msg as string)));
             // 老师不匹配手写板，选择退出课程
             Messenger.Default.Register<string>(this, "FORM_STOPMAPPING", msg => Dispatcher.InvokeAsync(() => AutoEndClass()));
+            // 第一次匹配完成（保存的匹配静默恢复时不提示）
             Messenger.Default.Register<CmdMessagePack>(this, "UPDATE_MAPPINGDATA", pack => Dispatcher.InvokeAsync(() =>
             {
+                if (!connectGuide.isFirstMapping)
+                    return;
                 CommonToast toast = new CommonToast();
                 toast.Owner = this;
                 toast.ShowToastSuccess("手写板匹配完成");
@@ -119,10 +122,17 @@ namespace FendaRio.views
                 new PadClassingAndClassNotSource { Owner = this }.Show();
         }
 
+        /// <summary>
+        /// 不论怎样关闭，都从窗口管理里去掉，回到主窗口
+        /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
             stuTimer.Stop();
             Messenger.Default.Unregister(this);
+            WindowManager.UnRegisterWindow(WindowManager.PageType.kCourseWindow, false);
+            Window main = WindowManager.GetWindow(WindowManager.PageType.kMainWindow);
+            if (main != null)
+                main.Show();
         }
 
         /// <summary>
@@ -149,17 +159,8 @@ namespace FendaRio.views
         {
             if (connectGuide != null)
                 return;
-            // 上一节纸笔课的匹配不带到这个班：在线的手写板重新算作未匹配
-            RbControlManager manager = RbControlManager.CreateInstance();
-            lock (manager.dicMappingRef)
-            {
-                foreach (mappingInfo info in manager.dicMappingRef.Values)
-                    if (info.connectType == CONNECT_TYPE.ONLINE && !manager.unMappingMacList.Contains(info.macStr))
-                        manager.unMappingMacList.Add(info.macStr);
-                manager.dicMappingRef.Clear();
-                manager.dicAlreadyMappingRef.Clear();
-                manager.alreadyMappingButDisconnectList.Clear();
-            }
+            // 上一节纸笔课的匹配不带到这个班
+            RbControlManager.CreateInstance().ResetMapping();
             connectGuide = new ConnectGuideView();
             connectGuide.classId = Course.ClassID;
             // 匹配时会从名单里移走学生，所以用副本
@@ -268,22 +269,13 @@ namespace FendaRio.views
         }
 
         /// <summary>
-        /// 服务器上的课程已结束（如在其他设备下课），重新上课后请老师再发布
+        /// 发布时班级里已有进行中的习题（20010）
         /// </summary>
-        private void BeginClassAgain()
+        private void CheckBeginingClass()
         {
-            new ProtocolBeginClass(Course.ClassID, begin.data.bagId).SendAsync((int s, int i, object ret) =>
-            {
-                Dispatcher.InvokeAsync(() =>
-                {
-                    CommonToast toast = new CommonToast();
-                    toast.Owner = this;
-                    if (s == 0 && i == 0)
-                        toast.ShowToastFail("课程已重新开始，请再次发布");
-                    else
-                        toast.ShowToastFail("课程未开始，请检查网络");
-                });
-            });
+            CommonToast toast = new CommonToast();
+            toast.Owner = this;
+            toast.ShowToastWarn("已有习题正在作答，请先收取");
         }
         #endregion
 
@@ -294,11 +286,10 @@ namespace FendaRio.views
             switch ((string)btn.Tag)
             {
                 case "NAMELIST":
-                    nameListArrow.Source = new BitmapImage(new Uri("/FendaRio;component/Res/images/Course/箭头上_白.png", UriKind.RelativeOrAbsolute));
                     if (Course.PackType == "1")
-                        PaperPenStudentList.CreateInstance(RbControlManager.CreateInstance().dicMappingRef, Position(btn, nameListArrow), this);
+                        PaperPenStudentList.CreateInstance(RbControlManager.CreateInstance().dicMappingRef, Position(btn, null), this);
                     else
-                        PadStuList.CreateInstance(this, Position(btn, nameListArrow));
+                        PadStuList.CreateInstance(this, Position(btn, null));
                     break;
                 case "RANDOMANSWER":
                     answerArrow.Source = new BitmapImage(new Uri("/FendaRio;component/Res/images/Course/箭头上_白.png", UriKind.RelativeOrAbsolute));
@@ -458,7 +449,17 @@ namespace FendaRio.views
                 return false;
             end.SendAsync((int s, int i, object ret) =>
             {
-                if (s == 0 && i == 0)
+                if (s == 1)
+                    Dispatcher.InvokeAsync(() =>
+                    {
+                        // 下课的提示层盖住了整个窗口，失败时关掉
+                        foreach (NameListBackground bg in OwnedWindows.OfType<NameListBackground>().ToList())
+                            bg.Close();
+                        CommonToast toast = new CommonToast();
+                        toast.Owner = this;
+                        toast.ShowToastFail("下课失败，请稍后重试");
+                    });
+                else if (s == 0 && i == 0)
                     Dispatcher.InvokeAsync(() =>
                     {
                         foreach (Window w in OwnedWindows.Cast<Window>().ToList())

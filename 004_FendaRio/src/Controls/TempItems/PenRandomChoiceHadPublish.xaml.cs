@@ -9,6 +9,7 @@ using FendaRio.PaperPen;
 using FendaRio.Protocol;
 using FendaRio.ViewModel;
 using FendaRio.views;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace FendaRio.Controls.TempItems
 {
@@ -47,6 +48,8 @@ namespace FendaRio.Controls.TempItems
                 vm.StatusType = TEMP_STATUS_TYPE.HasPush;
             }
             m_parent.remenberRandomModel = model;
+            // 手写板开始作答这道选择题，交来的答案按它的AnsID提交
+            Messenger.Default.Send(new CmdMessagePack(GetType(), typeof(RbControlManager), model.AnsID, true), "CLASSID");
 
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += (sender, e) =>

@@ -350,10 +350,10 @@ namespace FendaRio.views.EndClass
                 // 如果判断失败, 则直接显示错误提示
                 var uri = new Uri(App.gIniConfig.sys.url);
                 Console.WriteLine(uri.Host);
-                // Reachability is checked before any state change; a result of 0 or below means
-                // unreachable and the container is told that the pull failed.
+                // Reachability is checked before any state change; -1 means unreachable (a round
+                // trip under 1 ms reads 0) and the container is told that the pull failed.
                 var delay = ToolNetwork.CheckNetworkReachable(uri.Host);
-                if (delay > 0)
+                if (delay >= 0)
                 {
                     // OK is disabled before moving to COLLECTING so a repeat press does not start
                     // collection twice; the handler is attached only after the state is created.
@@ -401,7 +401,7 @@ namespace FendaRio.views.EndClass
                     var uri = new Uri(App.gIniConfig.sys.url);
                     Console.WriteLine(uri.Host);
                     var delay = ToolNetwork.CheckNetworkReachable(uri.Host);
-                    if (delay > 0)
+                    if (delay >= 0)
                     {
                         lock (oj)
                         {
