@@ -42,7 +42,7 @@ namespace FendaRio.Controls
 
             if (context != null && context.LocalPath != null)
             {
-                player.Source = new Uri(context.LocalPath, UriKind.Relative);
+                player.Source = new Uri(context.LocalPath, UriKind.Absolute);
                 // Play followed by Pause opens the media while leaving it paused.
                 player.Play();                
                 player.Pause();
