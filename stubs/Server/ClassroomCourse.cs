@@ -100,7 +100,7 @@ namespace Server
                     bagId = form["bagid"],
                     filter = new string[0],
                     lockscreen = "0",
-                    netControl = "0"
+                    netControl = netControls.ContainsKey(classBag) ? netControls[classBag] : "0"
                 });
             };
             routes["/wisepc/index/ajend"] = form =>

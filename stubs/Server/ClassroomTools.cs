@@ -1,5 +1,5 @@
 // In-class tool routes of the classroom API: the student list with online state and reward flags,
-// the online count, flag rewards to one student or to several, and practice questions on the pads.
+// the online count, flag rewards to one student or to several, network control, and practice questions on the pads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,9 @@ namespace Server
             int count;
             return awarded.TryGetValue(student["uid"].ToString(), out count) ? count : (int)student["awarded"];
         }
+
+        /// <summary>Network control of each class package begun: "0" on, "1" off; "0" until switched.</summary>
+        private readonly Dictionary<string, string> netControls = new Dictionary<string, string>();
 
         /// <summary>1 when the student's pad is online (data.json's online), else 0.</summary>
         private static int Online(JObject student)
@@ -93,6 +96,14 @@ namespace Server
                 foreach (JObject group in groups)
                     Award(form["classbag"], group["uids"].Select(u => (string)u), (int)group["flags"]);
                 return Ok(new { msg = "ok" });
+            };
+            // netControl: "0" turns the students' network on, "1" off; the answer is the state now held.
+            routes["/wisepc/index/ajnetcontrol"] = form =>
+            {
+                if (!begun.ContainsKey(form["classbag"]))
+                    return Fail(30000, "请先上课");
+                netControls[form["classbag"]] = form["netControl"];
+                return Ok(new { netControl = form["netControl"] });
             };
             // A practice question is published like a resource: it gets an answer id, open (Status 1).
             routes["/wisepc/index/practice"] = form =>

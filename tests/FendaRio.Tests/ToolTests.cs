@@ -109,5 +109,21 @@ namespace FendaRio.Tests
             Assert.Equal(StudentList().total.ToString(), exam.data.totaluser);
             Assert.Equal("0", exam.data.submitcount);
         }
+
+        /// <summary>
+        /// What WindowCourse.SwitchNetControl sends: the state is kept for the class and read back by
+        /// the next begin; a class that hasn't begun is refused, which SwitchNetControl reports as -1.
+        /// </summary>
+        [Fact]
+        public void NetControlIsKeptForTheClassAndRefusedBeforeClassBegins()
+        {
+            Assert.Equal("1", new ProtocolNetControl(classBag, ClassId, "1").Send().data.netControl);
+            RetBeginClass again = (RetBeginClass)Session.Reply(new ProtocolBeginClass(ClassId, "501").SendAsync).Item3;
+            Assert.Equal("1", again.data.netControl);
+
+            RetNetControl refused = new ProtocolNetControl("599" + ClassId, ClassId, "1").Send();
+            Assert.Equal(1, refused.status);
+            Assert.Null(refused.data.netControl);
+        }
     }
 }

@@ -1,4 +1,4 @@
-using FendaRio.Common;
+﻿using FendaRio.Common;
 using FendaRio.Controls;
 using FendaRio.Controls.ShakeWindow;
 using FendaRio.Controls.TempItems;
@@ -8,6 +8,7 @@ using FendaRio.Protocol;
 using FendaRio.ViewModel;
 using FendaRio.views.EndClass;
 using FendaRio.views.TimerControl;
+using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
@@ -65,6 +66,8 @@ namespace FendaRio.views
         {
             InitializeComponent();
             this.begin = begin;
+            // 面板打开时显示本课的网络管控状态："0"开启，"1"关闭
+            SimpleIoc.Default.GetInstance<NetControlViewModel>().IsOn = begin.data.netControl == "0" ? true : begin.data.netControl == "1" ? false : (bool?)null;
             tips.DataContext = new RandomAnswerViewModel();
             tips.evClickThis += Tips_evClickThis;
             courseTitle.Text = begin.data.title;
@@ -364,11 +367,21 @@ namespace FendaRio.views
         }
 
         /// <summary>
-        /// 网络管控开关，0表示已开启，1表示已关闭
+        /// 网络管控开关，返回服务器现在的状态：0表示已开启，1表示已关闭，其他值表示请求失败
         /// </summary>
         public int SwitchNetControl(TeacherControl ctrl)
         {
-            return ctrl == TeacherControl.ON ? 0 : 1;
+            try
+            {
+                RetNetControl ret = new ProtocolNetControl(begin.data.classBag, begin.data.classId, ctrl == TeacherControl.ON ? "0" : "1").Send();
+                int state;
+                return ret.status == 0 && int.TryParse(ret.data.netControl, out state) ? state : -1;
+            }
+            catch (Exception e)
+            {
+                logHelper.Error(GetType(), "", e);
+                return -1;
+            }
         }
 
         /// <summary>
