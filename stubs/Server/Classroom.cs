@@ -59,9 +59,13 @@ namespace Server
             Dictionary<string, string> form = Program.Form(body);
             foreach (var pair in Program.Form(e.Request.Url.Query.TrimStart('?')))
                 form[pair.Key] = pair.Value;
+            // The URLs of data.json name the server on its default address: they are answered with the one it was reached at.
             lock (routes)
-                return JsonConvert.SerializeObject(route(form));
+                return JsonConvert.SerializeObject(route(form)).Replace(DataHost, e.Request.Url.GetLeftPart(UriPartial.Authority));
         }
+
+        /// <summary>The server's default address, which data.json's URLs and the QR code's link are written with.</summary>
+        private const string DataHost = "http://127.0.0.1:8090";
 
         /// <summary>A success reply: status 0 and its data.</summary>
         private static object Ok(object data)

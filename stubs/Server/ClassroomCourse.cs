@@ -116,7 +116,7 @@ namespace Server
                 if (!begun.ContainsKey(form["classbagid"]))
                     return Fail(30000, "请先上课");
                 // One question at a time: 20010 while another of the class package is still open.
-                if (publishes.Values.Any(p => p.ClassBag == form["classbagid"] && p.Status == 1 && p.Id != "" && p.Id != form["id"]))
+                if (QuestionOpen(form["classbagid"], form["id"]))
                     return Fail(20010, "已有习题正在作答");
                 string ansId = (publishes.Count + 7001).ToString();
                 Tuple<string, string, DateTime> course = begun[form["classbagid"]];
@@ -178,6 +178,12 @@ namespace Server
                 });
             };
             routes["/comm/index/checkupdate"] = form => Ok(data["update"]);
+        }
+
+        /// <summary>True while a question published to the class package (not a practice) is open, other than the given resource.</summary>
+        private bool QuestionOpen(string classBag, string exceptId)
+        {
+            return publishes.Values.Any(p => p.ClassBag == classBag && p.Status == 1 && p.Id != "" && p.Id != exceptId);
         }
 
         /// <summary>One student's line in a result list: the status given for submitted or not, with the answer's score and duration.</summary>

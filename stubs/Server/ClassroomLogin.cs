@@ -23,7 +23,7 @@ namespace Server
             {
                 string qrtoken = Guid.NewGuid().ToString("N");
                 qrCodes[qrtoken] = Tuple.Create("", DateTime.Now);
-                return Ok(new { url = "/wisepc/login/scan?qrtoken=" + qrtoken, qrtoken = qrtoken });
+                return Ok(new { url = DataHost + "/wisepc/login/scan?qrtoken=" + qrtoken, qrtoken = qrtoken });
             };
             // Opened by the teacher's phone app from the QR code, signed in as the given account.
             routes["/wisepc/login/scan"] = form =>

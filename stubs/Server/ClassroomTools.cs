@@ -105,11 +105,14 @@ namespace Server
                 netControls[form["classbag"]] = form["netControl"];
                 return Ok(new { netControl = form["netControl"] });
             };
-            // A practice question is published like a resource: it gets an answer id, open (Status 1).
+            // A practice question is published like a resource: it gets an answer id, open (Status 1);
+            // 20010 while a published question of the class is still open, as ajpush answers.
             routes["/wisepc/index/practice"] = form =>
             {
                 if (!begun.ContainsKey(form["classbag"]))
-                    return Fail(20010, "请先上课");
+                    return Fail(30000, "请先上课");
+                if (QuestionOpen(form["classbag"], null))
+                    return Fail(20010, "有习题未收取");
                 string ansId = (publishes.Count + 7001).ToString();
                 publishes[ansId] = new Publish { Id = "", ClassBag = form["classbag"], ClassId = begun[form["classbag"]].Item1 };
                 return Ok(new { msg = ansId });

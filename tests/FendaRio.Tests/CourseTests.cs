@@ -38,7 +38,7 @@ namespace FendaRio.Tests
             Assert.Equal("0", ((RetQRToken)before.Item3).data.status);
             Assert.Equal("0", ((RetQRCodeLose)Session.Reply(new ProtocolQRCodeLose().SendAsync).Item3).data.code);
 
-            new System.Net.WebClient().DownloadString(server.Url + code.data.url + "&uid=1001");
+            new System.Net.WebClient().DownloadString(code.data.url + "&uid=1001");
             RetQRToken after = JsonConvert.DeserializeObject<RetQRToken>(HttpRequest.PostUrl("/wisepc/login/getscanlogintoken", new ProtocolQRToken()));
             Assert.Equal("1", after.data.status);
             Assert.Equal("1001", after.data.uid);

@@ -110,6 +110,24 @@ namespace FendaRio.Tests
             Assert.Equal("0", exam.data.submitcount);
         }
 
+        /// <summary>TempSubject reads 20010 as a published question still open, which blocks a practice until it is collected.</summary>
+        [Fact]
+        public void PracticeIsRefusedWhileAQuestionIsOpenAndBeforeClassBegins()
+        {
+            string pushed = ((RetPushSubject)Session.Reply(new PushSubject("605", "k605", classBag).SendAsync).Item3).data.msg;
+            Assert.Equal("20010", PracticeRefusal(classBag));
+            HttpRequest.PostUrl("/wisepc/index/ajpull", new PullSubject(pushed, classBag));
+            Assert.Null(PracticeRefusal(classBag));
+            Assert.Equal("30000", PracticeRefusal("599" + ClassId));
+        }
+
+        /// <summary>The intend a practice is refused with, null when it is published.</summary>
+        private static string PracticeRefusal(string bag)
+        {
+            string json = HttpRequest.PostUrl("/wisepc/index/practice", new ProtocolTempPractice(bag, "", "1", "4", PRACTICE_TYPE.MULTICHOICE));
+            return JsonConvert.DeserializeObject<NormalError>(json).Data.intend;
+        }
+
         /// <summary>
         /// What WindowCourse.SwitchNetControl sends: the state is kept for the class and read back by
         /// the next begin; a class that hasn't begun is refused, which SwitchNetControl reports as -1.
