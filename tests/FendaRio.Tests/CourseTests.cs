@@ -113,6 +113,12 @@ namespace FendaRio.Tests
             Assert.True(finished);
             Assert.Equal(total, transferred);
             Assert.Equal(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "objects/res/sample.txt")), System.IO.File.ReadAllText(path));
+
+            // A failed download leaves no file behind for ListDefaultItem to rename as complete, and still finishes.
+            finished = false;
+            OSSManager.GetFileFromOSS("res", "missing.mp4", path, (sender, args) => { }, () => finished = true);
+            Assert.True(finished);
+            Assert.False(System.IO.File.Exists(path));
         }
 
         [Fact]

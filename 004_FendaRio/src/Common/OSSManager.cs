@@ -1,7 +1,10 @@
+using System;
+using System.IO;
+
 namespace FendaRio.Common
 {
     /// <summary>
-    /// 下载OSS资源，完成（或失败）后回调；失败记入日志
+    /// 下载OSS资源，完成（或失败）后回调；失败记入日志，并删去没下完的文件
     /// </summary>
     public class OSSManager
     {
@@ -11,8 +14,17 @@ namespace FendaRio.Common
             OSSDownLoader.streamProgressCallback callback, FinishCallback finish)
         {
             OSSDownLoader.GetFileFromOSS(bucket, key, strLocalSavePath, callback,
-                ex => logHelper.Error(typeof(OSSManager), "OSS下载失败：" + key, ex), ex => logHelper.Error(typeof(OSSManager), "下载失败：" + key, ex));
+                ex => Failed(strLocalSavePath, "OSS下载失败：" + key, ex), ex => Failed(strLocalSavePath, "下载失败：" + key, ex));
             finish();
+        }
+
+        /// <summary>
+        /// 不留半截文件，免得完成回调把它当作下载好的文件
+        /// </summary>
+        private static void Failed(string strLocalSavePath, string message, Exception ex)
+        {
+            logHelper.Error(typeof(OSSManager), message, ex);
+            File.Delete(strLocalSavePath);
         }
     }
 }
