@@ -234,6 +234,9 @@ namespace FendaRio
         }
         void Application_Startup(object sender, StartupEventArgs e)
         {
+            // 日志：读取程序配置文件里的log4net设置，再把日志文件移到本地目录的Logs下
+            log4net.Config.XmlConfigurator.Configure();
+            logHelper.SetConfig();
 
             // Database setup and the device token run before the single-instance check, so a
             // second instance still touches the database before it shuts down.
