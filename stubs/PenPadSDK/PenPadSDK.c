@@ -118,6 +118,17 @@ int PlayKey(const char *mac, int key)
     return 0;
 }
 
+/* The pad answers the choice it is answering with the letters of the options chosen ("A".."D"). */
+int PlayAnswer(const char *mac, const char *letters)
+{
+    int i = find_pad(mac, 0);
+    if (i < 0 || !pads[i].online || (answering != 0 && answering != 1))
+        return -1;
+    if (cbAnswer)
+        cbAnswer(param.ctx, pads[i].mac, 0, letters, (int)strlen(letters));
+    return 0;
+}
+
 int PlayDisconnect(const char *mac)
 {
     int i = find_pad(mac, 0);
