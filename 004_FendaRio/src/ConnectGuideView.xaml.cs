@@ -384,16 +384,7 @@ namespace FendaRio
                         string macStr = mappingManager.unMappingMacList[0];
                         studentInfo stuInfo = mappingManager.studentList[0];
 
-                        FendaRio.PaperPen.mappingInfo mapInfo = new mappingInfo();
-                        mapInfo.uid = stuInfo.uid.ToString();
-                        mapInfo.userid = stuInfo.userid;
-                        mapInfo.macStr = macStr;
-                        mapInfo.username = stuInfo.username;
-                        mapInfo.index = stuInfo.index;
-                        mapInfo.avator = stuInfo.avator;
-                        mapInfo.awarded = stuInfo.awarded;
-                        mapInfo.maxAward = stuInfo.maxAward;
-                        mapInfo.connectType = CONNECT_TYPE.ONLINE;
+                        FendaRio.PaperPen.mappingInfo mapInfo = mappingInfo.Paired(stuInfo, macStr);
 
                         mappingManager.dicMappingRef[mapInfo.uid] = mapInfo;
 

@@ -18,6 +18,24 @@ namespace FendaRio.PaperPen
         public int maxAward;
         public CONNECT_TYPE connectType;
 
+        /// <summary>
+        /// 学生与在线的手写板刚匹配上（首次匹配）
+        /// </summary>
+        public static mappingInfo Paired(Protocol.studentInfo stuInfo, string macStr)
+        {
+            mappingInfo mapInfo = new mappingInfo();
+            mapInfo.uid = stuInfo.uid.ToString();
+            mapInfo.userid = stuInfo.userid;
+            mapInfo.macStr = macStr;
+            mapInfo.username = stuInfo.username;
+            mapInfo.index = stuInfo.index;
+            mapInfo.avator = stuInfo.avator;
+            mapInfo.awarded = stuInfo.awarded;
+            mapInfo.maxAward = stuInfo.maxAward;
+            mapInfo.connectType = CONNECT_TYPE.ONLINE;
+            return mapInfo;
+        }
+
         public override bool Equals(object obj)
         {
             mappingInfo other = obj as mappingInfo;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight.Messaging;
 using FendaRio.Common;
 using FendaRio.views;
@@ -19,8 +18,7 @@ namespace FendaRio.Controls.PaintBrush
         private PenCanvasType m_type;
         private InkCanvas m_inkCanvas;
         private IWindowWithBar m_window;
-        private Image imageDown = null;
-        private bool bClosed = false;
+        private ToolPopup popup;
 
         public EraseView(PenCanvasType type, InkCanvas inkCanvas, PositionInfo info, IWindowWithBar window)
         {
@@ -30,29 +28,7 @@ namespace FendaRio.Controls.PaintBrush
             m_window = window;
             ShowSelected();
 
-            parent.can.Children.Add(this);
-            if (info != null)
-            {
-                imageDown = info.downImg;
-                // 居中在按钮上方，离按钮10
-                Canvas.SetLeft(this, info.point.X + info.colWid / 2 - Width / 2);
-                Canvas.SetTop(this, info.point.Y - Height - 10);
-            }
-            parent.back.MouseLeftButtonDown += (sender, e) => { CloseParent(); };
-            parent.back.TouchDown += (sender, e) => { CloseParent(); };
-            parent.Topmost = true;
-            parent.Show();
-            parent.SetTimeTopmost();
-        }
-
-        private void CloseParent()
-        {
-            if (bClosed)
-                return;
-            bClosed = true;
-            if (imageDown != null)
-                imageDown.Source = new BitmapImage(new Uri("/FendaRio;component/Res/images/Course/controlbar/箭头下绿.png", UriKind.RelativeOrAbsolute));
-            parent.Close();
+            popup = new ToolPopup(parent, this, info);
         }
 
         private void ShowSelected()
@@ -110,8 +86,8 @@ namespace FendaRio.Controls.PaintBrush
             }
             CmdMessagePack pack = new CmdMessagePack(GetType(), typeof(ControlBar), m_type.ToString(), m_window);
             Messenger.Default.Send<CmdMessagePack>(pack, "SELECTPENVIEW");
-            imageDown = null;
-            CloseParent();
+            popup.imageDown = null;
+            popup.Close();
             e.Handled = true;
         }
     }

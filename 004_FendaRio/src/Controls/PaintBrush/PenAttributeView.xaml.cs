@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using FendaRio.Common;
 
@@ -18,8 +17,7 @@ namespace FendaRio.Controls.PaintBrush
 
         private PenCanvasType m_type;
         private InkCanvas m_inkCanvas;
-        private Image imageDown = null;
-        private bool bClosed = false;
+        private ToolPopup popup;
 
         public PenAttributeView(PenCanvasType type, InkCanvas inkCanvas, PositionInfo info)
         {
@@ -62,30 +60,7 @@ namespace FendaRio.Controls.PaintBrush
             }
             ShowSelected();
 
-            parent.can.Children.Add(this);
-            if (info != null)
-            {
-                imageDown = info.downImg;
-                // 居中在按钮上方，离按钮10
-                Canvas.SetLeft(this, info.point.X + info.colWid / 2 - Width / 2);
-                Canvas.SetTop(this, info.point.Y - Height - 10);
-            }
-            parent.back.MouseLeftButtonDown += (sender, e) => { CloseParent(); };
-            parent.back.TouchDown += (sender, e) => { CloseParent(); };
-            parent.Topmost = true;
-            parent.Show();
-            parent.SetTimeTopmost();
-        }
-
-        private void CloseParent()
-        {
-            if (bClosed)
-                return;
-            bClosed = true;
-            // 画笔仍是选中状态，箭头换回向下的绿色
-            if (imageDown != null)
-                imageDown.Source = new BitmapImage(new Uri("/FendaRio;component/Res/images/Course/controlbar/箭头下绿.png", UriKind.RelativeOrAbsolute));
-            parent.Close();
+            popup = new ToolPopup(parent, this, info);
         }
 
         private void ShowSelected()
