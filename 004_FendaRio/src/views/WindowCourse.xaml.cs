@@ -1,4 +1,4 @@
-﻿using FendaRio.Common;
+using FendaRio.Common;
 using FendaRio.Controls;
 using FendaRio.Controls.ShakeWindow;
 using FendaRio.Controls.TempItems;
