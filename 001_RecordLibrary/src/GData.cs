@@ -164,6 +164,7 @@ namespace RecordLibrary
     [DataContract]
     public class MyScriptInput
     {
+        [DataMember]
         public List<Input_Component> components { get; set; }
     }
 

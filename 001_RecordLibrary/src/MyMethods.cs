@@ -72,6 +72,9 @@ namespace RecordLibrary
             }
             catch (WebException ex)
             {
+                // Without a response (a dropped connection, a timeout) there is no body to read, so
+                // the error goes on to the caller.
+                if (ex.Response == null) throw;
                 httpWebResponse = (HttpWebResponse)ex.Response;
             }
 
@@ -125,6 +128,7 @@ namespace RecordLibrary
             }
                 catch(WebException ex)
             {
+                if (ex.Response == null) throw;
                 httpWebResponse = (HttpWebResponse)ex.Response;
             }
 

@@ -89,20 +89,30 @@ namespace RecordLibrary
 
             string postJsonString = SerializeHelper.JsonSerializer(postData);
 
-            string result = MyMethods.HttpPostData(host_url + "notes/create", oauth_signature, postJsonString);
-            CreateNoteInfo createInfo = SerializeHelper.JsonDeserialize<CreateNoteInfo>(result);
-            CreateDataInfo dataInfo = createInfo.data;
-            List<BlockInfo> blockInfoList = dataInfo.blocks;
-            if (blockInfoList.Count == 0)
+            // This runs on its own thread, where an exception would end the process: a failed request
+            // or an unreadable reply goes to the callback instead, and no block key is set.
+            try
             {
-                return;
+                string result = MyMethods.HttpPostData(host_url + "notes/create", oauth_signature, postJsonString);
+                CreateNoteInfo createInfo = SerializeHelper.JsonDeserialize<CreateNoteInfo>(result);
+                CreateDataInfo dataInfo = createInfo.data;
+                List<BlockInfo> blockInfoList = dataInfo.blocks;
+                // An error reply has no data, so no blocks.
+                if (blockInfoList == null || blockInfoList.Count == 0)
+                {
+                    return;
+                }
+                foreach (BlockInfo blockInfo in blockInfoList)
+                {
+                    block_key = blockInfo.block_key;
+                }
+                CloudCallBack callBack = callObj as CloudCallBack;
+                callBack(result);
             }
-            foreach (BlockInfo blockInfo in blockInfoList)
+            catch (Exception ex)
             {
-                block_key = blockInfo.block_key;
+                (callObj as CloudCallBack)(ex.Message);
             }
-            CloudCallBack callBack = callObj as CloudCallBack;
-            callBack(result);
         }
 
         public void requestAppendNote(object callObj, List<RecogPoint> pointList)
@@ -138,9 +148,17 @@ namespace RecordLibrary
             postData.source = source;
 
             string postJsonString = SerializeHelper.JsonSerializer(postData);
-            string result = MyMethods.HttpPostData(host_url + "trails/create_items", oauth_signature, postJsonString);
-            CloudCallBack callBack = callObj as CloudCallBack;
-            callBack(result);
+            // On its own thread too: a failed request goes to the callback.
+            try
+            {
+                string result = MyMethods.HttpPostData(host_url + "trails/create_items", oauth_signature, postJsonString);
+                CloudCallBack callBack = callObj as CloudCallBack;
+                callBack(result);
+            }
+            catch (Exception ex)
+            {
+                (callObj as CloudCallBack)(ex.Message);
+            }
         }
 
         private void onResult(string result)
@@ -181,6 +199,11 @@ namespace RecordLibrary
                     p.y = (float)point.by;
                     sPointList.Add(p);
                 }
+            }
+            // The last stroke goes too when no pen-up point closes it.
+            if (sPointList.Count > 0)
+            {
+                pointLists.Add(sPointList);
             }
 
             for (int m = 0; m < pointLists.Count; m++)

@@ -169,7 +169,7 @@ namespace RecordLibrary
             {
                 string url = WEBSOCKET_URL;
                 // The endpoint ends in "math" or "text", chosen by DataRecogType when connecting.
-                // Reset changes the type but keeps the socket.
+                // Reset connects again when it changes the type.
                 if (DataRecogType == RecogType.MATH)
                 {
                     url += "math";
@@ -219,6 +219,7 @@ namespace RecordLibrary
             // This needs a socket that has already been used. isSuccess is true only after Recog
             // or a successful init reply.
             if (!isSuccess) return false;
+            RecogType oldType = DataRecogType;
             switch (_language)
             {
                 case eLanguage.en_US:
@@ -232,6 +233,14 @@ namespace RecordLibrary
             mLanguage = _language.ToString();
 
             this.InstanceId = null;
+            // Text and math have their own endpoints, so a change between them connects again to
+            // the new one.
+            if (DataRecogType != oldType)
+            {
+                Destroy();
+                Connect();
+                if (!isConnected) return false;
+            }
             // The service answers with a "reset" message, which sets IsReset.
             MyScriptOperation_Reset reset = new MyScriptOperation_Reset();
             string data = SerializeHelper.JsonSerializer(reset);
@@ -286,22 +295,26 @@ namespace RecordLibrary
             }
 
             // These flags are set before sending because RecogData refuses to send while isSuccess
-            // is false, and Destroy clears it.
+            // is false, and Destroy clears it. isConnected follows the socket: a failed connect has
+            // already dropped it, and the next call connects again.
             isRecoging = true;
             isSuccess = true;
-            isConnected = true;
+            isConnected = mWebSocket != null;
 
             try
             {
                 // Batches over 8000 points go out in 8000-point chunks, with the rest sent through
                 // a recursive call. For example, 20,000 points become 8000, 8000 and 4000.
                 // isRecoging stays true until the last chunk, so results for the earlier chunks
-                // are not passed to the callback.
+                // are not passed to the callback. The next chunk waits for the instance id of this
+                // one's result, so that it continues the same instance and the last result covers
+                // the whole batch.
                 if (data.Count > 8000)
                 {
                     List<RecogPoint> d_1 = new List<RecogPoint>();
                     d_1=data.Take(8000).ToList();
                     RecogData(d_1);
+                    System.Threading.SpinWait.SpinUntil(() => !string.IsNullOrEmpty(InstanceId), 10000);
 
                     if (rCloud != null)
                     {
@@ -439,6 +452,11 @@ namespace RecordLibrary
                     input.x.Add((double)rPoint.bx);
                     input.y.Add((double)rPoint.by);
                 }
+            }
+            // A stroke still open at the end of the batch (no closing point after it) is added too.
+            if (input.x != null && input.x.Count > 0 && input.y.Count > 0)
+            {
+                inputList.Add(input);
             }
 
             return inputList;

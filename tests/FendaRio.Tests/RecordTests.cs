@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using RecordLibrary;
@@ -105,6 +107,110 @@ namespace FendaRio.Tests
                 }
             }
             finally { record.Destroy(); }
+        }
+
+        [Fact]
+        public void LastStrokeWithoutPenUpIsRecognisedAndCopied()
+        {
+            Record record = new Record("teacher01", "cloud-secret-01");
+            Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
+            try
+            {
+                object cloud = typeof(Record).GetField("rCloud", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(record);
+                FieldInfo blockKey = cloud.GetType().GetField("block_key", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(SpinWait.SpinUntil(() => blockKey.GetValue(cloud) != null, 10000));
+                string key = (string)blockKey.GetValue(cloud);
+
+                // One stroke whose pen is still down at the end of the batch.
+                Assert.True(record.Recog(Strokes(1, 0).Take(3).ToList()));
+                Assert.Equal("1", ((MyScriptResult_Text)NextResult(eMsgType.WS_RECOG)).result.textSegmentResult.candidates[0].label);
+                Func<int> count = () => { lock (Server.Cloud.Blocks) return Server.Cloud.Blocks[key].strokes.Count; };
+                SpinWait.SpinUntil(() => count() >= 1, 10000);
+                lock (Server.Cloud.Blocks)
+                    Assert.Equal(3, Server.Cloud.Blocks[key].strokes.Single().Count);
+            }
+            finally { record.Destroy(); }
+        }
+
+        [Fact]
+        public void LongFirstBatchIsRecognisedAsOneInstance()
+        {
+            Record record = new Record("teacher01", "cloud-secret-01");
+            Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
+            try
+            {
+                // 8012 points go out as 8000 and 12; the second chunk continues the first one's instance.
+                Assert.True(record.Recog(Strokes(2003, 0)));
+                Assert.Equal("2003", ((MyScriptResult_Text)NextResult(eMsgType.WS_RECOG)).result.textSegmentResult.candidates[0].label);
+            }
+            finally { record.Destroy(); }
+        }
+
+        [Fact]
+        public void ResetFromTextToMathRecognisesMath()
+        {
+            Record record = new Record("teacher01", "cloud-secret-01");
+            Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
+            try
+            {
+                Assert.True(record.Recog(Strokes(2, 0)));
+                Assert.Equal("2", ((MyScriptResult_Text)NextResult(eMsgType.WS_RECOG)).result.textSegmentResult.candidates[0].label);
+                Assert.True(record.Reset(eLanguage.math));
+                Assert.True(record.Recog(Strokes(3, 0)));
+                Assert.Equal("3", ((MyScriptResult_Math)NextResult(eMsgType.WS_RECOG)).result.results[0].value);
+            }
+            finally { record.Destroy(); }
+        }
+
+        [Fact]
+        public void RecogAfterAFailedConnectConnectsAgain()
+        {
+            Record record = new Record("teacher01", "cloud-secret-01");
+            Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
+            try
+            {
+                string url = Record.WEBSOCKET_URL;
+                Record.WEBSOCKET_URL = "ws://127.0.0.1:1/api/v3.0/recognition/ws/";
+                Assert.False(record.Recog(Strokes(1, 0)));
+                Record.WEBSOCKET_URL = url;
+                Assert.True(record.Recog(Strokes(2, 0)));
+                Assert.Equal("2", ((MyScriptResult_Text)NextResult(eMsgType.WS_RECOG)).result.textSegmentResult.candidates[0].label);
+            }
+            finally { record.Destroy(); }
+        }
+
+        [Fact]
+        public void SignInWhoseConnectionDropsThrowsTheNetworkError()
+        {
+            // A server that takes the request and closes the connection without an answer.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                listener.BeginAcceptTcpClient(r => { TcpClient c = listener.EndAcceptTcpClient(r); c.GetStream().Read(new byte[65536], 0, 65536); c.Close(); }, null);
+                Record.TRAILS_URL = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+                Assert.Throws<WebException>(() => new Record("teacher01", "cloud-secret-01").initRecord(OnRecog, eLanguage.en_US));
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void CloudNoteRequestsThatFailEndQuietly()
+        {
+            // A refused request (wrong secret) and no server at all; these run on their own threads,
+            // where an exception would end the process.
+            new RecordLibrary.RbtCloud("teacher01", "not-the-secret", "1001").requestCreateNote(new RecordLibrary.RbtCloud.CloudCallBack(r => { }));
+            Record.CLOUD_URL = "http://127.0.0.1:1/";
+            RecordLibrary.RbtCloud cloud = new RecordLibrary.RbtCloud("teacher01", "cloud-secret-01", "1001");
+            cloud.requestCreateNote(new RecordLibrary.RbtCloud.CloudCallBack(r => { }));
+            cloud.requestAppendNote(new RecordLibrary.RbtCloud.CloudCallBack(r => { }), Strokes(1, 0));
+        }
+
+        [Fact]
+        public void TextInputKeepsItsStrokes()
+        {
+            string json = SerializeHelper.JsonSerializer(new MyScriptInput_TEXT { components = new List<Input_Component> { new Input_Component { type = "stroke" } } });
+            Assert.Contains("\"components\"", json);
         }
 
         [Fact]
