@@ -108,7 +108,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
 
         }
@@ -235,7 +235,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
         }
 
@@ -347,7 +347,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
         }
 
@@ -447,7 +447,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
 
 
@@ -528,7 +528,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
             return result;
         }
@@ -613,7 +613,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
             return result;
         }
@@ -685,7 +685,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
 
             return result;
@@ -804,7 +804,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
         }
 
@@ -864,7 +864,7 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
         }
 
@@ -925,14 +925,14 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                resultCallback_tEvt?.Invoke(-1, resultStr);
             }
         }
 
         /// <summary>
         /// Invoked on a new thread for every successful reply. Without a subscriber the result is
         /// dropped. An exception thrown by the handler is reported back to the same handler under
-        /// key -1.
+        /// key -1, once: an exception from that call is dropped.
         /// </summary>
         private void setResultCallBack(Object obj)
         {
@@ -954,7 +954,14 @@ namespace quarora
                 resultInfo.msg = ex.Message;
 
                 String resultStr = SerializeHelper.JsonSerializer<ResultInfo>(resultInfo);
-                resultCallback_tEvt(-1, resultStr);
+                try
+                {
+                    resultCallback_tEvt?.Invoke(-1, resultStr);
+                }
+                catch (Exception)
+                {
+                    // The handler failed on its own failure too: dropped, so it can't end the process.
+                }
             }
         }
 

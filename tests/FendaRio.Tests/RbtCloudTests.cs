@@ -80,5 +80,28 @@ namespace FendaRio.Tests
             cloud.GetAppKey("teacher01", "not-the-secret", 0);
             Assert.Null(cloud.source);
         }
+
+        [Fact]
+        public void FailuresNeverThrowFromTheClient()
+        {
+            // The cloud can't be reached and no handler is subscribed: the failure is dropped, not thrown.
+            RbtCloud.TRAILS_URL = "http://127.0.0.1:1/";
+            try
+            {
+                new RbtCloud().GetAppKey("teacher01", "cloud-secret-01", 0);
+            }
+            finally
+            {
+                RbtCloud.TRAILS_URL = RbtCloud.host_url;
+            }
+
+            // A handler that throws gets its own failure once under -1; the second throw stays inside.
+            RbtCloud throwing = new RbtCloud();
+            List<int> keys = new List<int>();
+            throwing.resultCallback_tEvt += (key, json) => { keys.Add(key); throw new InvalidOperationException(); };
+            typeof(RbtCloud).GetMethod("setResultCallBack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(throwing, new object[] { new SetResultCallBackInfo { key = 3, data = "{}" } });
+            Assert.Equal(new[] { 3, -1 }, keys);
+        }
     }
 }
