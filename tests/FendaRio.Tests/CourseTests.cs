@@ -138,5 +138,24 @@ namespace FendaRio.Tests
             Assert.Equal(STATUS.ENDING, machine.NextState(STATUS.ENDING).status);
             Assert.Equal(STATUS.CLOSE, machine.NextState(STATUS.CLOSE).status);
         }
+
+        [Fact]
+        public void ResourceDownloadsWithAnObjectStoreKeyKeptAsPlainText()
+        {
+            Properties.Settings.Default.oss = server.Url;
+            Properties.Settings.Default.OSSkey = "plain-key-id";
+            string path = System.IO.Path.GetTempFileName();
+            bool finished = false;
+            try
+            {
+                OSSManager.GetFileFromOSS("res", "sample.txt", path, (sender, args) => { }, () => finished = true);
+            }
+            finally
+            {
+                Properties.Settings.Default.OSSkey = "";
+            }
+            Assert.True(finished);
+            Assert.Equal(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "objects/res/sample.txt")), System.IO.File.ReadAllText(path));
+        }
     }
 }

@@ -49,11 +49,11 @@ namespace FendaRio.Common
             else
             {
                 byte[] key = Encoding.UTF8.GetBytes( decryptKey );
-                byte[] byteDecryption = Convert.FromBase64String( decryptString );
 				DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
 
 				try
 				{
+					byte[] byteDecryption = Convert.FromBase64String( decryptString );
 					using (MemoryStream stream = new MemoryStream())
 					{
 						CryptoStream cryptoStream = new CryptoStream( stream, cryptoProvider.CreateDecryptor( key, iv ), CryptoStreamMode.Write );
