@@ -21,12 +21,13 @@ namespace FendaRio.Common
                 Directory.CreateDirectory(path);
             }
 
+            string file = fileName;
             if (tableName.Length > 0)
             {
-                fileName = fileName_prefix + tableName;
+                file = fileName_prefix + tableName;
             }
 
-            if (File.Exists(fileName))
+            if (File.Exists(file))
             {
                 if (tableName.Length == 0)
                 {
@@ -231,7 +232,8 @@ namespace FendaRio.Common
             sql_cmd.CommandText = cmd;
             sql_cmd.ExecuteNonQuery();
 
-            cmd = "select  * from userNameData  fetch first 10 rows only ";
+            cmd = "select  * from userNameData  order by time desc limit 10 ";
+            sql_cmd.CommandText = cmd;
             SQLiteDataReader sql_reader = sql_cmd.ExecuteReader();
             DataTable tb = new DataTable();
             tb.Load(sql_reader);
@@ -249,7 +251,8 @@ namespace FendaRio.Common
             sql_cmd.CommandText = cmd;
             sql_cmd.ExecuteNonQuery();
 
-            cmd = "select  * from userNumberData  fetch first 10 rows only ";
+            cmd = "select  * from userNumberData  order by time desc limit 10 ";
+            sql_cmd.CommandText = cmd;
             SQLiteDataReader sql_reader = sql_cmd.ExecuteReader();
             DataTable tb = new DataTable();
             tb.Load(sql_reader);
