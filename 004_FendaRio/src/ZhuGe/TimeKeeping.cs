@@ -30,10 +30,10 @@ namespace FendaRio.ZhuGe
         public string getDuringTime(string eventName)
         {
             // A null or unknown name reports a duration of zero.
-            UInt32 during = 0;
+            int during = 0;
             if (eventName != null && evnetTime.ContainsKey(eventName))
             {
-                during = Tool.GetTimeStamp() - evnetTime[eventName];
+                during = (int)(Tool.GetTimeStamp() - evnetTime[eventName]);
                 if(during < 0)
                 {
                     return "time error:" + during.ToString();
