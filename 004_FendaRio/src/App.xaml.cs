@@ -277,8 +277,14 @@ namespace FendaRio
 	{
 	    SQLiteData data = new SQLiteData();
 	    data.OpenSQLite("");
-	    data.State_Insert(publicUserData.userInfo.data.uid, ClassId, classbag, state);
-	    data.CloseSQLite();
+	    try
+	    {
+	        data.State_Insert(publicUserData.userInfo.data.uid, ClassId, classbag, state);
+	    }
+	    finally
+	    {
+	        data.CloseSQLite();
+	    }
 	}
 	/// <summary>
 	/// Same preconditions as UpdateCourseState: a logged-in user and the current ClassId.
@@ -287,9 +293,15 @@ namespace FendaRio
 	{
 	    SQLiteData data = new SQLiteData();
 	    data.OpenSQLite("");
-	    int nReturn = data.QueryCourseState(publicUserData.userInfo.data.uid, ClassId, classbag);
-	    data.CloseSQLite();
-	    return nReturn;
+	    try
+	    {
+	        int nReturn = data.QueryCourseState(publicUserData.userInfo.data.uid, ClassId, classbag);
+	        return nReturn;
+	    }
+	    finally
+	    {
+	        data.CloseSQLite();
+	    }
 	}
         #endregion
     }
