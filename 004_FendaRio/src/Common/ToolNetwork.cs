@@ -14,15 +14,17 @@ namespace FendaRio.Common
         {
             try
             {
-                System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping();
-                // Ping waits at most 1000 ms. A timeout or any other non-success status returns
-                // -1.
-                System.Net.NetworkInformation.PingReply reply = p.Send(url ,1000);
-                if (reply.Status== System.Net.NetworkInformation.IPStatus.Success)
+                using (System.Net.NetworkInformation.Ping p = new System.Net.NetworkInformation.Ping())
                 {
-                    return reply.RoundtripTime;
+                    // Ping waits at most 1000 ms. A timeout or any other non-success status returns
+                    // -1.
+                    System.Net.NetworkInformation.PingReply reply = p.Send(url ,1000);
+                    if (reply.Status== System.Net.NetworkInformation.IPStatus.Success)
+                    {
+                        return reply.RoundtripTime;
+                    }
+                    return -1;
                 }
-                return -1;
             }
             catch (Exception ex)
             {
