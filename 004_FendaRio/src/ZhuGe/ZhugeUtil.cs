@@ -161,9 +161,10 @@ namespace FendaRio.ZhuGe
                 request.Timeout = 5000;
 
                 byte[] buffer = Encoding.UTF8.GetBytes(eventData);
-                Stream newStream = request.GetRequestStream();
-                newStream.Write(buffer, 0, buffer.Length);
-                newStream.Close();
+                using (Stream newStream = request.GetRequestStream())
+                {
+                    newStream.Write(buffer, 0, buffer.Length);
+                }
 
                 HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
                 using (Stream stream = webResponse.GetResponseStream())
