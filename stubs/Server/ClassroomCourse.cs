@@ -111,6 +111,8 @@ namespace Server
                 begun.Remove(form["classbag"]);
                 return Ok(new { duration = (int)(DateTime.Now - course.Item3).TotalSeconds });
             };
+            // The slide shown on the pads: only for a class that has begun.
+            routes["/wisepc/index/ajswitchppt"] = form => begun.Values.Any(c => c.Item1 == form["classid"]) ? Ok(new { msg = "ok" }) : Fail(30000, "课程未开始");
             routes["/wisepc/index/ajpush"] = form =>
             {
                 if (!begun.ContainsKey(form["classbagid"]))
@@ -177,6 +179,8 @@ namespace Server
                     })
                 });
             };
+            // The address of a question's H5 page: the page and the question it is asked for.
+            routes["/wisepc/url/getpage"] = form => Ok(new { url = DataHost + "/wisepc/url/page?" + string.Join("&", new[] { "renderpage", "key", "publishid", "userid" }.Where(form.ContainsKey).Select(k => k + "=" + form[k])) });
             routes["/comm/index/checkupdate"] = form => Ok(data["update"]);
         }
 

@@ -157,5 +157,43 @@ namespace FendaRio.Tests
             Assert.True(finished);
             Assert.Equal(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "objects/res/sample.txt")), System.IO.File.ReadAllText(path));
         }
+
+        [Fact]
+        public void ASuccessfulLoginReadsIntoItsReply()
+        {
+            string reply = HttpRequest.PostUrl("/wisepc/login/login", new Login("teacher01", "123456"));
+            Assert.Equal("1001", JsonConvert.DeserializeObject<RetNameLoginSucceed>(reply).data.uid);
+        }
+
+        /// <summary>Requests sent at once from two threads each go to their own address.</summary>
+        [Fact]
+        public void ConcurrentRequestsKeepTheirOwnAddress()
+        {
+            System.Threading.Tasks.Parallel.For(0, 2, t =>
+            {
+                for (int n = 0; n < 50; n++)
+                {
+                    JToken data = JObject.Parse(HttpRequest.PostUrl(t == 0 ? "/wisepc/user/getuserinfo" : "/wisepc/index/classeslist", new { }))["data"];
+                    Assert.Equal(t == 0 ? JTokenType.Object : JTokenType.Array, data.Type);
+                }
+            });
+        }
+
+        [Fact]
+        public void ASlideChangeRefusedIsReportedOnce()
+        {
+            var replies = new System.Collections.Concurrent.ConcurrentQueue<object>();
+            var refused = Session.Reply(cb => new ProtocolChangePPTShowPage("2", "99", "k612").SendAsync((s, i, ret) => { replies.Enqueue(ret); cb(s, i, ret); }));
+            Assert.Equal(Tuple(1, 30000), Tuple(refused.Item1, refused.Item2));
+            System.Threading.Thread.Sleep(200);
+            Assert.IsType<NormalError>(replies.Single());
+        }
+
+        [Fact]
+        public void QuestionPagesNameTheirPage()
+        {
+            JObject result = (JObject)Session.Reply(new Protocol.H5.ProtocolH5GetExam("7001", "2001").SendAsync).Item3;
+            Assert.EndsWith("?renderpage=question-result&publishid=7001", (string)result["data"]["url"]);
+        }
     }
 }

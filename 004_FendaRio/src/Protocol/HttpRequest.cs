@@ -18,9 +18,10 @@ namespace FendaRio.Protocol
         public static String _Token { get; set; }//保存Token
         public static String _QRToken { get; set; }//保存QRToken
         /// <summary>
-        /// One static field reused by every call, so concurrent requests overwrite it; each method
-        /// uses only its local copy after assignment.
+        /// One field per thread, so a request running on another thread can't overwrite it between
+        /// its assignment and its use.
         /// </summary>
+        [ThreadStatic]
         static HttpWebRequest request = null;
         private static string _NormalParam = "";//URL公共参数
         private static string _RootUrl = "";//接口根目录

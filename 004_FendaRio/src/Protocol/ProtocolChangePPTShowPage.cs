@@ -51,9 +51,11 @@ namespace FendaRio.Protocol
                         NormalError data = JsonConvert.DeserializeObject<NormalError>(result);
                         callback(status, intend, data);
                     }
-
-                    RetChangePPTShowPage data1 = JsonConvert.DeserializeObject<RetChangePPTShowPage>(result);
-                    callback(status, intend, data1);
+                    else
+                    {
+                        RetChangePPTShowPage data1 = JsonConvert.DeserializeObject<RetChangePPTShowPage>(result);
+                        callback(status, intend, data1);
+                    }
                     
                 }
                 catch (Exception e)

@@ -78,6 +78,8 @@ namespace FendaRio.Protocol
                     catch (Exception e)
                     {
                         Console.WriteLine(e.Message);
+                        logHelper.Error(this.GetType(), "", e);
+                        callback(-1, -4, e);
                     }
                 }));
             del.BeginInvoke(null, null);

@@ -64,9 +64,9 @@ namespace FendaRio.Protocol
                     }
                     catch (Exception ex)
                     {
-                        // Unlike the other requests, unexpected exceptions here are neither logged
-                        // nor passed to the callback, so the caller gets no reply at all.
                         Console.WriteLine(ex.Message);
+                        logHelper.Error(GetType(), "", ex);
+                        callback(-1, -4, ex);
                     }
                 };
                 post.BeginInvoke(null, null);

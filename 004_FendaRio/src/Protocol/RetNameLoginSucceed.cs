@@ -8,6 +8,7 @@ namespace FendaRio.Protocol
     {
         [JsonProperty(PropertyName = "data")]
         private RetNameLoginSucceed_lv1 _data;
+        [JsonIgnore]
         public RetNameLoginSucceed_lv1 data
         {
             get { return _data; }
@@ -31,6 +32,7 @@ namespace FendaRio.Protocol
             get { return _token; }
             set { _token = value; }
         }
+        [JsonIgnore]
         public string uid
         {
             get { return _userid; }

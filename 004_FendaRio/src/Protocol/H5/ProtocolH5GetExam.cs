@@ -152,7 +152,7 @@ namespace FendaRio.Protocol.H5
 
         public ProtocolH5GetExam(string pubishid, string userid, ExamType type = ExamType.None)
         {
-            param = new ParamAnalyse(pubishid, userid);
+            param = new ParamAnalyse(pubishid);
         }
 
         public ProtocolH5GetExam(string key, string pubishid, string userid, ExamType type = ExamType.None)
