@@ -59,6 +59,9 @@ namespace Server
             Dictionary<string, string> form = Program.Form(body);
             foreach (var pair in Program.Form(e.Request.Url.Query.TrimStart('?')))
                 form[pair.Key] = pair.Value;
+            // The client URL-encodes the values of its request objects.
+            foreach (string key in new List<string>(form.Keys))
+                form[key] = System.Net.WebUtility.UrlDecode(form[key]);
             // The URLs of data.json name the server on its default address: they are answered with the one it was reached at.
             lock (routes)
                 return JsonConvert.SerializeObject(route(form)).Replace(DataHost, e.Request.Url.GetLeftPart(UriPartial.Authority));

@@ -163,6 +163,34 @@ namespace FendaRio.Tests
         {
             string reply = HttpRequest.PostUrl("/wisepc/login/login", new Login("teacher01", "123456"));
             Assert.Equal("1001", JsonConvert.DeserializeObject<RetNameLoginSucceed>(reply).data.uid);
+            Assert.Equal("1001", JObject.Parse(reply)["data"].ToObject<RetNameLoginFail_lv2>().uid);
+        }
+
+        /// <summary>A password holding '+', '&amp;' and '=' reaches the server as typed.</summary>
+        [Fact]
+        public void APasswordWithFormCharactersSignsIn()
+        {
+            Login login = new Login("teacher02", "pass+word&1=ok");
+            Assert.Equal("1002", JsonConvert.DeserializeObject<RetLogin>(HttpRequest.PostUrl("/wisepc/login/login", login)).data.uid);
+            Assert.Equal("username:teacher02:,password:pass+word&1=ok:,", FendaRio.Protocol.Common.GetProperties(login));
+        }
+
+        /// <summary>A network failure reaches the callback of a slide change and of an analysis.</summary>
+        [Fact]
+        public void SlideChangeAndAnalysisReportANetworkFailure()
+        {
+            HttpRequest.Init("http://127.0.0.1:1", "1.1", "windows", "test-device");
+            try
+            {
+                var slide = Session.Reply(cb => new ProtocolChangePPTShowPage("2", "12", "k612").SendAsync(cb));
+                Assert.Equal(Tuple(-1, -4), Tuple(slide.Item1, slide.Item2));
+                var analysis = Session.Reply(new ProtocolAnalyse("612").SendAsync);
+                Assert.Equal(Tuple(-1, -4), Tuple(analysis.Item1, analysis.Item2));
+            }
+            finally
+            {
+                Session.Start(server);
+            }
         }
 
         /// <summary>Requests sent at once from two threads each go to their own address.</summary>
@@ -194,6 +222,8 @@ namespace FendaRio.Tests
         {
             JObject result = (JObject)Session.Reply(new Protocol.H5.ProtocolH5GetExam("7001", "2001").SendAsync).Item3;
             Assert.EndsWith("?renderpage=question-result&publishid=7001", (string)result["data"]["url"]);
+            result = (JObject)Session.Reply(new Protocol.H5.ProtocolH5GetExam("k612", "7001", "2001").SendAsync).Item3;
+            Assert.EndsWith("?renderpage=question-stuResult&publishid=7001&userid=2001", (string)result["data"]["url"]);
         }
     }
 }

@@ -51,9 +51,8 @@ namespace FendaRio.Protocol
             {
                 string name = item.Name;
                 object value = item.GetValue(t, null);
-                // The cast result is dereferenced directly, so every public property needs a
-                // DescriptionAttribute or this line throws NullReferenceException.
-                string description = ((System.ComponentModel.DescriptionAttribute)System.Attribute.GetCustomAttribute(item, typeof(System.ComponentModel.DescriptionAttribute))).Description;
+                // A property without a DescriptionAttribute has no description.
+                string description = ((System.ComponentModel.DescriptionAttribute)System.Attribute.GetCustomAttribute(item, typeof(System.ComponentModel.DescriptionAttribute)))?.Description;
                 // Value types and types whose name begins with "String" are written as
                 // name:value:description; every other property is recursed into.
                 if (item.PropertyType.IsValueType || item.PropertyType.Name.StartsWith("String"))
@@ -160,9 +159,9 @@ namespace FendaRio.Protocol
             {
                 foreach (KeyValuePair<string, object> item in dicProperties)
                 {
-                    // Values are neither URL-encoded nor null-checked: a null property throws
-                    // here, and a value holding '&' or '=' splits into extra parameters.
-                    builder.Append(item.Key + "=" + item.Value.ToString() + "&");
+                    // Values are URL-encoded, so '&' or '=' in a value stays in it; a null property
+                    // is sent empty.
+                    builder.Append(item.Key + "=" + WebUtility.UrlEncode(Convert.ToString(item.Value)) + "&");
                 }
                 // With no properties the builder is empty, len is -1 and the indexer throws; only
                 // a type with at least one public property is safe here.

@@ -61,6 +61,8 @@ namespace FendaRio.Protocol
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    FendaRio.Common.logHelper.Error(this.GetType(), "", e);
+                    callback(-1, -4, e);
                 }
             });
             caller.BeginInvoke(null, null);

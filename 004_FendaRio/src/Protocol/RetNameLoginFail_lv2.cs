@@ -17,6 +17,7 @@ namespace FendaRio.Protocol
         private string _tel;
 		[JsonProperty(PropertyName ="logo")]
         private string _logo;
+		[JsonIgnore]
 		public string uid{
 			get{ return _uid; }
 			set { _uid = value; }
@@ -32,10 +33,12 @@ namespace FendaRio.Protocol
 			get { return _realname; }
 			set { _realname = value; }
 		}
+		[JsonIgnore]
 		public string tel{
 			get { return _tel; }
 			set { _tel = value; }
 		}
+		[JsonIgnore]
 		public string logo{
 			get { return _logo; }
 			set { _logo = value; }

@@ -157,7 +157,7 @@ namespace FendaRio.Protocol.H5
 
         public ProtocolH5GetExam(string key, string pubishid, string userid, ExamType type = ExamType.None)
         {
-            param = new ParamSingleAnalyse(key, pubishid, userid);
+            param = new ParamSingleAnalyse(pubishid, userid);
         }
 
         /// <summary>
