@@ -56,9 +56,10 @@ namespace FendaRio.Protocol
                         callback(status, nIntend, retEndClass);
 
                         // The duration event is raised only on the non-1 branch, after the
-                        // callback, using data.duration from the response.
+                        // callback, using data.duration from the response when there is one.
                         var crs = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ZhuGe.Module.ZGCourse>();
-                        crs.EventEndClass( m_scene, ZhuGe.Module.ZGCourse.kStatus.成功, retEndClass.data.duration);
+                        if (retEndClass.data != null)
+                            crs.EventEndClass( m_scene, ZhuGe.Module.ZGCourse.kStatus.成功, retEndClass.data.duration);
                     }
                 }
                 catch (WelnetorException exc)

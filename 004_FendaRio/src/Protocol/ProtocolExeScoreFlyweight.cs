@@ -13,9 +13,9 @@ namespace FendaRio.Protocol
         /// </summary>
         public static ProtocolExeScore GetFlyweight(string _id, string _classbag,string _quesType)
         {
-            // Plain concatenation with no separator, so different splits such as "1"+"23" and
-            // "12"+"3" give the same key.
-            string key = typeof(ProtocolExeScore).Name + _id + _classbag+ _quesType;
+            // Each value follows a ':', so different splits such as "1"+"23" and "12"+"3" give
+            // different keys.
+            string key = typeof(ProtocolExeScore).Name + ":" + _id + ":" + _classbag + ":" + _quesType;
             // The delegate fills the map only when the key is missing; later calls return the
             // cached request with its original field values.
             RequestBase request = common.FlyweightBase.GetFlyweight(key, delegate (Dictionary<string, RequestBase> mapRequest) {

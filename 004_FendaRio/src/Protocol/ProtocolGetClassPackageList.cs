@@ -60,7 +60,7 @@ namespace FendaRio.Protocol
                         NormalError err = Newtonsoft.Json.JsonConvert.DeserializeObject<NormalError>(ret);
                         callback(status, intend, err);
                     }
-                    else if (status == 0)
+                    else
                     {
                         IDictionary<string, JToken> info = (JObject)jo["data"];
                         JToken tmp = info["page"];
