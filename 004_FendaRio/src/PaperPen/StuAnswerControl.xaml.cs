@@ -1791,8 +1791,9 @@ namespace FendaRio.PaperPen
                         // Grading is treated as complete once the graded count reaches the number
                         // of entries in submitList. The count must also be above zero, so an empty
                         // result alone never ends grading here. Example: 12 uids in submitList and
-                        // 12 entries with status "0" move the package to status 4.
-                        if (nHasCorrectStudents > 0 && nHasCorrectStudents >= drawitem.submitList.Count)
+                        // 12 entries with status "0" move the package to status 4. Only the first
+                        // action to get there completes it, while grading is still on (isCorrect 2).
+                        if (drawitem.isCorrect == 2 && nHasCorrectStudents > 0 && nHasCorrectStudents >= drawitem.submitList.Count)
                         {
                             correcttimer.Enabled = false;
                             correcttimer.Stop();

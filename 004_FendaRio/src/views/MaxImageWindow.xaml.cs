@@ -336,8 +336,9 @@ namespace FendaRio.views
             dManipulationOrigin_y = e.ManipulationOrigin.Y;
 
             // Choosing the center: with enough queued touch-downs, pop the newest deviceCount and
-            // average them. Otherwise reuse the newest deviceCount from usedList. Failing both,
-            // keep ManipulationOrigin. Example: (100,200) and (300,400) give (200,300).
+            // average them, dropping the older ones of touches already ended. Otherwise reuse the
+            // newest deviceCount from usedList. Failing both, keep ManipulationOrigin. Example:
+            // (100,200) and (300,400) give (200,300).
             if (deviceCount <= pointList.Count)
             {
                 usedList.Clear();
@@ -350,6 +351,7 @@ namespace FendaRio.views
                     dManipulationOrigin_x += touchPoint.X;
                     dManipulationOrigin_y += touchPoint.Y;
                 }
+                pointList.Clear();
                 dManipulationOrigin_x /= deviceCount;
                 dManipulationOrigin_y /= deviceCount;
             }

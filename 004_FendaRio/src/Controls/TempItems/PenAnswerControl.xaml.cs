@@ -325,10 +325,10 @@ namespace FendaRio.Controls.TempItems
                 if (model.PracticeType == Protocol.PRACTICE_TYPE.HANDWRITE)
                 {
                     if (penWritingControl != null)
+                    {
                         penWritingControl.win.Show();
-
-                    // Runs even when penWritingControl is null.
-                    Tool.SetTimeTopmost(penWritingControl.win);
+                        Tool.SetTimeTopmost(penWritingControl.win);
+                    }
                 }
                 else
                 {
