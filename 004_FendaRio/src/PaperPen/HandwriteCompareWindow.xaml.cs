@@ -142,8 +142,9 @@ namespace FendaRio.PaperPen
             dManipulationOrigin_x = e.ManipulationOrigin.X;
             dManipulationOrigin_y = e.ManipulationOrigin.Y;
             // Each touch-down pushed its point on pointList. When enough points are waiting, the
-            // most recent deviceCount of them are popped and averaged. For example, touches at
-            // (100,200) and (300,400) give a pivot of (200,300).
+            // most recent deviceCount of them are popped and averaged; the older ones, from touches
+            // already ended, are dropped. For example, touches at (100,200) and (300,400) give a
+            // pivot of (200,300).
             if (deviceCount <= pointList.Count)
             {
                 usedList.Clear();
@@ -151,6 +152,7 @@ namespace FendaRio.PaperPen
                 {
                     usedList.Add(pointList.Pop());
                 }
+                pointList.Clear();
                 double totalX = 0;
                 double totalY = 0;
                 for (int i = 0; i < deviceCount; i++)

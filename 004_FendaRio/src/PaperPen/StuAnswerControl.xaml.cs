@@ -530,15 +530,15 @@ namespace FendaRio.PaperPen
                 ViewGrid.Height = actualHei;
                 if(int.Parse(DataPackage.Status) == 2)
                 {
-                    // Because of the return, the while body runs at most once. If isLoadPointList
-                    // is already true, it waits nTimeout (500 ms) and then enables gettimer. If
-                    // the point list has not loaded yet when the task runs, no timer is started
-                    // here.
+                    // Waits in steps of nTimeout (500 ms) until the point list has loaded, which
+                    // may answer after this score response, and then enables gettimer.
                     Task t = new Task(()=> 
                     {
-                        while (drawitem.isLoadPointList)
+                        while (true)
                         {
                             System.Threading.Thread.Sleep(nTimeout);
+                            if (!drawitem.isLoadPointList)
+                                continue;
                             gettimer.Enabled = true;
                             return;
                         }
@@ -547,13 +547,15 @@ namespace FendaRio.PaperPen
                 }
                 else
                 {
-                    // Same single pass as above for the non-2 case, starting correcttimer instead
-                    // of gettimer.
+                    // Same wait as above for the non-2 case, starting correcttimer instead of
+                    // gettimer.
                     Task t = new Task(() =>
                     {
-                        while (drawitem.isLoadPointList)
+                        while (true)
                         {
                             System.Threading.Thread.Sleep(nTimeout);
+                            if (!drawitem.isLoadPointList)
+                                continue;
                             correcttimer.Enabled = true;
                             return;
                         }
@@ -1070,8 +1072,7 @@ namespace FendaRio.PaperPen
         }
         /// <summary>
         /// Builds the collecting or grading cards when answering ends before any card exists. It
-        /// shares nLoopCount with InitStuControl, and a failed fetch retries through
-        /// InitStuControl.
+        /// shares nLoopCount with InitStuControl, and a failed fetch retries itself.
         /// </summary>
         private void CorrectStuControl()
         {
@@ -1215,7 +1216,7 @@ namespace FendaRio.PaperPen
                     else
                     {
                         nLoopCount++;
-                        InitStuControl();
+                        CorrectStuControl();
                     }
                 });
             }
