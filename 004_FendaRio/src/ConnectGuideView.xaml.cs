@@ -616,6 +616,9 @@ namespace FendaRio
                     };
                 }
             }
+            // A closed window takes no more progress updates.
+            if (!e.Cancel)
+                timerCheckMappingStatus.Stop();
         }
     }
 }

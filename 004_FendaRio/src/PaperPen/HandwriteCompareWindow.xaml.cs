@@ -304,12 +304,12 @@ namespace FendaRio.PaperPen
                 POINT lpPoint = new POINT(0, 0);
                 if (GetCursorPos(out lpPoint))
                 {
-                    // The 100-pixel margin and the cursor position are rescaled from a 1920x1080
-                    // reference. For example, on a 1280-wide screen the margin becomes about 66.7.
+                    // The 100-pixel margin is rescaled from a 1920x1080 reference. For example, on
+                    // a 1280-wide screen the margin becomes about 66.7.
                     double dDistance = 100 * dDeviceWidth / 1920;
                     double dDistanceSmall = 100 * dDeviceHeith / 1080;
-                    double X = lpPoint.X * dDeviceWidth / 1920;
-                    double Y = lpPoint.Y * dDeviceHeith / 1080;
+                    double X = lpPoint.X;
+                    double Y = lpPoint.Y;
                     if (X < dDistance || (dDeviceWidth - X) < dDistance)
                     {
                         if (Y >= dDistanceSmall && (dDeviceHeith - Y) >= dDistanceSmall)

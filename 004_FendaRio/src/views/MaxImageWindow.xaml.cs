@@ -506,11 +506,9 @@ namespace FendaRio.views
                     double minW = 100.0;
                     double minH = 100.0;
 
-                    // The cursor position is scaled before the edge test, e.g. x 960 with
-                    // dDeviceWidth 1280 gives 640. The edge bands are the same as in the mouse
-                    // handler.
-                    double x = ptMouse.X * dDeviceWidth / 1920.0;
-                    double y = ptMouse.Y * dDeviceHeith / 1080.0;
+                    // The edge bands are the same as in the mouse handler.
+                    double x = ptMouse.X;
+                    double y = ptMouse.Y;
 
                     if (x < minW || dDeviceWidth - x < minW)
                     {
