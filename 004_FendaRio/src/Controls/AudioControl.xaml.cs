@@ -29,7 +29,7 @@ namespace FendaRio.Controls
         delegate void deleLoadVoice();
 
         /// <summary>
-        /// Loads the clip's local file and blocks until its duration is known.
+        /// Loads the clip's local file; the duration is shown once the media opens (player_MediaOpened).
         /// </summary>
         public AudioControl(Object ctx)
         {
@@ -54,14 +54,12 @@ namespace FendaRio.Controls
                 return;
             }
 
-            //必须加载完
-            while(!player.NaturalDuration.HasTimeSpan)
+            // The media opens through this (UI) thread's dispatcher, so it is not waited for here;
+            // player_MediaOpened shows the duration.
+            if (player.NaturalDuration.HasTimeSpan)
             {
-                // This waits on the calling thread with no limit, polling every 50 ms.
-                System.Threading.Thread.Sleep(50);
-            }   
-                    
-            endVoiceText.Text = player.NaturalDuration.TimeSpan.ToString("mm\\:ss");     
+                endVoiceText.Text = player.NaturalDuration.TimeSpan.ToString("mm\\:ss");     
+            }
             
                    
 

@@ -31,7 +31,7 @@ namespace FendaRio.Controls {
         public uint Styletype
         {
             get { return styletype; }
-            set { InitSort();styletype = value; Init(); }
+            set { styletype = value;InitSort(); Init(); }
         }
        
         private FendaRio.views.IWindowWithBar m_parent;
@@ -165,10 +165,11 @@ namespace FendaRio.Controls {
 
         private void InitSort()
         {
-            // Reads the style before the setter stores the new value, so SortedRemember holds one
-            // digit per set bit of the old mask. Each loop clears the lowest set bit, so a mask
-            // with three set bits gives "012".
-            uint style = styletype;
+            // Reads the style after the setter stores the new value, without the publish bit
+            // (128) that never takes part in sorting, so SortedRemember holds one digit per
+            // sortable button of the new mask. Each loop clears the lowest set bit, so a mask
+            // with three such bits gives "012".
+            uint style = styletype & ~128u;
             int nIndex = 0;
             StringBuilder strBuilder = new StringBuilder();
             while (style != 0)

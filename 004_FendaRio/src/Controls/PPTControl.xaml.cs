@@ -737,7 +737,7 @@ namespace FendaRio.Controls
                         Directory.CreateDirectory(dir);
                     }
 
-                    var bitpath = dir + "\\" + url.Substring(url.LastIndexOf('/') + 1, url.Length - url.LastIndexOf('/') - 1);
+                    var bitpath = dir + "\\" + Path.GetFileName(url.Substring(url.LastIndexOf('/') + 1, url.Length - url.LastIndexOf('/') - 1));
                     if (File.Exists(bitpath) == false)
                     {
                         try

@@ -106,7 +106,7 @@ namespace FendaRio.views
 
             var x = GetDotNetVersion.IsWin7WithSP1();
 
-            // The SP1 link is shown only below SP1, and its installer follows the OS bitness.
+            // The SP1 link is shown only below SP1; its installer and the VC runtime's follow the OS bitness.
             if(Environment.Is64BitOperatingSystem)
             {
                 if (x<0)
@@ -114,7 +114,7 @@ namespace FendaRio.views
                     sp1.NavigateUri = new Uri("https://download.microsoft.com/download/0/A/F/0AFB5316-3062-494A-AB78-7FB0D4461357/windows6.1-KB976932-X64.exe");
                     sp1TextBlock.Visibility = Visibility.Visible;
                 }
-                cpp2015.NavigateUri = new Uri("https://download.microsoft.com/download/9/3/F/93FCF1E7-E6A4-478B-96E7-D4B285925B00/vc_redist.x86.exe");
+                cpp2015.NavigateUri = new Uri("https://download.microsoft.com/download/9/3/F/93FCF1E7-E6A4-478B-96E7-D4B285925B00/vc_redist.x64.exe");
             }
             else
             {
