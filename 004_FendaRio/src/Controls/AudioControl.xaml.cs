@@ -23,6 +23,8 @@ namespace FendaRio.Controls
         ZGMediaResource evMediaResource = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ZGMediaResource>();
 
         private DispatcherTimer timer = null;        
+        // Set while the timer moves the slider, so that move does not seek the player.
+        private bool isTick = false;
 
         public AudioControl() { InitializeComponent(); }
 
@@ -107,7 +109,7 @@ namespace FendaRio.Controls
                 btnPlay.Source = new BitmapImage(new Uri("/FendaRio;component/Res/images/Course/暂停图标_小.png", UriKind.RelativeOrAbsolute));
                 isplay = true;
                 // The broadcast carries this clip's ID so that only other controls pause.
-                CmdMessagePack pack = new CmdMessagePack(this.GetType(), null, context.ID, null);
+                CmdMessagePack pack = new CmdMessagePack(this.GetType(), null, context?.ID, null);
                 Messenger.Default.Send<CmdMessagePack>(pack, MesageToken.MEDIA_STOP_PLAYING);
 
                
@@ -133,21 +135,25 @@ namespace FendaRio.Controls
         }
         
         /// <summary>
-        /// Stopping keeps the clip from playing on after removal. Unregistering drops this
-        /// control's messenger subscription.
+        /// Stopping keeps the clip from playing on after removal, and the timer from ticking on.
+        /// Unregistering drops this control's messenger subscription.
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             player.Stop();
+            if (timer != null)
+                timer.Stop();
             Messenger.Default.Unregister(this);
         }
 
         //每100ms 关联 Slider 改变
         private void timer_tick(object sender, EventArgs e)
         {
-            // Setting the slider raises ValueChanged, which writes the same position back to the
-            // player.
+            // Setting the slider raises ValueChanged, which leaves the player alone while isTick
+            // is set.
+            isTick = true;
             playSlider.Value = player.Position.TotalSeconds;
+            isTick = false;
             beginVoiceText.Text = Tool.ParseSecondToTimeString(playSlider.Value);
         }
 
@@ -181,8 +187,9 @@ namespace FendaRio.Controls
         //滑动播放进度
         private void playSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // Any slider change, whether from the user or from the 100 ms timer, seeks the player.
-            player.Position = TimeSpan.FromSeconds(playSlider.Value);
+            // A slider change by the user seeks the player; one by the 100 ms timer does not.
+            if (!isTick)
+                player.Position = TimeSpan.FromSeconds(playSlider.Value);
         }
 
         

@@ -101,11 +101,12 @@ namespace FendaRio.Controls {
                     btnPublish.SetValue(Button.StyleProperty, Application.Current.Resources["BtnPublish"]);
                     break;
                 case SubjectStatus.PULL:
-                    // Clearing bit 128 hides the publish column. Setting Styletype calls InitSort
-                    // and then Init, which rebuilds listIndex, so the remembered order is applied
-                    // again straight after.
+                    // Clearing bit 128 hides the publish column. Setting Styletype calls InitSort,
+                    // which resets SortedRemember, and then Init, which rebuilds listIndex, so the
+                    // order remembered before is kept here and applied again straight after.
+                    String strSorted = SortedRemember;
                     UpdateStyle(Styletype & (~(128u))); // 将放发布的按钮去掉
-                    Sort(SortedRemember);
+                    Sort(strSorted);
                     break;
                 // 上层掉用的函数，发布-》发布不可见，重新答可见
                 case SubjectStatus.REPUSH:

@@ -26,7 +26,7 @@ namespace FendaRio.views
         /// </returns>
         public static string GetVC2015()
         {
-            string registrySubKey = "SOFTWARE\\WOW6432Node\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x86";
+            string registrySubKey = "SOFTWARE\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x86";
             if (Environment.Is64BitOperatingSystem == true)
                 registrySubKey = "SOFTWARE\\WOW6432Node\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x64";
 
@@ -36,10 +36,10 @@ namespace FendaRio.views
             {
                 if (baseKey != null)
                 {
-                    if (baseKey.GetValue("Release") != null)
+                    if (baseKey.GetValue("Version") != null)
                     {
-                        // The unboxing cast throws InvalidCastException if Release is not a DWORD.
-                        return CheckFor45PlusVersion((int)baseKey.GetValue("Release"));
+                        // The runtime's version text, for example "v14.0.24215.01".
+                        return baseKey.GetValue("Version").ToString();
                     }
                 }
                 return "";

@@ -35,6 +35,9 @@ namespace FendaRio.views.Reward
         // 某个按钮点击奖励红旗
         System.Windows.Controls.Button singleBtn = null;
 
+        // One award per popup: set by the first flag click; every answer closes the popup.
+        private bool bAwarding = false;
+
         /// <summary>
         /// Places the popup at the given point, picks the background, reports the award kind and
         /// builds the clickable flags. Runs again on the same control only after clearing the old
@@ -442,8 +445,9 @@ namespace FendaRio.views.Reward
         private void Flag_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Image img = sender as Image;
-            if (img != null)
+            if (img != null && !bAwarding)
             {
+                bAwarding = true;
                 // 1-based position of the clicked flag, used as the number of flags to award.
                 // Clicking the third flag gives 3 and paints flags 0 to 2 red.
                 int nSelIndex = parentPanel.Children.IndexOf(img) + 1;
