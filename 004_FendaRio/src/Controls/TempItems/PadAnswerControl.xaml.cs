@@ -82,7 +82,7 @@ namespace FendaRio.Controls.TempItems
                 if (model.StatusType == ViewModel.TEMP_STATUS_TYPE.HasPush)
                 {
                     this.Visibility = Visibility.Hidden;
-                    parent.Visibility = Visibility.Hidden;
+                    CloseParent();
                 }
                 PractisingSubject subject = PractisingSubject.GetCurrentInstance();
                 if (subject != null)
@@ -213,7 +213,7 @@ namespace FendaRio.Controls.TempItems
             if (ps != null)
             {
                 ps.Show();
-                parent.Close();
+                CloseParent();
                 Tool.SetTimeTopmost(ps);
             }
         }
