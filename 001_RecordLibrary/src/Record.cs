@@ -234,8 +234,8 @@ namespace RecordLibrary
 
             this.InstanceId = null;
             // Text and math have their own endpoints, so a change between them connects again to
-            // the new one.
-            if (DataRecogType != oldType)
+            // the new one; so does a socket that failed to connect.
+            if (DataRecogType != oldType || mWebSocket == null)
             {
                 Destroy();
                 Connect();

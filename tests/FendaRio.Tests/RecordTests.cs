@@ -173,6 +173,7 @@ namespace FendaRio.Tests
                 Record.WEBSOCKET_URL = "ws://127.0.0.1:1/api/v3.0/recognition/ws/";
                 Assert.False(record.Recog(Strokes(1, 0)));
                 Record.WEBSOCKET_URL = url;
+                Assert.True(record.Reset(eLanguage.en_US));
                 Assert.True(record.Recog(Strokes(2, 0)));
                 Assert.Equal("2", ((MyScriptResult_Text)NextResult(eMsgType.WS_RECOG)).result.textSegmentResult.candidates[0].label);
             }
