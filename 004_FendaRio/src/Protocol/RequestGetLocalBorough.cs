@@ -52,8 +52,7 @@ namespace FendaRio.Protocol
 
 
         /// <summary>
-        /// Optional values default to "" rather than null, because GetParamWithClass calls ToString
-        /// on every property value and a null would throw.
+        /// Optional values default to "", which is also how GetParamWithClass sends a null.
         /// </summary>
         public RequestGetLocalBorough(string _city, string _province, string _latitude = "", string _longitude = "", string _cityCode = "")
         {

@@ -23,7 +23,7 @@ namespace FendaRio.Protocol
 
 
         /// <summary>
-        /// A null countyId would make GetParamWithClass throw at send time.
+        /// A null countyId is sent empty.
         /// </summary>
         public RequestGetSchool(string _countyId)
         {
