@@ -534,14 +534,11 @@ namespace FendaRio.PaperPen
                     // may answer after this score response, and then enables gettimer.
                     Task t = new Task(()=> 
                     {
-                        while (true)
+                        do
                         {
                             System.Threading.Thread.Sleep(nTimeout);
-                            if (!drawitem.isLoadPointList)
-                                continue;
-                            gettimer.Enabled = true;
-                            return;
-                        }
+                        } while (!drawitem.isLoadPointList);
+                        gettimer.Enabled = true;
                     });
                     t.Start();
                 }
@@ -551,14 +548,11 @@ namespace FendaRio.PaperPen
                     // gettimer.
                     Task t = new Task(() =>
                     {
-                        while (true)
+                        do
                         {
                             System.Threading.Thread.Sleep(nTimeout);
-                            if (!drawitem.isLoadPointList)
-                                continue;
-                            correcttimer.Enabled = true;
-                            return;
-                        }
+                        } while (!drawitem.isLoadPointList);
+                        correcttimer.Enabled = true;
                     });
                     t.Start();
                 }
