@@ -40,6 +40,15 @@ namespace FendaRio.Tests
             return points;
         }
 
+        /// <summary>The block key of the record's cloud note, which is created on a thread; the copies go to it.</summary>
+        private static string BlockKey(Record record)
+        {
+            object cloud = typeof(Record).GetField("rCloud", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(record);
+            FieldInfo blockKey = cloud.GetType().GetField("block_key", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(SpinWait.SpinUntil(() => blockKey.GetValue(cloud) != null, 10000));
+            return (string)blockKey.GetValue(cloud);
+        }
+
         private MyScriptResult NextResult(eMsgType type)
         {
             Tuple<eMsgType, RecogType, MyScriptResult> e;
@@ -88,11 +97,7 @@ namespace FendaRio.Tests
             Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
             try
             {
-                // The note is created on a thread; its block key is what the copies go to.
-                object cloud = typeof(Record).GetField("rCloud", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(record);
-                FieldInfo blockKey = cloud.GetType().GetField("block_key", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(SpinWait.SpinUntil(() => blockKey.GetValue(cloud) != null, 10000));
-                string key = (string)blockKey.GetValue(cloud);
+                string key = BlockKey(record);
 
                 // 8012 points go out as 8000 (2000 strokes) and 12 (3 strokes), each copied to the note.
                 Assert.True(record.Recog(Strokes(2000, 0).Concat(Strokes(3, 5000)).ToList()));
@@ -116,10 +121,7 @@ namespace FendaRio.Tests
             Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
             try
             {
-                object cloud = typeof(Record).GetField("rCloud", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(record);
-                FieldInfo blockKey = cloud.GetType().GetField("block_key", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True(SpinWait.SpinUntil(() => blockKey.GetValue(cloud) != null, 10000));
-                string key = (string)blockKey.GetValue(cloud);
+                string key = BlockKey(record);
 
                 // One stroke whose pen is still down at the end of the batch.
                 Assert.True(record.Recog(Strokes(1, 0).Take(3).ToList()));
