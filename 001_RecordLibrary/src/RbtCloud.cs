@@ -59,7 +59,7 @@ namespace RecordLibrary
         {
             var paramsList = new List<string>();
             DateTime dt = new DateTime(1970, 1, 1);
-            TimeSpan toNow = DateTime.Now.Subtract(dt);
+            TimeSpan toNow = DateTime.UtcNow.Subtract(dt);
             int timestamp = Convert.ToInt32(toNow.TotalSeconds);
             paramsList.Add(string.Format("user_id={0}", userId));
             paramsList.Add(string.Format("e={0}", timestamp));
@@ -120,7 +120,7 @@ namespace RecordLibrary
             string trails = getTrailsJson(pointList);
 
             DateTime dt = new DateTime(1970, 1, 1);
-            TimeSpan toNow = DateTime.Now.Subtract(dt);
+            TimeSpan toNow = DateTime.UtcNow.Subtract(dt);
             int timestamp = Convert.ToInt32(toNow.TotalSeconds);
 
             var paramsList = new List<string>();

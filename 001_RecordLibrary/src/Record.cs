@@ -36,8 +36,8 @@ namespace RecordLibrary
             parameterList.Clear();
             parameterList.Add(string.Format("user_key={0}", userId));
             DateTime epochStart = new System.DateTime(1970, 1, 1);
-            TimeSpan timeSpan = DateTime.Now - epochStart;
-            // Whole seconds since the epoch start above, read from the local clock and rounded by
+            TimeSpan timeSpan = DateTime.UtcNow - epochStart;
+            // Whole seconds since the epoch start above, read from the UTC clock and rounded by
             // Convert.ToInt32.
             int time = Convert.ToInt32(timeSpan.TotalSeconds);
             parameterList.Add(string.Format("e={0}", time));
@@ -294,11 +294,12 @@ namespace RecordLibrary
                 }
             }
 
-            // These flags are set before sending because RecogData refuses to send while isSuccess
-            // is false, and Destroy clears it. isConnected follows the socket: a failed connect has
-            // already dropped it, and the next call connects again.
+            // An open socket keeps isSuccess as its init reply set it, so one whose init failed
+            // sends nothing. After a failed connect it is set, so RecogData fails on no socket and
+            // Reset may connect again. isConnected follows the socket: a failed connect has already
+            // dropped it, and the next call connects again.
             isRecoging = true;
-            isSuccess = true;
+            if (!isConnected) isSuccess = true;
             isConnected = mWebSocket != null;
 
             try
@@ -546,6 +547,8 @@ namespace RecordLibrary
         {
             Console.WriteLine("OnWebSocketOpen:" + DataRecogType);
             isConnected = true;
+            // A new socket may send until its init reply says otherwise.
+            isSuccess = true;
             //初始化socket
             MyScriptOperation_Initialization initial = new MyScriptOperation_Initialization(mKey);
             string data = SerializeHelper.JsonSerializer(initial);

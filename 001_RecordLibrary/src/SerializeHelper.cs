@@ -64,11 +64,10 @@ namespace RecordLibrary
                 jsonString = Encoding.UTF8.GetString(ms.ToArray());
                 ms.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // On failure the exception message is returned in place of JSON, so callers cannot
-                // tell the two apart by type.
-                return ex.Message;
+                // A failure goes on to the caller, never in place of JSON.
+                throw;
             }
             return jsonString;
         }
@@ -88,9 +87,9 @@ namespace RecordLibrary
                 jsonString = Encoding.UTF8.GetString(ms.ToArray());
                 ms.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                throw;
             }
             return jsonString;
         }

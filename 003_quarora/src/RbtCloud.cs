@@ -49,11 +49,10 @@ namespace quarora
                 parameterList.Clear();
                 parameterList.Add(String.Format("user_key={0}", userId));
 
-                // Unix-style seconds, but taken from local time rather than UTC, so the value is
-                // shifted by the machine's UTC offset. Convert.ToInt32 rounds the fractional
+                // Unix seconds, taken from UTC. Convert.ToInt32 rounds the fractional
                 // seconds. The same value must go into both the signed "e" pair and the body.
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                     
                 parameterList.Add(String.Format("e={0}", time));
@@ -168,7 +167,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 // The title carries the same timestamp as e, in the signature and in the body
                 // alike.
@@ -290,7 +289,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -380,7 +379,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -473,7 +472,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -552,7 +551,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -635,7 +634,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -754,7 +753,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -815,7 +814,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
@@ -878,7 +877,7 @@ namespace quarora
                 List<string> parameterList = new List<string>();
 
                 DateTime dt1970_1_1 = new DateTime(1970, 1, 1);
-                TimeSpan ts = DateTime.Now - dt1970_1_1;
+                TimeSpan ts = DateTime.UtcNow - dt1970_1_1;
                 int time = Convert.ToInt32(ts.TotalSeconds);
                 parameterList.Add(String.Format("user_id={0}", userId));
                 parameterList.Add(String.Format("e={0}", time));
