@@ -239,6 +239,8 @@ namespace FendaRio.PaperPen
             if (isMouseLeftButtonDown == true)
             {
                 bigcanvas.Cursor = Cursors.Hand;
+                // previousMousePoint is not refreshed here: the position is taken in bigcanvas,
+                // which moves with tlt, so the delta is the drift from the grabbed spot.
                 Point currentMousePoint = e.GetPosition(bigcanvas);
                 POINT lpPoint = new POINT(0, 0);
                 if (GetCursorPos(out lpPoint))
@@ -300,6 +302,8 @@ namespace FendaRio.PaperPen
             if ((isTouchDown == true) && (deviceCount < 2))
             {
                 bigcanvas.Cursor = Cursors.Hand;
+                // As with the mouse, the touch point is taken in the moving bigcanvas, so
+                // previousTouchPoint stays the grabbed spot.
                 Point currentMousePoint = e.GetTouchPoint(bigcanvas).Position;
                 POINT lpPoint = new POINT(0, 0);
                 if (GetCursorPos(out lpPoint))

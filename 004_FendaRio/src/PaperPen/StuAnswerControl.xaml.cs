@@ -1551,7 +1551,9 @@ namespace FendaRio.PaperPen
                                         }
                                         if (bClickCompare)
                                         {
+                                            c.chkBtn.Checked -= Btn_Checked;
                                             c.chkBtn.Checked += Btn_Checked;
+                                            c.chkBtn.Unchecked -= Btn_UnChecked;
                                             c.chkBtn.Unchecked += Btn_UnChecked;
                                             c.chkBtn.Visibility = Visibility.Visible;
                                         }
@@ -2429,7 +2431,9 @@ namespace FendaRio.PaperPen
                             if (bClickCompare)
                             {
                                 drawControl.chkBtn.Visibility = Visibility.Visible;
+                                drawControl.chkBtn.Checked -= Btn_Checked;
                                 drawControl.chkBtn.Checked += new RoutedEventHandler(Btn_Checked);
+                                drawControl.chkBtn.Unchecked -= Btn_UnChecked;
                                 drawControl.chkBtn.Unchecked += new RoutedEventHandler(Btn_UnChecked);
                             }
                         }
@@ -2516,7 +2520,9 @@ namespace FendaRio.PaperPen
                     if (bClickCompare)
                     {
                         drawControl.chkBtn.Visibility = Visibility.Visible;
+                        drawControl.chkBtn.Checked -= Btn_Checked;
                         drawControl.chkBtn.Checked += Btn_Checked;
+                        drawControl.chkBtn.Unchecked -= Btn_UnChecked;
                         drawControl.chkBtn.Unchecked += Btn_UnChecked;
                     }
                     drawControl.SubmitState.Visibility = Visibility.Hidden;
@@ -2544,7 +2550,9 @@ namespace FendaRio.PaperPen
                     if (bClickCompare && (isCorrect == false))
                     {
                         drawControl.chkBtn.Visibility = Visibility.Visible;
+                        drawControl.chkBtn.Checked -= Btn_Checked;
                         drawControl.chkBtn.Checked += Btn_Checked;
+                        drawControl.chkBtn.Unchecked -= Btn_UnChecked;
                         drawControl.chkBtn.Unchecked += Btn_UnChecked;
                     }
                 }
@@ -2696,6 +2704,8 @@ namespace FendaRio.PaperPen
         {
             // Cards still being collected get no checkbox, and neither do cards whose handwriting
             // is still loading (HandwriteLoadDic 1).
+            // Each handler is detached before it is attached, here and wherever a card's checkbox
+            // is shown, so a checkbox counts a check once however often compare mode opens.
             bClickCompare = true;
             nCheckCount = 0;
             okcancelBtn.Visibility = Visibility.Visible;
@@ -2715,7 +2725,9 @@ namespace FendaRio.PaperPen
 
                         if (HandwriteLoadDic[model.Uid] == 0)
                         {
+                            con.chkBtn.Checked -= Btn_Checked;
                             con.chkBtn.Checked += Btn_Checked;
+                            con.chkBtn.Unchecked -= Btn_UnChecked;
                             con.chkBtn.Unchecked += Btn_UnChecked;
                             con.chkBtn.Visibility = Visibility.Visible;
                         }
@@ -2726,7 +2738,9 @@ namespace FendaRio.PaperPen
                     }
                     else
                     {
+                        con.chkBtn.Checked -= Btn_Checked;
                         con.chkBtn.Checked += Btn_Checked;
+                        con.chkBtn.Unchecked -= Btn_UnChecked;
                         con.chkBtn.Unchecked += Btn_UnChecked;
                         con.chkBtn.Visibility = Visibility.Visible;
                     }
@@ -3139,7 +3153,9 @@ namespace FendaRio.PaperPen
                         }
                         if (bClickCompare)
                         {
+                            con.chkBtn.Checked -= Btn_Checked;
                             con.chkBtn.Checked += Btn_Checked;
+                            con.chkBtn.Unchecked -= Btn_UnChecked;
                             con.chkBtn.Unchecked += Btn_UnChecked;
                             con.chkBtn.Visibility = Visibility.Visible;
                         }
