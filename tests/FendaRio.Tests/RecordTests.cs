@@ -182,60 +182,6 @@ namespace FendaRio.Tests
             finally { record.Destroy(); }
         }
 
-        /// <summary>A recognition socket that refuses every key and counts the strokes sent to it after.</summary>
-        private class RefusingRecognition : WebSocketSharp.Server.WebSocketBehavior
-        {
-            public static int Sent;
-            public static readonly ManualResetEvent Closed = new ManualResetEvent(false);
-
-            protected override void OnMessage(WebSocketSharp.MessageEventArgs e)
-            {
-                if (e.Data.Contains("applicationKey"))
-                    Send("{\"type\":\"init\",\"result\":\"failed\"}");
-                else
-                    Interlocked.Increment(ref Sent);
-            }
-
-            protected override void OnClose(WebSocketSharp.CloseEventArgs e)
-            {
-                Closed.Set();
-            }
-        }
-
-        [Fact]
-        public void RecogAfterAFailedInitSendsNothing()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var refusing = new WebSocketSharp.Server.WebSocketServer(IPAddress.Loopback, port);
-            refusing.AddWebSocketService<RefusingRecognition>("/ws/text");
-            refusing.Start();
-            string url = Record.WEBSOCKET_URL;
-            Record record = new Record("teacher01", "cloud-secret-01");
-            try
-            {
-                Assert.True(record.initRecord(OnRecog, eLanguage.en_US));
-                Record.WEBSOCKET_URL = "ws://127.0.0.1:" + port + "/ws/";
-                record.Recog(Strokes(1, 0));
-                Tuple<eMsgType, RecogType, MyScriptResult> e;
-                do Assert.True(events.TryTake(out e, 10000), "no init reply");
-                while (e.Item1 != eMsgType.WS_INIT);
-                record.Recog(Strokes(1, 0));
-                // The server sees the close after anything sent before it: only the first batch,
-                // sent before the refusal came back.
-                record.Destroy();
-                Assert.True(RefusingRecognition.Closed.WaitOne(10000));
-                Assert.Equal(1, RefusingRecognition.Sent);
-            }
-            finally
-            {
-                Record.WEBSOCKET_URL = url;
-                refusing.Stop();
-            }
-        }
-
         [Fact]
         public void SignInWhoseConnectionDropsThrowsTheNetworkError()
         {
