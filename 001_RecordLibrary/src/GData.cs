@@ -50,7 +50,7 @@ namespace RecordLibrary
     }
 
     [DataContract]
-    public class Input_Component_0 : Input_Component
+    public class Input_TimedComponent : Input_Component
     {
         [DataMember]
         public List<double> t { get; set; }
@@ -121,7 +121,7 @@ namespace RecordLibrary
         [DataMember]
         public string textInputType { get; set; }
         [DataMember]
-        public List<Input_Component_0> components { get; set; }
+        public List<Input_TimedComponent> components { get; set; }
     }
 
     [DataContract]

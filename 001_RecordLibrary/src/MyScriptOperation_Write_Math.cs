@@ -13,7 +13,7 @@ namespace RecordLibrary
         /// The constructor never sets this list, so it stays null until the strokes are assigned.
         /// </summary>
         [DataMemberAttribute]
-        public List<Input_Component_0> components { get; set; }
+        public List<Input_TimedComponent> components { get; set; }
 
         public MyScriptOperation_Write_Math(string _userId, string _containerId, string _containerType)
             : base(_userId, _containerId, _containerType)

@@ -75,8 +75,8 @@ namespace RecordLibrary
             string method = "POST";
             string body = "";
             string basestr = string.Format("{0}&{1}&{2}", method, apiString, queryString);
-            string _rbt_basestr = string.Format("{0}&{1}", userSecret, body);
-            string oauth_signature = MyMethods.ToBase64hmac(basestr, _rbt_basestr);
+            string secretKey = string.Format("{0}&{1}", userSecret, body);
+            string oauth_signature = MyMethods.ToBase64hmac(basestr, secretKey);
 
 
             PostCreate postData;
@@ -137,8 +137,8 @@ namespace RecordLibrary
             string method = "POST";
             string body = "";
             string basestr = string.Format("{0}&{1}&{2}", method, apiString, queryString);
-            string _rbt_basestr = string.Format("{0}&{1}", userSecret, body);
-            string oauth_signature = MyMethods.ToBase64hmac(basestr, _rbt_basestr);
+            string secretKey = string.Format("{0}&{1}", userSecret, body);
+            string oauth_signature = MyMethods.ToBase64hmac(basestr, secretKey);
 
             PostAppend postData;
             postData.user_id = userId;
@@ -234,25 +234,17 @@ namespace RecordLibrary
         private string getTrailsBase64(List<single_pen_info> pointList)
         {
 
-            string trailBaseStr = "";
             List<byte> _pointInfo = new List<byte>();
             for (int n = 0; n < pointList.Count; n++)
             {
                 single_pen_info p = pointList[n];
-                byte[] b1 = BitConverter.GetBytes((float)p.x);
-                _pointInfo.AddRange(b1);
-                byte[] b2 = BitConverter.GetBytes((float)p.y);
-                _pointInfo.AddRange(b2);
-                byte[] b4 = BitConverter.GetBytes((float)p.w);
-                _pointInfo.AddRange(b4);
-                byte[] b5 = BitConverter.GetBytes((float)p.speed);
-                _pointInfo.AddRange(b5);
-                byte[] b6 = BitConverter.GetBytes(p.time);
-                _pointInfo.AddRange(b6);
+                _pointInfo.AddRange(BitConverter.GetBytes(p.x));
+                _pointInfo.AddRange(BitConverter.GetBytes(p.y));
+                _pointInfo.AddRange(BitConverter.GetBytes(p.w));
+                _pointInfo.AddRange(BitConverter.GetBytes(p.speed));
+                _pointInfo.AddRange(BitConverter.GetBytes(p.time));
             }
-            byte[] all = _pointInfo.ToArray();
-            trailBaseStr = Convert.ToBase64String(all);
-            return trailBaseStr;
+            return Convert.ToBase64String(_pointInfo.ToArray());
         }
     }
 }

@@ -113,8 +113,6 @@ namespace RecordLibrary
         /// <param name="_language">语言</param>
         public bool initRecord(RecogCallback callback, eLanguage _language)
         {
-            bool success = false;
-
             onRecogCallback = callback;
 
             //RecogType
@@ -149,13 +147,12 @@ namespace RecordLibrary
             // The user_id from the service is kept so that Reset can create later notes for the
             // same account.
             m_source = info.user_id;
-            success = true;
 
             rCloud = new RbtCloud(m_userId, m_secrect, info.user_id);
             rCloud.CreateNote();
 
 
-            return success;
+            return true;
         }
 
         /// <summary>
@@ -312,19 +309,16 @@ namespace RecordLibrary
                 // the whole batch.
                 if (data.Count > 8000)
                 {
-                    List<RecogPoint> d_1 = new List<RecogPoint>();
-                    d_1=data.Take(8000).ToList();
-                    RecogData(d_1);
+                    List<RecogPoint> firstPoints = data.Take(8000).ToList();
+                    RecogData(firstPoints);
                     System.Threading.SpinWait.SpinUntil(() => !string.IsNullOrEmpty(InstanceId), 10000);
 
                     if (rCloud != null)
                     {
-                        rCloud.AppendNote(d_1);
+                        rCloud.AppendNote(firstPoints);
                     }
 
-                    List<RecogPoint> d_2 = new List<RecogPoint>();
-                    d_2=data.Skip(8000).ToList();
-                    Recog(d_2);
+                    Recog(data.Skip(8000).ToList());
                 }
                 else
                 {
@@ -352,7 +346,7 @@ namespace RecordLibrary
         {
             if (!isSuccess) return false;
 
-            List<Input_Component_0> inputComp = InputComponent(data);
+            List<Input_TimedComponent> inputComp = InputComponent(data);
             string str = string.Empty;
             // If an earlier result supplied an InstanceId, the strokes are sent as a continuation
             // of that instance. Otherwise a start message carries the parameters: LaTeX output for
@@ -418,11 +412,11 @@ namespace RecordLibrary
             return true;
         }
 
-        List<Input_Component_0> InputComponent(List<RecogPoint> data)
+        List<Input_TimedComponent> InputComponent(List<RecogPoint> data)
         {
-            List<Input_Component_0> inputList = new List<Input_Component_0>();
+            List<Input_TimedComponent> inputList = new List<Input_TimedComponent>();
             int count = data.Count;
-            Input_Component_0 input = new Input_Component_0();
+            Input_TimedComponent input = new Input_TimedComponent();
             for (int i = 0; i < count; i++)
             {
                 RecogPoint rPoint = data[i];
@@ -438,9 +432,8 @@ namespace RecordLibrary
                     {
                         // A clone goes into the list because input is replaced right after, so the
                         // list keeps the stroke as it stood.
-                        Input_Component_0 input1 = (Input_Component_0)input.Clone();
-                        inputList.Add(input1);
-                        input = new Input_Component_0();
+                        inputList.Add((Input_TimedComponent)input.Clone());
+                        input = new Input_TimedComponent();
                     }
 
                     input.type = "stroke";
@@ -450,8 +443,8 @@ namespace RecordLibrary
                 }
                 else
                 {
-                    input.x.Add((double)rPoint.bx);
-                    input.y.Add((double)rPoint.by);
+                    input.x.Add(rPoint.bx);
+                    input.y.Add(rPoint.by);
                 }
             }
             // A stroke still open at the end of the batch (no closing point after it) is added too.
