@@ -142,7 +142,7 @@ namespace quarora
     /// </summary>
     public enum DeviceCmd
 	{
-		CMD_DEVICE_INFO = (int)0X0000,
-		CMD_DEVICE_HARD_INFO = (int)0X0001,
+		CMD_DEVICE_INFO = 0X0000,
+		CMD_DEVICE_HARD_INFO = 0X0001,
 	}
 }
