@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Runtime.Serialization.Json;
 using RecordLibrary;
-using AccessInfo = RecordLibrary.AuthorizationInfo;
 
 namespace quarora
 {
@@ -92,10 +91,9 @@ namespace quarora
 
                 ParseAuthorization pAuthorization = SerializeHelper.JsonDeserialize<ParseAuthorization>(resultPost);
 
-                AccessInfo tempInfo = pAuthorization.data;
                 // source comes from the user_id in the reply. Every other call returns silently
                 // while source is empty, so this call must succeed first.
-                source = tempInfo.user_id;
+                source = pAuthorization.data.user_id;
             }
             catch (Exception ex)
             {
@@ -161,7 +159,7 @@ namespace quarora
                 
                 // The areas are sent as one JSON text inside a single "areas" value, both in the
                 // signature and in the body. An empty list is sent as "[]".
-                string base_str = SerializeHelper.JsonSerializer<List<BlockArea>>(blocks);
+                string areasJson = SerializeHelper.JsonSerializer<List<BlockArea>>(blocks);
 
 
                 List<string> parameterList = new List<string>();
@@ -177,7 +175,7 @@ namespace quarora
                 parameterList.Add(String.Format("source={0}", source));
                 parameterList.Add(String.Format("device_type={0}", deviceType));
                 parameterList.Add(String.Format("direct={0}", direct));
-                parameterList.Add(String.Format("areas={0}", base_str));
+                parameterList.Add(String.Format("areas={0}", areasJson));
                 parameterList.Add(String.Format("language={0}", language));//新建纸张识别语言
 
                 parameterList = parameterList.OrderBy(p => p).ToList();
@@ -202,7 +200,7 @@ namespace quarora
                 postModel.source = source;
                 postModel.device_type = deviceType;
                 postModel.direct = direct;
-                postModel.areas = base_str;
+                postModel.areas = areasJson;
                 postModel.language = language;
 
                 string data = SerializeHelper.JsonSerializer<PostCreate>(postModel);
@@ -724,8 +722,7 @@ namespace quarora
         {
             try
             {
-                eLanguage lan = _language;
-                language = lan != eLanguage.lan_None ? lan.ToString().Substring(4) : "";
+                language = _language != eLanguage.lan_None ? _language.ToString().Substring(4) : "";
                 List<BlockArea> areas = new List<BlockArea>();
                 if (_areaList != null && _areaList.Count > 0)
                 {
@@ -747,7 +744,7 @@ namespace quarora
                     }
                 }
                 // Serialised as a JSON text. The body carries it as areaStr.
-                string base_str = SerializeHelper.JsonSerializer<List<BlockArea>>(areas);
+                string areasJson = SerializeHelper.JsonSerializer<List<BlockArea>>(areas);
 
 
                 List<string> parameterList = new List<string>();
@@ -760,7 +757,7 @@ namespace quarora
                 parameterList.Add(String.Format("block_key={0}", block_key));
                 parameterList.Add(String.Format("source={0}", source));
                 parameterList.Add(String.Format("language={0}", language));
-                parameterList.Add(String.Format("areaStr={0}", base_str));
+                parameterList.Add(String.Format("areaStr={0}", areasJson));
 
                 parameterList = parameterList.OrderBy(p => p).ToList();
                 string parameters = String.Join("&", parameterList.ToArray());
@@ -783,7 +780,7 @@ namespace quarora
                 postModel.block_key = block_key;
                 postModel.source = source;
                 postModel.language = language;
-                postModel.areaStr = base_str;
+                postModel.areaStr = areasJson;
 
                 string data = SerializeHelper.JsonSerializer<PostStartRecog>(postModel);
 
@@ -988,7 +985,7 @@ namespace quarora
                 // A 0x11 point followed by a 0x10 or 0x00 point ends a stroke. It becomes a marker
                 // record of 0x02 and seven zero bytes, with no coordinates. A second up point in a
                 // row is then skipped, because last is no longer 0x11.
-                if (last.bPenStatus == (byte)0x11 && (p.bPenStatus == (byte)0x10 || p.bPenStatus == (byte)0x00))
+                if (last.bPenStatus == 0x11 && (p.bPenStatus == 0x10 || p.bPenStatus == 0x00))
                 {
                     for (int j = 0; j < bData.Length; j++)
                     {
@@ -1002,7 +999,7 @@ namespace quarora
                         }
                     }
                 }
-                else if (p.bPenStatus == (byte)0x11)
+                else if (p.bPenStatus == 0x11)
                 {
                     bData[0] = 0x02;
                     bData[1] = (byte)(p.bPenStatus & 0xff);
