@@ -145,7 +145,7 @@ namespace FendaRio
             PaperPen.StuAnswerControl stuAns = null;
             if (!String.IsNullOrEmpty(strAnsId) && ClassPaperPenDic.ContainsKey(strAnsId))
             {
-                stuAns = (ClassPaperPenDic[strAnsId] as PaperPen.StuAnswerControl);
+                stuAns = ClassPaperPenDic[strAnsId];
             }
             else
             {
@@ -162,7 +162,7 @@ namespace FendaRio
             PaperPen.StuAnswerControl stuAns = null;
             if (!String.IsNullOrEmpty(strAnsId) && ClassPaperPenDic.ContainsKey(strAnsId))
             {
-                stuAns = (ClassPaperPenDic[strAnsId] as PaperPen.StuAnswerControl);
+                stuAns = ClassPaperPenDic[strAnsId];
             }
             return stuAns;
         }
@@ -295,8 +295,7 @@ namespace FendaRio
 	    data.OpenSQLite("");
 	    try
 	    {
-	        int nReturn = data.QueryCourseState(publicUserData.userInfo.data.uid, ClassId, classbag);
-	        return nReturn;
+	        return data.QueryCourseState(publicUserData.userInfo.data.uid, ClassId, classbag);
 	    }
 	    finally
 	    {

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using System.Windows.Threading;
 using System.Collections.Concurrent;
 using FendaRio.PaperPen;
 using FendaRio.Protocol;
@@ -287,7 +286,7 @@ namespace FendaRio
         public void animations()
         {
             Storyboard story = new Storyboard();
-            DoubleAnimation d1 = new DoubleAnimation();
+            DoubleAnimation spin = new DoubleAnimation();
 
 
             RotateTransform rotate = new RotateTransform();
@@ -301,14 +300,14 @@ namespace FendaRio
             // A SpeedRatio of 2 on a 2-second animation gives one full turn of the loading icon
             // per second, repeated forever.
             story.SpeedRatio = 2;
-            d1.From = 0;
-            d1.To = 360;
-            d1.Duration = new Duration(new TimeSpan(0, 0, 2));
+            spin.From = 0;
+            spin.To = 360;
+            spin.Duration = new Duration(new TimeSpan(0, 0, 2));
 
-            Storyboard.SetTarget(d1, loading);
-            Storyboard.SetTargetProperty(d1, new PropertyPath("RenderTransform.Angle"));
+            Storyboard.SetTarget(spin, loading);
+            Storyboard.SetTargetProperty(spin, new PropertyPath("RenderTransform.Angle"));
 
-            story.Children.Add(d1);
+            story.Children.Add(spin);
 
 
             story.Begin(loading);
@@ -552,8 +551,7 @@ namespace FendaRio
                 tempMap.userid = student.userid;
                 tempMap.awarded = student.awarded;
                 tempMap.maxAward = student.maxAward;
-                bool has = mappingManager.dicMappingRef.ContainsKey(tempMap.uid);
-                if (!has)
+                if (!mappingManager.dicMappingRef.ContainsKey(tempMap.uid))
                     mappingManager.dicMappingRef[tempMap.uid] = tempMap;
             }
 

@@ -25,7 +25,7 @@ namespace FendaRio
         /// <summary>
         /// A static registry shared across the app. Each type holds at most one window.
         /// </summary>
-        public static Dictionary<PageType, Window> MapWindow = new Dictionary<PageType, Window>(8);
+        public static Dictionary<PageType, Window> MapWindow = new Dictionary<PageType, Window>((int)PageType.TotalWindowNumberFlag);
 
         private static double left { get; set; }
         private static double top { get; set; }

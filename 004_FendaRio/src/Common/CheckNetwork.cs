@@ -32,7 +32,7 @@ namespace FendaRio.Common
 
         public CheckNetwork()
         {
-            InitStudentOnlineTimer();
+            InitCheckTimer();
             foreach (var item in arrURI)
             {
                 uris.Add(new Uri(item));
@@ -48,7 +48,7 @@ namespace FendaRio.Common
             clock.Stop();
         }
 
-        private void InitStudentOnlineTimer()
+        private void InitCheckTimer()
         {
             clock.Enabled = true;
             // Integer division gives 5000 / 3 = 1666 ms per tick, so each of the three hosts is

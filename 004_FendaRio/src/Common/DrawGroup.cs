@@ -59,13 +59,13 @@ namespace FendaRio.Common
                         windowInkcanvas.DefaultDrawingAttributes.Width = pvm.PenThick;
                     }
 
+                    byte alp = 0;
                     byte red = 0;
                     byte green = 0;
                     byte blue = 0;
-                    byte alp = 0;
-                    ToolImage.Hex2RGB(controlBar.NowSelColor, out red, out green, out blue, out alp);
+                    ToolImage.Hex2RGB(controlBar.NowSelColor, out alp, out red, out green, out blue);
                     // 画笔颜色
-                    windowInkcanvas.DefaultDrawingAttributes.Color = System.Windows.Media.Color.FromArgb(red, green, blue, alp);
+                    windowInkcanvas.DefaultDrawingAttributes.Color = System.Windows.Media.Color.FromArgb(alp, red, green, blue);
                     // 调用カーソルを読込
                     System.Windows.Input.Cursor cus = new System.Windows.Input.Cursor(PenBrushTool.GetCursorDirectory(controlBar.NowSelColor));
 

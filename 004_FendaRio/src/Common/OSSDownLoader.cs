@@ -30,13 +30,10 @@ namespace FendaRio.Common
             // each call.
             var accessKeyId = DESSecurity.DESDecrypt(Properties.Settings.Default.OSSkey, pass);
             var accessKeySecret = DESSecurity.DESDecrypt(Properties.Settings.Default.OSSsecret, pass);
-            var endpoint1 = endpoint;
-            var accessKeyId1 = accessKeyId;
-            var accessKeySecret1 = accessKeySecret;
             var bucketName = bucket;
             var objectName = objcet;
             var localFileName = strLocalSavePath;
-            var client = new OssClient(endpoint1, accessKeyId1, accessKeySecret1);
+            var client = new OssClient(endpoint, accessKeyId, accessKeySecret);
             try
             {
                 GetObjectRequest getObjectRequest = new GetObjectRequest(bucketName, objectName);

@@ -5,7 +5,7 @@ namespace FendaRio.Common
 {
     internal class RadPic
     {
-        public void RadiousPic(string path1, Image img, Rectangle rec, Size size, System.Drawing.Color color, int index)
+        public void RadiousPic(string path, Image img, Rectangle rec, Size size, System.Drawing.Color color, int index)
         {
             using (Bitmap bitmap = new Bitmap(size.Width, size.Height))
             {
@@ -43,7 +43,7 @@ namespace FendaRio.Common
                         }
                     }
                 }
-                bitmap.Save(path1, ImageFormat.Jpeg);
+                bitmap.Save(path, ImageFormat.Jpeg);
             }
         }
     }

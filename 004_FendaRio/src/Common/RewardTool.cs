@@ -14,11 +14,11 @@ namespace FendaRio.Common
         {
             if (md == null)
                 return;
-            List<string> goodDogCollection = new List<string>();
-            List<string> normalDogCollection = new List<string>();
-            List<string> labraDoodleCollection = new List<string>();
-            List<string> frenchPoodleCollection = new List<string>();
-            List<string> dogFoodCollection = new List<string>();
+            List<string> fullScoreCollection = new List<string>();
+            List<string> above80Collection = new List<string>();
+            List<string> above60Collection = new List<string>();
+            List<string> below60Collection = new List<string>();
+            List<string> zeroScoreCollection = new List<string>();
             for (int i = 0; i < md.groupStudent.Length; i++)
             {
                 List<StudentItem> tmpList = md.groupStudent[i];
@@ -30,57 +30,57 @@ namespace FendaRio.Common
                     }
                     if (i == 0)
                     {
-                        goodDogCollection.Add(currentStudentItem.scoreInfo.uid);
+                        fullScoreCollection.Add(currentStudentItem.scoreInfo.uid);
                     }
                     else if (i == 1)
                     {
-                        normalDogCollection.Add(currentStudentItem.scoreInfo.uid);
+                        above80Collection.Add(currentStudentItem.scoreInfo.uid);
                     }
                     else if (i == 2)
                     {
-                        labraDoodleCollection.Add(currentStudentItem.scoreInfo.uid);
+                        above60Collection.Add(currentStudentItem.scoreInfo.uid);
                     }
                     else if (i == 3)
                     {
-                        frenchPoodleCollection.Add(currentStudentItem.scoreInfo.uid);
+                        below60Collection.Add(currentStudentItem.scoreInfo.uid);
                     }
                     else if (i == 4)
                     {
-                        dogFoodCollection.Add(currentStudentItem.scoreInfo.uid);
+                        zeroScoreCollection.Add(currentStudentItem.scoreInfo.uid);
                     }
                 }
                 if (i == 0)
                 {
-                    flagList.Add(6, goodDogCollection);
+                    flagList.Add((int)RankFlagNum.ARank, fullScoreCollection);
                 }
                 else if (i == 1)
                 {
-                    flagList.Add(4, normalDogCollection);
+                    flagList.Add((int)RankFlagNum.BRank, above80Collection);
                 }
                 else if (i == 2)
                 {
-                    flagList.Add(2, labraDoodleCollection);
+                    flagList.Add((int)RankFlagNum.CRank, above60Collection);
                 }
                 else if (i == 3)
                 {
-                    flagList.Add(1, frenchPoodleCollection);
+                    flagList.Add((int)RankFlagNum.DRank, below60Collection);
                 }
             }
-            if (goodDogCollection.Count == 0)
+            if (fullScoreCollection.Count == 0)
             {
-                flagList.Remove(6);
+                flagList.Remove((int)RankFlagNum.ARank);
             }
-            if (normalDogCollection.Count == 0)
+            if (above80Collection.Count == 0)
             {
-                flagList.Remove(4);
+                flagList.Remove((int)RankFlagNum.BRank);
             }
-            if (labraDoodleCollection.Count == 0)
+            if (above60Collection.Count == 0)
             {
-                flagList.Remove(2);
+                flagList.Remove((int)RankFlagNum.CRank);
             }
-            if (frenchPoodleCollection.Count == 0)
+            if (below60Collection.Count == 0)
             {
-                flagList.Remove(1);
+                flagList.Remove((int)RankFlagNum.DRank);
             }
         }
 

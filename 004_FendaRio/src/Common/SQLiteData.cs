@@ -62,15 +62,14 @@ namespace FendaRio.Common
             string cmdText = @" PRAGMA table_info('" + (tableName ?? "").Replace("'", "''") + "')";
             using (SQLiteCommand cmd = new SQLiteCommand(cmdText, sqlData))
             {
-                List<string> userNameList = new List<string>();
+                List<string> columnNames = new List<string>();
                 SQLiteDataReader reader = cmd.ExecuteReader();
                 foreach (IDataRecord record in reader)
                 {
                     string name = record.GetValue(1).ToString();
-                    userNameList.Add(name);
+                    columnNames.Add(name);
                 }
-                string strName = String.Join(",", userNameList.ToArray());
-                return strName;
+                return String.Join(",", columnNames.ToArray());
             }
            
         }
@@ -80,12 +79,10 @@ namespace FendaRio.Common
             string cmdText = "PRAGMA user_version";
             using (SQLiteCommand cmd = new SQLiteCommand(cmdText, sqlData))
             {
-                List<string> versionList = new List<string>();
                 SQLiteDataReader reader = cmd.ExecuteReader();
                 foreach (IDataRecord record in reader)
                 {
-                    int version = Convert.ToInt32(record.GetValue(0));
-                    return version;
+                    return Convert.ToInt32(record.GetValue(0));
                 }
                 return 0;
 
@@ -137,10 +134,9 @@ namespace FendaRio.Common
 
             try
             {
-                int line;
                 using (SQLiteCommand cmds = new SQLiteCommand(cmd, sqlData))
                 {
-                    line = cmds.ExecuteNonQuery();
+                    cmds.ExecuteNonQuery();
                 }
                 Console.WriteLine("...");
             }

@@ -166,7 +166,7 @@ namespace FendaRio.Common
     {
         State st = null;
 
-        StateManegerBase lb = null;
+        StateManegerBase subManager = null;
 
         public void InitState(State pstate)
         {
@@ -177,18 +177,18 @@ namespace FendaRio.Common
         {
             get
             {
-                return lb;
+                return subManager;
             }
 
             set
             {
-                lb = value;
+                subManager = value;
             }
         }
 
-        private void SetCurrentState(State st_)
+        private void SetCurrentState(State state)
         {
-            st = st_;
+            st = state;
         }
 
         public State GetCurrentState()

@@ -95,7 +95,7 @@ namespace FendaRio.Common
         /// <summary>
         /// 秒数转成 时:分:秒
         /// </summary>
-        public static string ParseSecondToTimeString2(int seconds)
+        public static string ParseSecondToHourTimeString(int seconds)
         {
             return (seconds / 3600).ToString("00") + ":" + (seconds % 3600 / 60).ToString("00") + ":" + (seconds % 60).ToString("00");
         }

@@ -39,7 +39,7 @@ namespace FendaRio.ZhuGe
                     return "time error:" + during.ToString();
                 }
             }
-            return FendaRio.Common.Tool.ParseSecondToTimeString2((int)during);
+            return FendaRio.Common.Tool.ParseSecondToHourTimeString(during);
         }
     }
 }
