@@ -71,8 +71,7 @@ namespace FendaRio.DB
             {
                 // This only builds the update; the caller must execute it. Errors raised at
                 // execution are not caught here.
-                var result = db.Updateable(v);
-                return result;
+                return db.Updateable(v);
             } catch(Exception e)
             {
                 Console.WriteLine("Update操作失败：" + e.Message);

@@ -26,7 +26,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl<Classlist>("/wisepc/index/classeslist", this);
 
                     JObject obj = JObject.Parse(result);
-                    int status = ((JToken)obj).SelectToken("status").Value<int>();
+                    int status = obj.SelectToken("status").Value<int>();
                     int intend = 0;
                     // On status 1, data is an object whose intend must be numeric text. A
                     // non-numeric value makes int.Parse throw, and the general catch reports it.
@@ -47,10 +47,10 @@ namespace FendaRio.Protocol
                         callback(status,intend,data);
                     }
                 }
-                catch (WelnetorException ekex)
+                catch (WelnetorException err)
                 {
-                    logHelper.Error(this.GetType(), "", ekex);
-                    callback(ekex.Status, ekex.Intend, ekex.Message);
+                    logHelper.Error(this.GetType(), "", err);
+                    callback(err.Status, err.Intend, err.Message);
                 }
                 catch(Exception ex)
                 {
@@ -58,7 +58,7 @@ namespace FendaRio.Protocol
                     logHelper.Error(this.GetType(), "", ex);
                     // Any other failure is reported as status -1 and intend -4, with the exception
                     // as data.
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             });
             // Runs on a thread-pool thread, so the callback does not run on the UI thread.

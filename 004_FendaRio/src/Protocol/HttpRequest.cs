@@ -94,7 +94,7 @@ namespace FendaRio.Protocol
             {
                 // Post returns "" on any failure, which is reported to callers as a network
                 // exception.
-                throw new WelnetorException(-1, -2, "网络异常，请检查网络设置");
+                throw new WelnetorException(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_CONNECT_NETWORK, "网络异常，请检查网络设置");
             }
             return result;
         }
@@ -108,7 +108,7 @@ namespace FendaRio.Protocol
             string result = Common.Post(request, FendaRio.Protocol.Common.FUNCTION.POST, postData.ToString());
             if (result == "")
             {
-                throw new WelnetorException(-1, -2, "网络异常，请检查网络设置");
+                throw new WelnetorException(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_CONNECT_NETWORK, "网络异常，请检查网络设置");
             }
             return result;
         }
@@ -123,7 +123,7 @@ namespace FendaRio.Protocol
             string result = Common.Get(request, FendaRio.Protocol.Common.FUNCTION.GET);
             if (result == "")
             {
-                throw new WelnetorException(-1, -2, "网络异常，请检查网络设置");
+                throw new WelnetorException(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_CONNECT_NETWORK, "网络异常，请检查网络设置");
             }
             return result;
         }
@@ -138,7 +138,7 @@ namespace FendaRio.Protocol
             string result = Common.Get(request, FendaRio.Protocol.Common.FUNCTION.GET);
             if (result == "")
             {
-                throw new WelnetorException(-1, -2, "网络异常，请检查网络设置");
+                throw new WelnetorException(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_CONNECT_NETWORK, "网络异常，请检查网络设置");
             }
             return result;
         }

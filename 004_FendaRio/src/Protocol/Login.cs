@@ -88,7 +88,7 @@ namespace FendaRio.Protocol
                       logHelper.Error(this.GetType(), "", e);
                       // Any other error is reported as status -1 and intend -4, with the exception
                       // itself as the payload.
-                      callback(-1, -4, e);
+                      callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, e);
                   }
               });
                 asyncHandler.BeginInvoke(null, null);
@@ -112,9 +112,7 @@ namespace FendaRio.Protocol
                 IDictionary<string, JToken> data = (JObject)jobs_result["data"];
                 JToken intend_jt = data["intend"];
                 intend = int.Parse(intend_jt.ToString());
-                NormalError error = JsonConvert.DeserializeObject<NormalError>(request_result);
- 
-                return error;
+                return JsonConvert.DeserializeObject<NormalError>(request_result);
             }
             
             RetLogin ret_result = JsonConvert.DeserializeObject<RetLogin>(request_result);

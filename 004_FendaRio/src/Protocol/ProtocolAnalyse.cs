@@ -16,9 +16,9 @@ namespace FendaRio.Protocol
         /// EA课ID
         /// </summary>
         public string id { get => _id; set => _id = value; }
-        public ProtocolAnalyse(string __id)
+        public ProtocolAnalyse(string _id)
         {
-            id = __id;
+            id = _id;
         }
 
         public void SendAsync(RespondCallbackHandler callback)
@@ -32,7 +32,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl<ProtocolAnalyse>("/wisepc/index/ajanalye", this);
 
                     JObject obj = JObject.Parse(result);
-                    int status = ((JToken)obj).SelectToken("status").Value<int>();
+                    int status = obj.SelectToken("status").Value<int>();
                     int intend = 0;
                     // On status 1, data.intend must be numeric text. int.Parse throws otherwise,
                     // and that exception ends in the catch below.
@@ -55,7 +55,7 @@ namespace FendaRio.Protocol
                 {
                     Console.WriteLine(e.Message);
                     FendaRio.Common.logHelper.Error(this.GetType(), "", e);
-                    callback(-1, -4, e);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, e);
                 }
             });
             caller.BeginInvoke(null, null);

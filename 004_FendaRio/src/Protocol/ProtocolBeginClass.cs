@@ -36,7 +36,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl<ProtocolBeginClass>("/wisepc/index/ajbegin", this);
 
                     JObject obj = JObject.Parse(result);
-                    int status = ((JToken)obj).SelectToken("status").Value<int>();
+                    int status = obj.SelectToken("status").Value<int>();
                     int intend = 0;
                     // On status 1, data.intend must be numeric text. int.Parse throws otherwise,
                     // and the general catch then reports -1/-4.
@@ -55,12 +55,12 @@ namespace FendaRio.Protocol
                         callback(status, intend, data);
                     }
                 }
-                catch (WelnetorException ekex)
+                catch (WelnetorException err)
                 {
-                    logHelper.Error(this.GetType(), "", ekex);
+                    logHelper.Error(this.GetType(), "", err);
                     // A WelnetorException passes its own status and intend, with only its message
                     // string as data.
-                    callback(ekex.Status, ekex.Intend, ekex.Message);
+                    callback(err.Status, err.Intend, err.Message);
                 }
                 catch (Exception ex)
                 {
@@ -68,7 +68,7 @@ namespace FendaRio.Protocol
                     logHelper.Error(this.GetType(), "", ex);
                     // Other failures give status -1, intend -4 and the exception as data. Callers
                     // must check the type of data as well as the status.
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             });
             caller.BeginInvoke(null, null);
@@ -82,8 +82,7 @@ namespace FendaRio.Protocol
         public RetBeginClass Send(string url = "/wise/index/ajbegin")
         {
             string result = HttpRequest.PostUrl<ProtocolBeginClass>(url, this);
-            RetBeginClass data = JsonConvert.DeserializeObject<RetBeginClass>(result);
-            return data;
+            return JsonConvert.DeserializeObject<RetBeginClass>(result);
         }
 
     }

@@ -40,7 +40,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl<ProtocolChangePPTShowPage>(url, this);
 
                     JObject obj = JObject.Parse(result);
-                    int status = ((JToken)obj).SelectToken("status").Value<int>();
+                    int status = obj.SelectToken("status").Value<int>();
                     int intend = 0;
                     if (status == 1) //异常提示
                     {
@@ -53,8 +53,8 @@ namespace FendaRio.Protocol
                     }
                     else
                     {
-                        RetChangePPTShowPage data1 = JsonConvert.DeserializeObject<RetChangePPTShowPage>(result);
-                        callback(status, intend, data1);
+                        RetChangePPTShowPage data = JsonConvert.DeserializeObject<RetChangePPTShowPage>(result);
+                        callback(status, intend, data);
                     }
                     
                 }
@@ -62,7 +62,7 @@ namespace FendaRio.Protocol
                 {
                     Console.WriteLine(e.Message);
                     FendaRio.Common.logHelper.Error(this.GetType(), "", e);
-                    callback(-1, -4, e);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, e);
                 }
             });
             caller.BeginInvoke(null, null);
@@ -76,8 +76,7 @@ namespace FendaRio.Protocol
         public RetChangePPTShowPage Send(string url = "/wise/index/ajswitchppt")
         {
             string result = HttpRequest.PostUrl<ProtocolChangePPTShowPage>(url, this);
-            RetChangePPTShowPage data1 = JsonConvert.DeserializeObject<RetChangePPTShowPage>(result);
-            return data1;
+            return JsonConvert.DeserializeObject<RetChangePPTShowPage>(result);
         }
     }
 

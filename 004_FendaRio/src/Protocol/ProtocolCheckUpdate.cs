@@ -26,7 +26,7 @@ namespace FendaRio.Protocol
                     string result = PublicResHttpRequest.PostUrl<ProtocolCheckUpdate>("/comm/index/checkupdate", this);
 
                     JObject obj = JObject.Parse(result);
-                    int status = ((JToken)obj).SelectToken("status").Value<int>();
+                    int status = obj.SelectToken("status").Value<int>();
                     int intend = 0;
                     // Status 1 is reported as intend 100 with null data. Unlike the other
                     // requests, the error body is not parsed here.
@@ -40,16 +40,16 @@ namespace FendaRio.Protocol
                         callback(status, intend, data);
                     }
                 }
-                catch (WelnetorException ekex)
+                catch (WelnetorException err)
                 {
-                    logHelper.Error(this.GetType(), "", ekex);
-                    callback(ekex.Status, ekex.Intend, ekex.Message);
+                    logHelper.Error(this.GetType(), "", err);
+                    callback(err.Status, err.Intend, err.Message);
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
                     logHelper.Error(this.GetType(), "", ex);
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             });
             caller.BeginInvoke(null, null);

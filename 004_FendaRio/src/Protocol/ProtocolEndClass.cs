@@ -30,7 +30,7 @@ namespace FendaRio.Protocol
 
             // The request runs on a delegate started with BeginInvoke, so the callback fires on a
             // worker thread, not the UI thread.
-            DelegatePost die = new DelegatePost(() =>
+            DelegatePost del = new DelegatePost(() =>
             {
                 try
                 {
@@ -65,7 +65,7 @@ namespace FendaRio.Protocol
                 catch (WelnetorException exc)
                 {
                     // A network failure reopens the end-class prompt's OK button.
-                    if (exc.Intend == -2)
+                    if (exc.Intend == ErrorCode.ERROR_CANNOT_CONNECT_NETWORK)
                         GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new FendaRio.Common.CmdMessagePack(GetType(), null, "", exc.Message), "NETWORK_ERROR");
                     FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                    // For WelnetorException the callback gets the exception's own status and intend
@@ -78,11 +78,11 @@ namespace FendaRio.Protocol
                     FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
                     // -1 and -4 are the codes passed back for any other failure, with the
                     // exception object as the payload.
-                    callback(-1, -4, exc);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, exc);
                 }
             });
 
-            die.BeginInvoke(null, null);
+            del.BeginInvoke(null, null);
         }
         /// <summary>
         /// MVVM调用
@@ -92,8 +92,7 @@ namespace FendaRio.Protocol
         public RetEndClass Send(string url = "/wise/index/ajend")
         {
             string strResult = HttpRequest.PostUrl(url, this);
-            RetEndClass retMyClassDetail = JsonConvert.DeserializeObject<RetEndClass>(strResult);
-            return retMyClassDetail;
+            return JsonConvert.DeserializeObject<RetEndClass>(strResult);
         }
 
     }

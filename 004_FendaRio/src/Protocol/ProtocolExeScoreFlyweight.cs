@@ -45,7 +45,7 @@ namespace FendaRio.Protocol
             if (null == callback)
                 return;
 
-            DelegatePost die = new DelegatePost(() =>
+            DelegatePost del = new DelegatePost(() =>
             {               
                 try
                 {
@@ -72,8 +72,8 @@ namespace FendaRio.Protocol
                     }
                     else
                     {
-                        RetExamScore retQuestionSendPic = Newtonsoft.Json.JsonConvert.DeserializeObject<Protocol.RetExamScore>(proto_str);
-                        callback?.Invoke(status, nIntend, retQuestionSendPic);
+                        RetExamScore retExamScore = Newtonsoft.Json.JsonConvert.DeserializeObject<Protocol.RetExamScore>(proto_str);
+                        callback?.Invoke(status, nIntend, retExamScore);
                     }
                 }
                 catch (WelnetorException exc)
@@ -95,12 +95,12 @@ namespace FendaRio.Protocol
                 {
                    Console.WriteLine(exc.Message);
                     FendaRio.Common.logHelper.Error(this.GetType(), "", exc);
-                    callback?.Invoke(-1, -4, exc);
+                    callback?.Invoke(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, exc);
                 }
 
             });
 
-            die.BeginInvoke(null, null);
+            del.BeginInvoke(null, null);
         }
     }
 }

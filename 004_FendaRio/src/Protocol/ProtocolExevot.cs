@@ -24,8 +24,8 @@ namespace FendaRio.Protocol
         /// </summary>
         public override void OnSucceed( int status,int nIntend, string strResult, RespondCallbackHandler callback)
         {
-            RetExevot retSengWangKe = Newtonsoft.Json.JsonConvert.DeserializeObject<RetExevot>(strResult);
-            callback(status, nIntend, retSengWangKe);
+            RetExevot retExevot = Newtonsoft.Json.JsonConvert.DeserializeObject<RetExevot>(strResult);
+            callback(status, nIntend, retExevot);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace FendaRio.Protocol
         public void SendAsync(RespondCallbackHandler callback)
         {
             if (callback == null) return;
-            DelegatePost delegause = delegate
+            DelegatePost del = delegate
             {
                 try
                 {
@@ -66,14 +66,14 @@ namespace FendaRio.Protocol
                         JToken tmp = info["page"];
                         if (tmp.HasValues)
                         {
-                            RetPackageList ecl = Newtonsoft.Json.JsonConvert.DeserializeObject<RetPackageList>(ret, jsetting);
-                            callback(status, intend, ecl);
+                            RetPackageList packageList = Newtonsoft.Json.JsonConvert.DeserializeObject<RetPackageList>(ret, jsetting);
+                            callback(status, intend, packageList);
                         }
                         else
                         {
                             // -3 here signals an empty list and is the only place this value is
                             // set.
-                            callback(status, -3, null);
+                            callback(status, ErrorCode.ERROR_NO_DATA, null);
                         }
                     }
 
@@ -91,13 +91,13 @@ namespace FendaRio.Protocol
                     Console.WriteLine(ex.Message);
                     FendaRio.Common.logHelper.Error(this.GetType(), "", ex);
                     
-                    callback(-1, -1, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.INNER_ERROR, ex);
                 }
             };
 
             // The returned IAsyncResult is dropped and EndInvoke is never called; the method
             // returns at once without waiting for the request.
-            delegause.BeginInvoke(null, null);
+            del.BeginInvoke(null, null);
         }
 
 
@@ -111,8 +111,7 @@ namespace FendaRio.Protocol
         {
             string ret = HttpRequest.PostUrl<ProtocolGetClassPackageList>(url, this);
 
-            RetPackageList listPackage = Newtonsoft.Json.JsonConvert.DeserializeObject<RetPackageList>(ret);
-            return listPackage;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<RetPackageList>(ret);
         }
     }
 

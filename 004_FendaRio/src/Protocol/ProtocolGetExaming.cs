@@ -90,7 +90,7 @@ namespace FendaRio.Protocol
                     logHelper.Error(this.GetType(), "", e);
                     // The payload here is the exception object, not a response, so callers must
                     // check its type before casting.
-                    callback(-1, -4, e);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, e);
                 }
             }));
             del.BeginInvoke(null, null);
@@ -132,8 +132,8 @@ namespace FendaRio.Protocol
             {
                 Console.WriteLine(e.Message);
                 logHelper.Error(this.GetType(), "", e);
-                status = -1;
-                intend = -4; // 网络错误
+                status = ErrorCode.INNER_ERROR;
+                intend = ErrorCode.ERROR_CANNOT_DECODE_JSON; // 网络错误
             }
             return null;
         }

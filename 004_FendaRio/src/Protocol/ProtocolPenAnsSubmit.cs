@@ -144,7 +144,7 @@ namespace FendaRio.Protocol
                         CmdMessagePack cmd = new CmdMessagePack(this.GetType(), typeof(StuAnswerControl), "", ex.Message);
                         Messenger.Default.Send<CmdMessagePack>(cmd, "NETWORK_ERROR");
                     }
-                    else if (ex.Intend == 40000)
+                    else if (ex.Intend == ErrorCode.DATA_ERROR)
                     {//学生作答参数错误
                         logHelper.Info(this.GetType(), "ProtocolPenAnsSubmit_40000_数据返回错误", ex);
                     }
@@ -160,7 +160,7 @@ namespace FendaRio.Protocol
                     logHelper.Error(this.GetType(), "", ex);
                     // Every other failure, including JSON parse errors, gives the callback status
                     // -1, intend -4 and the exception object.
-                    callback.Invoke(-1, -4, ex);
+                    callback.Invoke(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             };
 

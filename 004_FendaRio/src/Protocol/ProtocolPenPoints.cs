@@ -82,15 +82,15 @@ namespace FendaRio.Protocol
                             // point upload blocks them until it finishes.
                             source = HttpRequest.PostUrl<ProtocolPenPoints>("/wisepc/index/submitpointdata", this);
                         }
-                        JObject obj2 = JObject.Parse(source);
-                        int status = obj2.SelectToken("status").Value<int>();
+                        JObject jsonObject = JObject.Parse(source);
+                        int status = jsonObject.SelectToken("status").Value<int>();
                         int intend = 0;
                         if (status == 1)
                         {
-                            JToken token3 = ((JObject) obj2["data"])["intend"];
-                            intend = int.Parse(token3.ToString());
-                            NormalError error2 = JsonConvert.DeserializeObject<NormalError>(source);
-                            callback(status, intend, error2);
+                            JToken intendToken = ((JObject) jsonObject["data"])["intend"];
+                            intend = int.Parse(intendToken.ToString());
+                            NormalError normalError = JsonConvert.DeserializeObject<NormalError>(source);
+                            callback(status, intend, normalError);
                         }
                         else
                         {
@@ -104,13 +104,13 @@ namespace FendaRio.Protocol
                         logHelper.Error(this.GetType(), "", exception);
                         callback(exception.Status, exception.Intend, exception.Message);
                     }
-                    catch (Exception exception2)
+                    catch (Exception exception)
                     {
-                        Console.WriteLine(exception2.Message);
-                        logHelper.Error(this.GetType(), "", exception2);
+                        Console.WriteLine(exception.Message);
+                        logHelper.Error(this.GetType(), "", exception);
                         // Parse failures and other unexpected errors give -1, -4 and the
                         // exception.
-                        callback(-1, -4, exception2);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, exception);
                     }
                 }).BeginInvoke(null, null);
             }

@@ -110,7 +110,7 @@ namespace FendaRio.Protocol
                         // Every failure (network, JSON parsing, a missing "status", "data",
                         // "intend" or "biz" token, or a bad intend value) reaches the callback as
                         // status -1 and intends -1, with the exception as the payload.
-                        callback(-1, -1, ex);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.INNER_ERROR, ex);
                     }
                  
                 });
@@ -195,11 +195,9 @@ namespace FendaRio.Protocol
             //"{\"1\":\"1. de  2.5*[很长][很长]][很长]][很长]][很长]][很长]]\"}";
             public string AnsPackCoverter(string strAnswer)
             {
-                string jsonString = JsonConvert.SerializeObject(new Dictionary<string, string>() {
+                return JsonConvert.SerializeObject(new Dictionary<string, string>() {
                     { this.data.id, strAnswer },
                 });
-
-                return jsonString;
             }
         }
 
@@ -237,9 +235,7 @@ namespace FendaRio.Protocol
                 // The device expects a one-element array around the choice object, not the object
                 // itself.
                 var list = new List<WelnetorChoice>() { Result };                
-                string jsonString = JsonConvert.SerializeObject(list);
-
-                return jsonString;
+                return JsonConvert.SerializeObject(list);
             }
 
             //填空题
@@ -296,9 +292,7 @@ namespace FendaRio.Protocol
                         dic.Add(item.id, ansList);
                 }
 
-                string jsonString = JsonConvert.SerializeObject(dic);
-
-                return jsonString;
+                return JsonConvert.SerializeObject(dic);
             }
 
             public class Data
@@ -464,9 +458,7 @@ namespace FendaRio.Protocol
                 result.id = data.id;
                 List<string> myAnswer = CommonConvert.SpecialConvertStringToList(retResult);  //我的答案
                 result.ans.AddRange(myAnswer);
-                string jsonString = JsonConvert.SerializeObject(result);
-
-                return jsonString;
+                return JsonConvert.SerializeObject(result);
             }
 
             //自定义多选返回数据封装
@@ -479,21 +471,18 @@ namespace FendaRio.Protocol
 
                 foreach (string item in myAnswer)
                 {
-                    List<string> item2 = new List<string>();
-                    List<char> lists = item.ToList();
-                    foreach (char ch in lists)
+                    List<string> options = new List<string>();
+                    foreach (char ch in item.ToList())
                     {
                         // char.IsLetterOrDigit also accepts non-Latin letters and digits, and
                         // multi-character option labels are split apart.
                         if (char.IsLetterOrDigit(ch))//是否是字母或数字
-                            item2.Add(ch.ToString());
+                            options.Add(ch.ToString());
                     }
-                    result.ans.Add(item2);
+                    result.ans.Add(options);
                 }
 
-                string jsonString = JsonConvert.SerializeObject(result);
-
-                return jsonString;
+                return JsonConvert.SerializeObject(result);
             }
 
             public class WelnetorDIYChoice
@@ -579,9 +568,7 @@ namespace FendaRio.Protocol
             {
                 // The collection initializer sets text and photo on the item created in the
                 // constructor; photo is always sent as an empty string.
-                string jsonString = JsonConvert.SerializeObject(new WelnetorDIY_ANS() { biz = this.data.biz, id = this.data.id, ans = { photo = "", text = studentAns } });
-                 
-                return jsonString;
+                return JsonConvert.SerializeObject(new WelnetorDIY_ANS() { biz = this.data.biz, id = this.data.id, ans = { photo = "", text = studentAns } });
             }
 
             public class WelnetorDIY_ANS
@@ -637,9 +624,7 @@ namespace FendaRio.Protocol
                         dic.Add(item.id, new List<string>() { "" });
                 }
 
-                string jsonString = JsonConvert.SerializeObject(dic);
-
-                return jsonString;
+                return JsonConvert.SerializeObject(dic);
             }
 
             public class Data

@@ -57,7 +57,7 @@ namespace FendaRio.Protocol
                         // the "CmdFromContainer" channel, and the end-class prompt, through
                         // "NETWORK_ERROR". This happens before the callback runs, and only on the
                         // async path.
-                        if (ex.Intend == -2)
+                        if (ex.Intend == ErrorCode.ERROR_CANNOT_CONNECT_NETWORK)
                         {
                             CmdMessagePack cmsg = new CmdMessagePack(GetType(), typeof(WindowCourse), "", "PullFail");
                             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(cmsg, "CmdFromContainer");
@@ -70,7 +70,7 @@ namespace FendaRio.Protocol
                     {
                         Console.WriteLine(ex.Message);
                         logHelper.Error(GetType(), "", ex);
-                        callback(-1, -4, ex);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                     }
                 };
                 post.BeginInvoke(null, null);
@@ -94,16 +94,13 @@ namespace FendaRio.Protocol
                     var dataObject = (JObject)o["data"];
                     // 取回来的为字符串类型
                     var intendObject = dataObject["intend"];
-                    int myintend = int.Parse(intendObject.ToString());
-                    intend = myintend;
+                    intend = int.Parse(intendObject.ToString());
 
-                    NormalError normalError = JsonConvert.DeserializeObject<NormalError>(s);
-                    return normalError;
+                    return JsonConvert.DeserializeObject<NormalError>(s);
                 }
                 else
                 {
-                    RetPullSubject ret = JsonConvert.DeserializeObject<RetPullSubject>(s);
-                    return ret;
+                    return JsonConvert.DeserializeObject<RetPullSubject>(s);
                 }
             }
             catch (WelnetorException ex)
@@ -119,8 +116,8 @@ namespace FendaRio.Protocol
             {
                 Console.WriteLine(ex.Message);
                 logHelper.Error(GetType(), "", ex);
-                status = -1;
-                intend = -4;
+                status = ErrorCode.INNER_ERROR;
+                intend = ErrorCode.ERROR_CANNOT_DECODE_JSON;
                 return null;
             }
         }

@@ -67,7 +67,7 @@ namespace FendaRio.Protocol
                     {
                         Console.WriteLine(ex.Message);
                         logHelper.Error(GetType(), "", ex);
-                        callback(-1, -4, ex);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                     }
                 };
                 post.BeginInvoke(null, null);
@@ -137,7 +137,7 @@ namespace FendaRio.Protocol
                         logHelper.Error(GetType(), "", ex);
                         // Unlike the other requests, this one reports -1, -1 on an unexpected
                         // exception, so callers can't treat -4 as the only general-failure intend.
-                        callback(-1, -1, ex);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.INNER_ERROR, ex);
                     }
                 };
                 post.BeginInvoke(null, null);

@@ -62,7 +62,7 @@ namespace FendaRio.Protocol
                     {
                         Console.WriteLine(ex.Message);
                         logHelper.Error(GetType(), "", ex);
-                        callback(-1, -4, ex);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                     }
                 };
                 post.BeginInvoke(null, null);

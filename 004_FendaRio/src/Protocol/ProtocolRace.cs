@@ -112,7 +112,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl("/wisepc/index/race", this);
 
                     JObject jsonObject = JObject.Parse(result);
-                    int status = ((JToken)jsonObject.SelectToken("status")).Value<int>();
+                    int status = jsonObject.SelectToken("status").Value<int>();
                     int intend = 0;
 
                     // Status 1 is read as an error reply: data.intend supplies the intend code and
@@ -124,8 +124,8 @@ namespace FendaRio.Protocol
                         JToken intendToken = resultdata["intend"];
                         intend = int.Parse(intendToken.ToString());
 
-                        NormalError houseJson = JsonConvert.DeserializeObject<NormalError>(result);
-                        callback(status, intend, houseJson);
+                        NormalError normalError = JsonConvert.DeserializeObject<NormalError>(result);
+                        callback(status, intend, normalError);
                     }
                     else
                     {

@@ -79,7 +79,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl("/wisepc/index/getraceres", this);
 
                     JObject jsonObject = JObject.Parse(result);
-                    int status = ((JToken)jsonObject.SelectToken("status")).Value<int>();
+                    int status = jsonObject.SelectToken("status").Value<int>();
                     int intend = 0;
 
                     // Status 1 goes down the NormalError path with intend taken from data.intend;
@@ -90,8 +90,8 @@ namespace FendaRio.Protocol
                         JToken intendToken = resultdata["intend"];
                         intend = int.Parse(intendToken.ToString());
 
-                        NormalError houseJson = JsonConvert.DeserializeObject<NormalError>(result);
-                        callback(status, intend, houseJson);
+                        NormalError normalError = JsonConvert.DeserializeObject<NormalError>(result);
+                        callback(status, intend, normalError);
                     }
                     else
                     {

@@ -86,7 +86,7 @@ namespace FendaRio.Protocol
                 {
                     Console.WriteLine(e.Message);
                     logHelper.Error(this.GetType(), "", e);
-                    callback(-1, -4, e);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, e);
                 }
             }));
             del.BeginInvoke(null, null);

@@ -95,7 +95,7 @@ namespace FendaRio.Protocol
                     string result = HttpRequest.PostUrl("/wisepc/index/lottery", this);
 
                     JObject jsonObject = JObject.Parse(result);
-                    int status = ((JToken)jsonObject.SelectToken("status")).Value<int>();
+                    int status = jsonObject.SelectToken("status").Value<int>();
                     int intend = 0;
 
                     // Status 1 is handled as an error: data.intend becomes intend and the body a
@@ -106,8 +106,8 @@ namespace FendaRio.Protocol
                         JToken intendToken = resultdata["intend"];
                         intend = int.Parse(intendToken.ToString());
 
-                        NormalError houseJson = JsonConvert.DeserializeObject<NormalError>(result);
-                        callback(status, intend, houseJson);
+                        NormalError normalError = JsonConvert.DeserializeObject<NormalError>(result);
+                        callback(status, intend, normalError);
                     }
                     else
                     {

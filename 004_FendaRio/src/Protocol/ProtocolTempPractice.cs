@@ -132,7 +132,7 @@ namespace FendaRio.Protocol
                     {
                         // Intend -2 additionally tells the course window, via the
                         // "CmdFromContainer" channel, that publishing failed.
-                        if (errorResponse.Intend == -2)
+                        if (errorResponse.Intend == ErrorCode.ERROR_CANNOT_CONNECT_NETWORK)
                         {
                             CmdMessagePack cmdPack = new CmdMessagePack(this.GetType(), typeof(WindowCourse), "",
                                 "PublishFail");
@@ -148,7 +148,7 @@ namespace FendaRio.Protocol
                         logHelper.Error(this.GetType(), "", ex);
                         // Any other failure, including malformed JSON, is reported as status -1,
                         // intend -4, with the exception itself as the payload.
-                        callback(-1, -4, ex);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                     }
                 };
                 // Runs the post on a thread-pool thread, so the callback also runs off the UI

@@ -61,7 +61,7 @@ namespace FendaRio.Protocol
                     };
 
                     JObject obj = JObject.Parse(result);
-                    int status = ((JToken)obj).SelectToken("status").Value<int>();
+                    int status = obj.SelectToken("status").Value<int>();
                     int intend = 0;
                     // On status 1, data.intend is parsed first and passed to the callback together
                     // with the NormalError.
@@ -80,10 +80,10 @@ namespace FendaRio.Protocol
                         callback(status, intend, data);
                     }
                 }
-                catch (WelnetorException ekex)
+                catch (WelnetorException err)
                 {
-                    logHelper.Error(this.GetType(), "", ekex);
-                    callback(ekex.Status, ekex.Intend, ekex.Message);
+                    logHelper.Error(this.GetType(), "", err);
+                    callback(err.Status, err.Intend, err.Message);
                 }
                 catch (Exception ex)
                 {
@@ -91,7 +91,7 @@ namespace FendaRio.Protocol
                     logHelper.Error(this.GetType(), "", ex);
                     // Any other failure is reported as status -1 and intend -4, with the exception
                     // object itself as data.
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             });
             // BeginInvoke runs the post on a thread-pool thread, so the callback also runs there

@@ -34,7 +34,7 @@ namespace FendaRio.Protocol
             string result = Common.Post(request, Common.FUNCTION.POST, urlParam.ToString());
             if (result == "")
             {
-                throw new WelnetorException(-1, -2, "网络异常，请检查网络设置");
+                throw new WelnetorException(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_CONNECT_NETWORK, "网络异常，请检查网络设置");
             }
             return result;
         }

@@ -42,7 +42,7 @@ namespace FendaRio.Protocol
                 {
                     string result = HttpRequest.PostUrl(url, obj);
                     JObject jsonObject = JObject.Parse(result);
-                    int status = ((JToken)jsonObject.SelectToken("status")).Value<int>();
+                    int status = jsonObject.SelectToken("status").Value<int>();
                     int intend = 0;
 
                     // Status 1 takes the NormalError path; intend comes from data.intend.
@@ -52,8 +52,8 @@ namespace FendaRio.Protocol
                         JToken intendToken = resultdata["intend"];
                         intend = int.Parse(intendToken.ToString());
 
-                        NormalError houseJson = JsonConvert.DeserializeObject<NormalError>(result);
-                        callback(status, intend, houseJson);
+                        NormalError normalError = JsonConvert.DeserializeObject<NormalError>(result);
+                        callback(status, intend, normalError);
                     }
                     else
                         OnSucceed(status, intend, result, callback);

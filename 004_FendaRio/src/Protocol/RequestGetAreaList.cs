@@ -29,7 +29,7 @@ namespace FendaRio.Protocol
                 {
                     string json = HttpRequest.PostUrl<RequestGetAreaList>("/wisepc/area/getarealist", this);
                     Newtonsoft.Json.Linq.JObject ajson = Newtonsoft.Json.Linq.JObject.Parse(json);
-                    int status = (Int32)ajson.SelectToken("status").Value<Int32>();
+                    int status = ajson.SelectToken("status").Value<Int32>();
                     int intend = 0;
                     // Status 1 is handled as an error result: its data.intend value is passed on
                     // with a NormalError body, and any other status is parsed as the area list.
@@ -58,7 +58,7 @@ namespace FendaRio.Protocol
                     logHelper.Error(this.GetType(), "", ex);
                     // -1/-4 marks a local failure such as a JSON parse error, unlike the -1/-2
                     // network error raised by HttpRequest.
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             };
 
@@ -71,8 +71,7 @@ namespace FendaRio.Protocol
         public RetGetAreaList Send(string url = "/wise/area/getarealist")
         {
             string json = HttpRequest.PostUrl<RequestGetAreaList>(url, this);
-            RetGetAreaList ajson = JsonConvert.DeserializeObject<RetGetAreaList>(json);
-            return ajson;
+            return JsonConvert.DeserializeObject<RetGetAreaList>(json);
         }
     }
 }

@@ -75,7 +75,7 @@ namespace FendaRio.Protocol
                 {
                     string json = HttpRequest.PostUrl<RequestGetLocalBorough>("/wisepc/area/getlocalborough", this);
                     Newtonsoft.Json.Linq.JObject ajson = Newtonsoft.Json.Linq.JObject.Parse(json);
-                    int status = (Int32)ajson.SelectToken("status").Value<Int32>();
+                    int status = ajson.SelectToken("status").Value<Int32>();
                     int intend = 0;
                     // Status 1 is handled as an error carrying data.intend; any other status is
                     // parsed as the county list.
@@ -106,7 +106,7 @@ namespace FendaRio.Protocol
                 {
                     Console.WriteLine(ex.Message);
                     logHelper.Error(this.GetType(), "", ex);
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             };
 
@@ -117,8 +117,7 @@ namespace FendaRio.Protocol
         public RetBorough Send(string url = "/wise/area/getlocalborough")
         {
             string json = HttpRequest.PostUrl<RequestGetLocalBorough>(url, this);
-            RetBorough ajson = JsonConvert.DeserializeObject<RetBorough>(json);
-            return ajson;
+            return JsonConvert.DeserializeObject<RetBorough>(json);
         }
     }
 }

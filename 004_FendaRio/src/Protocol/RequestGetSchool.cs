@@ -42,7 +42,7 @@ namespace FendaRio.Protocol
                 {
                     string json = HttpRequest.PostUrl<RequestGetSchool>("/wisepc/area/scgetschool", this);
                     Newtonsoft.Json.Linq.JObject ajson = Newtonsoft.Json.Linq.JObject.Parse(json);
-                    int status = (Int32)ajson.SelectToken("status").Value<Int32>();
+                    int status = ajson.SelectToken("status").Value<Int32>();
                     int intend = 0;
                     // Status 1 is handled as an error case with data.intend; any other status is
                     // parsed as a school list.
@@ -70,7 +70,7 @@ namespace FendaRio.Protocol
                     Console.WriteLine(ex.Message);
                     logHelper.Error(this.GetType(), "", ex);
                     // -4 marks a local failure, usually unparsable JSON.
-                    callback(-1, -4, ex);
+                    callback(ErrorCode.INNER_ERROR, ErrorCode.ERROR_CANNOT_DECODE_JSON, ex);
                 }
             };
 
@@ -81,8 +81,7 @@ namespace FendaRio.Protocol
         public RetSchools2 Send(string url = "/wise/area/scgetschool")
         {
             string json = HttpRequest.PostUrl<RequestGetSchool>(url, this);
-            RetSchools2 ajson = JsonConvert.DeserializeObject<RetSchools2>(json);
-            return ajson;
+            return JsonConvert.DeserializeObject<RetSchools2>(json);
         }
     }
 }

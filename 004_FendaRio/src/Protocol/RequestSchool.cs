@@ -119,7 +119,7 @@ namespace FendaRio.Protocol
                     {
                         Console.WriteLine(e.Message);
                         logHelper.Error(this.GetType(), "", e);
-                        callback(-1, -1, e);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.INNER_ERROR, e);
                     }
 
                 });
@@ -134,8 +134,7 @@ namespace FendaRio.Protocol
         public RetSchools Send(string url = "/wise/area/searchschool")
         {
             string request_result = HttpRequest.PostUrl<RequestSearchSchool>(url, this);
-            RetSchools ret_result = JsonConvert.DeserializeObject<RetSchools>(request_result);
-            return ret_result;
+            return JsonConvert.DeserializeObject<RetSchools>(request_result);
         }
     }
 

@@ -51,7 +51,7 @@ namespace FendaRio.Protocol
                     {
                         Console.WriteLine(e.Message);
                         logHelper.Error(this.GetType(), "", e);
-                        callback(-1, -1, e);
+                        callback(ErrorCode.INNER_ERROR, ErrorCode.INNER_ERROR, e);
                     }
 
                 });
@@ -69,8 +69,7 @@ namespace FendaRio.Protocol
             try
             {
                 string request_result = HttpRequest.PostUrl<UserInfo>("/wisepc/user/getuserinfo", this);
-                RetUserInfo ret_result = JsonConvert.DeserializeObject<RetUserInfo>(request_result);
-                return ret_result;
+                return JsonConvert.DeserializeObject<RetUserInfo>(request_result);
             }
             catch (Exception e)
             {

@@ -171,7 +171,7 @@ namespace FendaRio.Protocol.H5
             if (param != null)
                 SendAsyncBase(callback, "/wisepc/url/getpage",param);
             else
-                throw new WelnetorException(-1, -3, "param = null");
+                throw new WelnetorException(ErrorCode.INNER_ERROR, ErrorCode.ERROR_NO_DATA, "param = null");
         }
 
         /// <summary>
