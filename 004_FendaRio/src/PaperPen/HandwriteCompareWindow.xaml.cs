@@ -192,7 +192,6 @@ namespace FendaRio.PaperPen
                     dManipulationOrigin_y = totalY / deviceCount;
                 }
             }      
-            Canvas theCanvas = e.OriginalSource as Canvas;
             // dActualHeight tracks the content height as the uniform pinch factor is applied. Its
             // ratio to the window height is the displayed zoom. For example, 1620 / 1080 gives
             // 1.5, which is shown as 150.
@@ -304,7 +303,7 @@ namespace FendaRio.PaperPen
                 bigcanvas.Cursor = Cursors.Hand;
                 // As with the mouse, the touch point is taken in the moving bigcanvas, so
                 // previousTouchPoint stays the grabbed spot.
-                Point currentMousePoint = e.GetTouchPoint(bigcanvas).Position;
+                Point currentTouchPoint = e.GetTouchPoint(bigcanvas).Position;
                 POINT lpPoint = new POINT(0, 0);
                 if (GetCursorPos(out lpPoint))
                 {
@@ -318,20 +317,20 @@ namespace FendaRio.PaperPen
                     {
                         if (Y >= dDistanceSmall && (dDeviceHeith - Y) >= dDistanceSmall)
                         {
-                            tlt.Y = tlt.Y + (currentMousePoint.Y - previousTouchPoint.Y);
+                            tlt.Y = tlt.Y + (currentTouchPoint.Y - previousTouchPoint.Y);
                         }
                     }
                     else if (Y < dDistanceSmall || (dDeviceHeith - Y) < dDistanceSmall)
                     {
                         if (X >= dDistance && (dDeviceWidth - X) >= dDistance)
                         {
-                            tlt.X = tlt.X + (currentMousePoint.X - previousTouchPoint.X);
+                            tlt.X = tlt.X + (currentTouchPoint.X - previousTouchPoint.X);
                         }
                     }
                     else
                     {
-                        tlt.X = tlt.X + (currentMousePoint.X - previousTouchPoint.X);
-                        tlt.Y = tlt.Y + (currentMousePoint.Y - previousTouchPoint.Y);
+                        tlt.X = tlt.X + (currentTouchPoint.X - previousTouchPoint.X);
+                        tlt.Y = tlt.Y + (currentTouchPoint.Y - previousTouchPoint.Y);
                     }
                 }
             }
@@ -405,12 +404,10 @@ namespace FendaRio.PaperPen
                 // Takes the window's own Visibility value, which is Visible once the window is
                 // shown.
                 twogrid.Visibility = Visibility;
-                CompareControl con1 = two1;
                 // Each answer control receives the scaled cell height and width together with its
                 // item, in list order.
-                con1.SetParam(tworow.Height.Value, twocol.Width.Value, InfoList[0]);
-                CompareControl con2 = two2;
-                con2.SetParam(tworow.Height.Value, twocol.Width.Value, InfoList[1]);
+                two1.SetParam(tworow.Height.Value, twocol.Width.Value, InfoList[0]);
+                two2.SetParam(tworow.Height.Value, twocol.Width.Value, InfoList[1]);
             }
             else if (iCount == 3)
             {
@@ -422,12 +419,9 @@ namespace FendaRio.PaperPen
                 threegrid.Width = threecol.Width.Value * 3 + threesplit.Width.Value * 2;
                 centerGrid.Width = new GridLength(threegrid.Width);
                 threegrid.Visibility = Visibility;
-                CompareControl con1 = three1;
-                con1.SetParam(threerow.Height.Value, threecol.Width.Value, InfoList[0]);
-                CompareControl con2 = three2;
-                con2.SetParam(threerow.Height.Value, threecol.Width.Value, InfoList[1]);
-                CompareControl con3 = three3;
-                con3.SetParam(threerow.Height.Value, threecol.Width.Value, InfoList[2]);
+                three1.SetParam(threerow.Height.Value, threecol.Width.Value, InfoList[0]);
+                three2.SetParam(threerow.Height.Value, threecol.Width.Value, InfoList[1]);
+                three3.SetParam(threerow.Height.Value, threecol.Width.Value, InfoList[2]);
             }
             else if (iCount == 4)
             {
@@ -439,14 +433,10 @@ namespace FendaRio.PaperPen
                 fourgrid.Width = fourcol.Width.Value * 4 + foursplit.Width.Value * 3;
                 centerGrid.Width = new GridLength(fourgrid.Width);
                 fourgrid.Visibility = Visibility;
-                CompareControl con1 = four1;
-                con1.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[0]);
-                CompareControl con2 = four2;
-                con2.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[1]);
-                CompareControl con3 = four3;
-                con3.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[2]);
-                CompareControl con4 = four4;
-                con4.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[3]);
+                four1.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[0]);
+                four2.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[1]);
+                four3.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[2]);
+                four4.SetParam(fourrow.Height.Value, fourcol.Width.Value, InfoList[3]);
             }
         }
         private void Window_Closed(object sender, EventArgs e)

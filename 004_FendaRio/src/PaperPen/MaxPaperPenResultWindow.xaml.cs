@@ -287,15 +287,15 @@ namespace FendaRio.PaperPen
             }
             var control = App.GetStuAnswerControl(Model);
             //检查是否有父控件
-            if (VisualTreeHelper.GetParent((control as FrameworkElement)) is Panel GridParent)
-                GridParent.Children.Remove((control as FrameworkElement));
+            if (VisualTreeHelper.GetParent(control) is Panel GridParent)
+                GridParent.Children.Remove(control);
             control.Init(this);
             FrameworkElement element = control as FrameworkElement;
             {
                 StuAnswerControl newCtrl = element as StuAnswerControl;
                 newCtrl.SetBrowserPage(ppt, pptError, Model.Status);
                 grid.Children.Add(element);
-                (control as StuAnswerControl).ShowStudentAns(100);
+                control.ShowStudentAns(100);
                 element.HorizontalAlignment = HorizontalAlignment.Center;
                 element.VerticalAlignment = VerticalAlignment.Center;
                 grid.RegisterName("subcontainer", newCtrl);

@@ -359,11 +359,11 @@ namespace FendaRio.PaperPen
                 {
                     // One clickable row per free pad. The "手写板：" prefix is four characters, and
                     // mapping_MouseLeftButtonDown strips exactly those four to get the mac back.
-                    foreach (String t1 in mappingManager.unMappingMacList)
+                    foreach (String mac in mappingManager.unMappingMacList)
                     {
                         TextBlock t = new TextBlock()
                         {
-                            Text = "手写板：" + t1,
+                            Text = "手写板：" + mac,
                             Cursor = Cursors.Hand,
                             Foreground = new SolidColorBrush(Color.FromRgb(255, 255, 255)),
                             Padding = new Thickness(40, 10, 50, 10),
@@ -380,30 +380,30 @@ namespace FendaRio.PaperPen
                 // Picker height is 42 per row plus 20, capped at 188 once there are more than four
                 // rows. For example, 3 rows give 146, and 6 rows give 188.
                 int c = w.padId.Children.Count;
-                double all = c > 4 ? 188 : c * 42 + 20;
+                double pickerHeight = c > 4 ? 188 : c * 42 + 20;
 
                 // The position relative to the scroll viewer decides whether there is room below
                 // the button. The position relative to the panel sets the margin, because the
                 // panel scrolls with the content.
                 Point relativePoint = text.TranslatePoint(new Point(0, 0), noMatchStudent);
-                Point relativePoint1 = text.TranslatePoint(new Point(0, 0), nomacthPanel);
+                Point panelPoint = text.TranslatePoint(new Point(0, 0), nomacthPanel);
 
                 nomacthPanel.Children.Add(w);
 
                 // 530 is the height of the list area. If more than the picker height is left below
                 // the button, the picker opens below it with the top pointer. Otherwise it opens
                 // above, offset by the picker height minus 10, with the bottom pointer.
-                if (530 - relativePoint.Y > all)
+                if (530 - relativePoint.Y > pickerHeight)
                 {
                     w.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-                    w.Margin = new System.Windows.Thickness(0, relativePoint1.Y + 22, 75, 0);
+                    w.Margin = new System.Windows.Thickness(0, panelPoint.Y + 22, 75, 0);
                     w.bottomIndex.Visibility = Visibility.Collapsed;
                     w.topIndex.Visibility = Visibility.Visible;
                 }
                 else
                 {
                     w.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-                    w.Margin = new System.Windows.Thickness(0, relativePoint1.Y - all + 10, 75, 0);
+                    w.Margin = new System.Windows.Thickness(0, panelPoint.Y - pickerHeight + 10, 75, 0);
                     w.bottomIndex.Visibility = Visibility.Visible;
                     w.topIndex.Visibility = Visibility.Collapsed;
                 }
@@ -573,8 +573,8 @@ namespace FendaRio.PaperPen
 
                 // Tells StuAnswerControl to refresh for this student through the MVVM Light
                 // messenger, on the "NOTIFYUPDATELIST" token.
-                CmdMessagePack cmdPack1 = new CmdMessagePack(GetType(), typeof(StuAnswerControl),tempInfoAdd.uid,null);
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(cmdPack1, "NOTIFYUPDATELIST");
+                CmdMessagePack cmdPack = new CmdMessagePack(GetType(), typeof(StuAnswerControl),tempInfoAdd.uid,null);
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(cmdPack, "NOTIFYUPDATELIST");
             }
             else
             {
@@ -605,8 +605,8 @@ namespace FendaRio.PaperPen
         /// </summary>
         private void AddIndex(StackPanel s, string index)
         {
-            StackPanel tf = new StackPanel { Width = 480 };
-            TextBlock g = new TextBlock
+            StackPanel groupPanel = new StackPanel { Width = 480 };
+            TextBlock header = new TextBlock
             {
                 Background = new SolidColorBrush(Color.FromRgb(241, 241, 241)),
                 FontFamily = new FontFamily("微软雅黑"),
@@ -617,8 +617,8 @@ namespace FendaRio.PaperPen
                 Height = 16,
                 Width = 480
             };
-            tf.Children.Add(g);
-            s.Children.Add(tf);
+            groupPanel.Children.Add(header);
+            s.Children.Add(groupPanel);
         }
 
         /// <summary>
@@ -660,9 +660,9 @@ namespace FendaRio.PaperPen
         /// </summary>
         private bool IsOverNmae(mappingInfo name)
         {
-            bool isNull = false;
+            bool isOver = false;
             if (mapStatus == null)
-                return isNull;
+                return isOver;
             List<mappingInfo> list = new List<mappingInfo>(mapStatus.Values);
             int len = list.Count;
             for (int i = 0; i < len; i++)
@@ -671,11 +671,11 @@ namespace FendaRio.PaperPen
                 if (name.uid != d.uid)
                     if (name.username == d.username)
                     {
-                        isNull = true;
+                        isOver = true;
                         break;
                     }
             }
-            return isNull;
+            return isOver;
         }
 
         /// <summary>
@@ -695,9 +695,8 @@ namespace FendaRio.PaperPen
                     noStudent.Visibility = Visibility.Visible;
                     return;
                 }
-                foreach (mappingInfo item in onlineList)
+                foreach (mappingInfo stuInfo in onlineList)
                 {
-                    mappingInfo stuInfo = item;
                     // Group slot is the first character of index minus 'A' (65), so "C" gives 2. A
                     // username whose first character is neither a CJK ideograph nor a Latin letter
                     // goes to "#" at 26. Any other value outside 0 to 26 would fail the Children
@@ -756,9 +755,8 @@ namespace FendaRio.PaperPen
                     noStudent.Visibility = Visibility.Visible;
                     return;
                 }
-                foreach (mappingInfo item in offlineList)
+                foreach (mappingInfo stuInfo in offlineList)
                 {
-                    mappingInfo stuInfo = item;
                     int index = stuInfo.index[0] - 65; //处理索引从A开始，非英文都是#的情况
                     if (!Regex.IsMatch(stuInfo.username[0].ToString(), @"[\u4e00-\u9fa5]|[a-zA-Z]"))
                         index = 26;
@@ -802,9 +800,8 @@ namespace FendaRio.PaperPen
                     noStudent.Visibility = Visibility.Visible;
                     return;
                 }
-                foreach (mappingInfo item in nomatchList)
+                foreach (mappingInfo stuInfo in nomatchList)
                 {
-                    mappingInfo stuInfo = item;
                     int index = stuInfo.index[0] - 65; //处理索引从A开始，非英文都是#的情况
                     if (!Regex.IsMatch(stuInfo.username[0].ToString(), @"[\u4e00-\u9fa5]|[a-zA-Z]"))
                         index = 26;
@@ -964,9 +961,8 @@ namespace FendaRio.PaperPen
 
             // Offline students are only moved between lists; their mac does not go back into the
             // free list here.
-            foreach (mappingInfo tmpInfo in offlineList)
+            foreach (mappingInfo d in offlineList)
             {
-                mappingInfo d = tmpInfo;
                 if (d.uid == tempInfo.uid)
                 {
                     offlineList.Remove(d);
@@ -978,9 +974,8 @@ namespace FendaRio.PaperPen
 
             // Only a pad that was online returns to the free list and is renamed "未匹配". Each loop
             // breaks right after Remove, which keeps the foreach valid.
-            foreach (mappingInfo tmpInfo in onlineList)
+            foreach (mappingInfo d in onlineList)
             {
-                mappingInfo d = tmpInfo;
                 if (d.uid == tempInfo.uid)
                 {
                     onlineList.Remove(d);
@@ -1020,8 +1015,8 @@ namespace FendaRio.PaperPen
         private void DoReward(object sender, RoutedEventArgs e)
         {
             UInt64 now = Tool.GetMilliSecondTimeStamp();
-            UInt64 nRet = now - nLastTime;
-            if (nRet > 800)
+            UInt64 span = now - nLastTime;
+            if (span > 800)
             {
                 nLastTime = now;
                 
@@ -1202,7 +1197,7 @@ namespace FendaRio.PaperPen
         //===============================统一瓦滚动底部事件=========================
         public bool IsVerticalScrollBarAtButtom(ScrollViewer s)
         {
-            bool flag = false;
+            bool isAtBottom = false;
             double offset = s.VerticalOffset;
             double viewport = s.ViewportHeight;
             double extent = s.ExtentHeight;
@@ -1210,26 +1205,26 @@ namespace FendaRio.PaperPen
             {
                 if (offset + viewport == extent)
                 {
-                    flag = true;
+                    isAtBottom = true;
                 }
                 else
                 {
-                    flag = false;
+                    isAtBottom = false;
                 }
             }
             else
             {
-                flag = false;
+                isAtBottom = false;
             }
             if (s.VerticalScrollBarVisibility == ScrollBarVisibility.Disabled)
             {
-                flag = true;
+                isAtBottom = true;
             }
             if (s.VerticalScrollBarVisibility == ScrollBarVisibility.Hidden)
             {
-                flag = true;
+                isAtBottom = true;
             }
-            return flag;
+            return isAtBottom;
         }
 
         /// <summary>

@@ -599,11 +599,11 @@ namespace FendaRio.PaperPen
                                     if (drawitem.answerDic.ContainsKey(uid))
                                     {
                                         AnswerDrawControl c = drawitem.answerDic[uid];
-                                        PaperPenModel m_data = c.DataContext as PaperPenModel;
+                                        PaperPenModel model = c.DataContext as PaperPenModel;
                                         // This continue skips to the next queued message.
-                                        if (m_data == null)
+                                        if (model == null)
                                             continue;
-                                        if (RegObjTool.GetRegObj(DataPackage.AnsID + ":" + m_data.Uid) != null)
+                                        if (RegObjTool.GetRegObj(DataPackage.AnsID + ":" + model.Uid) != null)
                                         {
                                             c.OnUpdatePoint(uid, point);
                                         }
@@ -977,20 +977,20 @@ namespace FendaRio.PaperPen
             ViewGrid.Children.Insert(0, c);
             int row = 1;
             int col = 0;
-            int nIdex = 0;
+            int nNewIndex = 0;
 
             foreach (AnswerDrawControl con in ViewGrid.Children)
             {
                 Grid.SetRow(con, row);
                 Grid.SetColumn(con, col);
                 var model = con.DataContext as PaperPenModel;
-                model.Index = nIdex;
+                model.Index = nNewIndex;
                 con.DataContext = model;
                 // Only existing keys are overwritten, so m_modelControl stays keyed by display
                 // position.
                 if (drawitem.m_modelControl.ContainsKey(model.Index))
                     drawitem.m_modelControl[model.Index] = con;
-                nIdex++;
+                nNewIndex++;
                 if (ViewGrid.ColumnDefinitions.Count == 3 && col == 2)
                 {
                     col = 0;
@@ -1640,11 +1640,9 @@ namespace FendaRio.PaperPen
         {
             this.Dispatcher.InvokeAsync(() =>
             {
-                DateTime now = DateTime.Now;
                 var d = DateTime.Now - drawitem.startTime;
                 textingTime.Text = Tool.ParseSecondToTimeString((d.Hours * 60 + d.Minutes) * 60 + d.Seconds);
                 int nSubmitCount = drawitem.submitList.Count;
-                int nOnlineCount = drawitem.unsubmitList.Count;
                 textingNumber.Text = nSubmitCount + "/" + nTotalCount;
 
             });
@@ -1900,9 +1898,8 @@ namespace FendaRio.PaperPen
                         // The design width of 1132 is scaled by screen width over 1920: on a
                         // 1366-wide screen it becomes about 805.4.
                         swebnormal.Width = 1132*SystemParameters.PrimaryScreenWidth/1920;
-                        var src = sr;
-                        subRemarked = src;
-                        src.SetBrowserPage(swebnormal, swebError, DataPackage.Status);
+                        subRemarked = sr;
+                        sr.SetBrowserPage(swebnormal, swebError, DataPackage.Status);
 
                         // RegisterName throws if the name is already registered in this scope, so
                         // the old registration is removed first.
@@ -1911,9 +1908,9 @@ namespace FendaRio.PaperPen
                         {
                             ParentWindow.grid.UnregisterName("ColumnResult");
                         }
-                        ParentWindow.grid.RegisterName("ColumnResult", src);
-                        ParentWindow.grid.Children.Add(src);
-                        src.ShowResultURL(DataPackage.AnsID);
+                        ParentWindow.grid.RegisterName("ColumnResult", sr);
+                        ParentWindow.grid.Children.Add(sr);
+                        sr.ShowResultURL(DataPackage.AnsID);
 
                         subRemarked.HorizontalAlignment = HorizontalAlignment.Center;
                         subRemarked.VerticalAlignment = VerticalAlignment.Center;
@@ -2262,11 +2259,11 @@ namespace FendaRio.PaperPen
                                         model.Nicename = list[k].nicename;
                                         model.Statu_type = PENSTATU_TYPE.UnSubmit;
                                         model.IsChecked = "false";
-                                        var apr = manaInstance.dicMappingRef;
+                                        var dicMapping = manaInstance.dicMappingRef;
                                         // Only students whose pen mapping is ONLINE start in
                                         // unsubmitList and get their notes cleared. Offline
                                         // students still get a card.
-                                        if (apr.ContainsKey(list[k].uid) && apr[list[k].uid].connectType == CONNECT_TYPE.ONLINE)
+                                        if (dicMapping.ContainsKey(list[k].uid) && dicMapping[list[k].uid].connectType == CONNECT_TYPE.ONLINE)
                                         {
                                             PenCommonTool.ClearNote(DataPackage.AnsID, list[k].uid, bChoiceType);//添加学生
                                             drawitem.unsubmitList.Add(model.Uid);
@@ -2911,18 +2908,18 @@ namespace FendaRio.PaperPen
             if (data == null) return;
             try
             {
-                var s = new ProtocolStuscore(DataPackage.AnsID, data.uid);
-                s.SendAsync((i, s1, ret) =>
+                var stuscore = new ProtocolStuscore(DataPackage.AnsID, data.uid);
+                stuscore.SendAsync((s, i, ret) =>
                 {
-                    if (s1 == 0 && i == 0)
+                    if (s == 0 && i == 0)
                     {
                         this.Dispatcher.InvokeAsync(() =>
                         {
                             var r = ret as RetStuscore;
                             // Stars are sent as a score out of 100: 4 stars becomes 80.
                             var nScore = Convert.ToInt32(judge.star.Value) * 20;
-                            var s2 = new SetStudentScore(r.data.id, nScore.ToString());
-                            s2.SendAsync((ss, ii, ret1) =>
+                            var setScore = new SetStudentScore(r.data.id, nScore.ToString());
+                            setScore.SendAsync((ss, ii, ret1) =>
                             {
                                 if (ss == 0 && ii == 0)
                                 {
@@ -3445,13 +3442,13 @@ namespace FendaRio.PaperPen
         /// <summary>
         /// -1 clears the highlight from every card.
         /// </summary>
-        public void ChangeSelectBorderColor(int _nCurrentSelectItem)
+        public void ChangeSelectBorderColor(int nSelectIndex)
         {
             int nCount = 0;
             foreach (var iObj in ViewGrid.Children)
             {
                 var con = iObj as AnswerDrawControl;
-                if (nCount == _nCurrentSelectItem)
+                if (nCount == nSelectIndex)
                 {
                     con.stuBorder.BorderBrush = new SolidColorBrush(Color.FromRgb(158, 199, 255));
                     con.stuGrid.Background = new SolidColorBrush(Color.FromRgb(239, 246, 255));
