@@ -105,7 +105,7 @@ namespace FendaRio.Controls {
                     // which resets SortedRemember, and then Init, which rebuilds listIndex, so the
                     // order remembered before is kept here and applied again straight after.
                     String strSorted = SortedRemember;
-                    UpdateStyle(Styletype & (~(128u))); // 将放发布的按钮去掉
+                    UpdateStyle(Styletype & (~(uint)StyleType.SEND)); // 将放发布的按钮去掉
                     Sort(strSorted);
                     break;
                 // 上层掉用的函数，发布-》发布不可见，重新答可见
@@ -170,7 +170,7 @@ namespace FendaRio.Controls {
             // (128) that never takes part in sorting, so SortedRemember holds one digit per
             // sortable button of the new mask. Each loop clears the lowest set bit, so a mask
             // with three such bits gives "012".
-            uint style = styletype & ~128u;
+            uint style = styletype & ~(uint)StyleType.SEND;
             int nIndex = 0;
             StringBuilder strBuilder = new StringBuilder();
             while (style != 0)
@@ -300,16 +300,16 @@ namespace FendaRio.Controls {
             }
             // Convert.ToInt32 throws OverflowException for masks above int.MaxValue.
             int styleInt = Convert.ToInt32(Styletype);
-            var skipNumber = 1 << 13;
+            var separatorBit = (int)StyleType.SEPERATOR;
             // The loop stops once 1 << i passes the mask, so only bits up to the highest set bit
             // are visited.
             for (int i = 0; (1 << i) <= styleInt; i++)
             {
-                int isSet = styleInt & (1 << i);
-                if (isSet > 0){
+                int bit = styleInt & (1 << i);
+                if (bit > 0){
                     // Bit 128 is the publish button. It is not in maplistBtn, so it is handled
                     // separately and always uses the last column.
-                    if (isSet == 128)
+                    if (bit == (int)StyleType.SEND)
                     {
                         // 发布
                         int nCount = gridbar.ColumnDefinitions.Count;
@@ -319,11 +319,11 @@ namespace FendaRio.Controls {
                     {
                         // Any other set bit needs a maplistBtn entry, otherwise a
                         // KeyNotFoundException is thrown.
-                        var btn = maplistBtn[(StyleType)isSet];
+                        var btn = maplistBtn[(StyleType)bit];
                         var index = listBtn.IndexOf(btn);
                         // The bit 1 << 13 gets the narrow 20 px width used by the separator column
                         // in the XAML. Every other button gets 60 px.
-                        if (isSet == skipNumber) { gridbar.ColumnDefinitions[index].Width = new GridLength(20); }
+                        if (bit == separatorBit) { gridbar.ColumnDefinitions[index].Width = new GridLength(20); }
                         else { gridbar.ColumnDefinitions[index].Width = new GridLength(60); }
                         listIndex.Add(i);
                     }
@@ -409,13 +409,13 @@ namespace FendaRio.Controls {
                 ulong newTime = Tool.GetMilliSecondTimeStamp();
                 // The interval since the last full-screen toggle, in milliseconds. The time is
                 // shared through MAXBUTTON_CANCLICK, so every bar obeys the same 801 ms gap.
-                var lastTime = newTime - nLastTime;
+                var elapsed = newTime - nLastTime;
                 // 判断时间间隔
-                if (lastTime > 801 || (m_parent.GetType() == typeof(ControlContainer) && strFirstUse == "1"))
+                if (elapsed > 801 || (m_parent.GetType() == typeof(ControlContainer) && strFirstUse == "1"))
                 {
                     // This equals newTime. It is written as a sum so the stored time matches the
                     // one that is broadcast.
-                    nLastTime = lastTime + nLastTime;
+                    nLastTime = elapsed + nLastTime;
                     
                     CmdMessagePack pack = new CmdMessagePack(this.GetType(), this.GetType(), strFirstUse, nLastTime);
                     GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<CmdMessagePack>(pack, "MAXBUTTON_CANCLICK");

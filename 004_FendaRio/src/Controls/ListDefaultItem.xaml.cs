@@ -234,16 +234,16 @@ namespace FendaRio.Controls
             ListDefaultItem listDefaultItem = new ListDefaultItem();
             if (type == "audio" || type == "video" || type == "ppt")
             {
-                FormattedText text1 = new FormattedText(name, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(listDefaultItem.title.FontFamily, listDefaultItem.title.FontStyle, listDefaultItem.title.FontWeight, listDefaultItem.title.FontStretch), 14, new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255)));
+                FormattedText nameText = new FormattedText(name, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(listDefaultItem.title.FontFamily, listDefaultItem.title.FontStyle, listDefaultItem.title.FontWeight, listDefaultItem.title.FontStretch), 14, new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255)));
                 // Only names wider than the title box, measured at 14 pixels, are shortened.
-                if (listDefaultItem.title.Width + 1 < text1.Width)
+                if (listDefaultItem.title.Width + 1 < nameText.Width)
                 {
                     // Keeps at least 10 leading characters plus "..." plus the extension, growing
                     // the prefix until the previous candidate is wider than 200 pixels.
                     for (int i = 10; i < name.Length; i++)
                     {
-                        FormattedText text2 = new FormattedText(doName, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(listDefaultItem.title.FontFamily, listDefaultItem.title.FontStyle, listDefaultItem.title.FontWeight, listDefaultItem.title.FontStretch), 14, new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255)));
-                        if (text2.Width > 200)
+                        FormattedText candidateText = new FormattedText(doName, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(listDefaultItem.title.FontFamily, listDefaultItem.title.FontStyle, listDefaultItem.title.FontWeight, listDefaultItem.title.FontStretch), 14, new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255)));
+                        if (candidateText.Width > 200)
                         {
                             break;
                         }

@@ -178,7 +178,7 @@ namespace FendaRio.Controls
                 var y = (int)pos.Y;
                 var lx = (int)this.LastSavedPoint.Value.X;
                 var ly = (int)this.LastSavedPoint.Value.Y;
-                this.host.SendMouseWheelEvent(x, y, 0, (int)(y - ly), CefEventFlags.MiddleMouseButton);
+                this.host.SendMouseWheelEvent(x, y, 0, y - ly, CefEventFlags.MiddleMouseButton);
                 this.LastSavedPoint = pos;
             }
         }

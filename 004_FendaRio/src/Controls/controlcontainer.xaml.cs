@@ -35,16 +35,16 @@ namespace FendaRio.Controls
         /// </summary>
         private ZGExercise evExercise = SimpleIoc.Default.GetInstance<ZGExercise>();
         public WindowCourse m_parent; //父窗口
-        private ClassPackageModel mq;
+        private ClassPackageModel model;
         public ClassPackageModel m_dataContext
         {
             get
             {
-                return mq;
+                return model;
             }
             set
             {
-                mq = value;
+                model = value;
             }
         }
         //发布窗口 0 未发布，1发布中 2已下课
@@ -133,8 +133,8 @@ namespace FendaRio.Controls
                                 Action action = () =>
                                 {
                                     Thread.Sleep(5000);
-                                    CmdMessagePack pack1 = new CmdMessagePack(this.GetType(), this.GetType(), m_dataContext.AnsID, "");
-                                    Messenger.Default.Send<CmdMessagePack>(pack1, "SENDTOGETPAGE");
+                                    CmdMessagePack getPagePack = new CmdMessagePack(this.GetType(), this.GetType(), m_dataContext.AnsID, "");
+                                    Messenger.Default.Send<CmdMessagePack>(getPagePack, "SENDTOGETPAGE");
                                 };
                                 Task task = new Task(action);
                                 task.Start();
@@ -483,8 +483,7 @@ namespace FendaRio.Controls
                 // recentering it there leaves the panel's transform unchanged.
                 if (currTransGroup != null)
                 {
-                    TransformGroup newGroup = new TransformGroup();                    
-                    newGroup = currTransGroup.Clone();
+                    TransformGroup newGroup = currTransGroup.Clone();
                     TransVideoFormGroup(ref child.video, ref newGroup,true);
                 }
             }
@@ -538,7 +537,7 @@ namespace FendaRio.Controls
                         // ID.
                         maxPaperpen.controlBar.progress.changeNotify = ExpandValueChange;
                         Tool.AddStyleTypeWithSorted(maxPaperpen.controlBar, StyleType.EXPAND, "01234657");
-                        maxPaperpen.controlBar.progress.DataContext = (object)viewModel;
+                        maxPaperpen.controlBar.progress.DataContext = viewModel;
 
                         viewModel.ProValue = 150;
                         maxPaperpen.controlBar.progress.Visibility = Visibility.Hidden;
@@ -591,7 +590,7 @@ namespace FendaRio.Controls
 
                             w.controlBar.progress.changeNotify = ExpandValueChange;
                             Tool.AddStyleTypeWithSorted(w.controlBar, StyleType.EXPAND, "01234657");
-                            w.controlBar.progress.DataContext = (object)viewModel;
+                            w.controlBar.progress.DataContext = viewModel;
 
                             viewModel.ProValue = 150;
                             w.controlBar.progress.Visibility = Visibility.Hidden;
@@ -845,8 +844,8 @@ namespace FendaRio.Controls
         private void PopupUnsubmitWin(ClassPackageModel DataPackage)
         {
             int nNoSubmitCount = -1;
-            ProtocolGetExaming ping1 = new ProtocolGetExaming(DataPackage.StatusID);
-            ping1.SendAsync(new RespondCallbackHandler((int s, int i, object ret) =>
+            ProtocolGetExaming getExaming = new ProtocolGetExaming(DataPackage.StatusID);
+            getExaming.SendAsync(new RespondCallbackHandler((int s, int i, object ret) =>
             {
                 if (s == 0 && i == 0)
                 {
@@ -949,9 +948,9 @@ namespace FendaRio.Controls
                         //发送消息关闭文字控件
                         Messenger.Default.Send<String>("", "TEXTCONTROLMIN");
                         //成功，返回数据给WindowCourse
-                        CmdMessagePack pack1 = new CmdMessagePack(this.GetType(), typeof(WindowCourse),
+                        CmdMessagePack succeedPack = new CmdMessagePack(this.GetType(), typeof(WindowCourse),
                             m_dataContext.ID, "PullSucceed");
-                        Messenger.Default.Send<CmdMessagePack>(pack1, "CmdFromContainer");
+                        Messenger.Default.Send<CmdMessagePack>(succeedPack, "CmdFromContainer");
                     });
                 }
                 else if (s == -1 && i == -2)
@@ -1115,11 +1114,11 @@ namespace FendaRio.Controls
         {
             // Brings this panel to the top; -1 means it was not moved, otherwise the course's sp
             // and pop elements are kept above it.
-            int top11 = Tool.SetElementToCanvasTop(m_parent.whiteBoardCanvas, this);
-            if (top11 != -1)
+            int newZIndex = Tool.SetElementToCanvasTop(m_parent.whiteBoardCanvas, this);
+            if (newZIndex != -1)
             {
-                Panel.SetZIndex(m_parent.sp, top11 + 1);
-                Panel.SetZIndex(m_parent.pop, top11 + 1);
+                Panel.SetZIndex(m_parent.sp, newZIndex + 1);
+                Panel.SetZIndex(m_parent.pop, newZIndex + 1);
             }
             ShowClickWindowBar(m_parent.whiteBoardCanvas, this);
         }

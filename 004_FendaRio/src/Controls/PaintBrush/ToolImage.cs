@@ -11,13 +11,13 @@ namespace FendaRio.Controls.PaintBrush
         /// "#AARRGGBB" 拆成四个字节，按字符串中的顺序输出（A、R、G、B），
         /// DrawGroup 依次传给 Color.FromArgb。
         /// </summary>
-        public static void Hex2RGB(string hex, out byte b1, out byte b2, out byte b3, out byte b4)
+        public static void Hex2RGB(string hex, out byte alpha, out byte red, out byte green, out byte blue)
         {
             string s = hex.TrimStart('#');
-            b1 = Convert.ToByte(s.Substring(0, 2), 16);
-            b2 = Convert.ToByte(s.Substring(2, 2), 16);
-            b3 = Convert.ToByte(s.Substring(4, 2), 16);
-            b4 = Convert.ToByte(s.Substring(6, 2), 16);
+            alpha = Convert.ToByte(s.Substring(0, 2), 16);
+            red = Convert.ToByte(s.Substring(2, 2), 16);
+            green = Convert.ToByte(s.Substring(4, 2), 16);
+            blue = Convert.ToByte(s.Substring(6, 2), 16);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace FendaRio.Controls.TempItems
 		{
 			InitializeComponent();
 			ctrlbar.SetParent(this);
-			ctrlbar.Styletype = 64u;
+			ctrlbar.Styletype = (uint)StyleType.CLOSE;
 			if (!bg.can.Children.Contains(this))
 			{
 				// The image takes 80% of the primary screen and the control adds the 64-pixel bar

@@ -95,13 +95,13 @@ namespace FendaRio.Controls.TempItems
             // The course window's tip is hidden while this popup is open; ShowWincourseTips
             // restores it when the popup closes.
             m_winCourse.tips.Visibility = Visibility.Hidden;
-            ViewModel.RandomAnswerViewModel model1 = m_winCourse.tips.DataContext as ViewModel.RandomAnswerViewModel;
-            if (model1 == null)
+            ViewModel.RandomAnswerViewModel courseTipModel = m_winCourse.tips.DataContext as ViewModel.RandomAnswerViewModel;
+            if (courseTipModel == null)
                 return;
-            if (model1.StatusType == ViewModel.TEMP_STATUS_TYPE.HasPush)
+            if (courseTipModel.StatusType == ViewModel.TEMP_STATUS_TYPE.HasPush)
             {
                 Point localPoint = new Point(0, 0);
-                switch (model1.PracticeType)
+                switch (courseTipModel.PracticeType)
                 {
                     case PRACTICE_TYPE.SINGLE:
                         sel_singleChoice.Visibility = Visibility.Visible;
@@ -115,7 +115,7 @@ namespace FendaRio.Controls.TempItems
                         break;
                 }
 
-                tips.DataContext = model1;
+                tips.DataContext = courseTipModel;
 
                 // The local tip is shown only while the practice window is not visible, to avoid
                 // two status indicators at once.
@@ -131,7 +131,7 @@ namespace FendaRio.Controls.TempItems
             else
             {
                 tips.Visibility = Visibility.Hidden;
-                switch (model1.PracticeType)
+                switch (courseTipModel.PracticeType)
                 {
                     case PRACTICE_TYPE.SINGLE:
                         sel_singleChoice.Visibility = Visibility.Collapsed;
@@ -174,7 +174,7 @@ namespace FendaRio.Controls.TempItems
                 PractisingSubject ps = PractisingSubject.GetCurrentInstance();
                 TempSubject ts = TempSubject.GetCurrentInstance();
                 Controls.TempItems.WritingSubject.MaxWritingWindow mww = Controls.TempItems.WritingSubject.MaxWritingWindow.GetCurrentInstance();
-                PRACTICE_TYPE practicTy = (sender == singleChoice ? PRACTICE_TYPE.SINGLE : PRACTICE_TYPE.MULTICHOICE);
+                PRACTICE_TYPE practiceType = (sender == singleChoice ? PRACTICE_TYPE.SINGLE : PRACTICE_TYPE.MULTICHOICE);
 
                 if (mww != null)
                     mww.Close();
@@ -188,7 +188,7 @@ namespace FendaRio.Controls.TempItems
                     ts = TempSubject.GetCurrentInstance();
                 }
 
-                CreateTempWindow(ps, ts, practicTy);
+                CreateTempWindow(ps, ts, practiceType);
 
             }
             else if (sender == sel_singleChoice || sender == sel_multiChoice)
@@ -199,10 +199,10 @@ namespace FendaRio.Controls.TempItems
 
         private void OpenClassingTest()
         {
-            ViewModel.RandomAnswerViewModel model1 = tips.DataContext as ViewModel.RandomAnswerViewModel;
-            // model1 is read only when tmpSubject is set, because the && short-circuits; otherwise
+            ViewModel.RandomAnswerViewModel model = tips.DataContext as ViewModel.RandomAnswerViewModel;
+            // model is read only when tmpSubject is set, because the && short-circuits; otherwise
             // tips may not carry a model yet.
-            if ((tmpSubject != null) && (model1.StatusType == ViewModel.TEMP_STATUS_TYPE.HasPush))
+            if ((tmpSubject != null) && (model.StatusType == ViewModel.TEMP_STATUS_TYPE.HasPush))
             {
                 this.Visibility = Visibility.Hidden;
                 CloseParent();

@@ -12,7 +12,7 @@ namespace FendaRio.Controls.TempItems
         /// <summary>
         /// Holds every handler subscribed through evClickThis; it is null when none are attached.
         /// </summary>
-        TipWindow.EventClickThis aux = null;
+        TipWindow.EventClickThis clickThisHandlers = null;
 
         /// <summary>
         /// Accessors combine and remove delegates by hand, the same way a field-like event does.
@@ -21,11 +21,11 @@ namespace FendaRio.Controls.TempItems
         {
             add
             {
-                aux = (TipWindow.EventClickThis)System.Delegate.Combine(aux, value);
+                clickThisHandlers = (TipWindow.EventClickThis)System.Delegate.Combine(clickThisHandlers, value);
             }
             remove
             {
-                aux = (TipWindow.EventClickThis)System.Delegate.Remove(aux, value);
+                clickThisHandlers = (TipWindow.EventClickThis)System.Delegate.Remove(clickThisHandlers, value);
             }
         }
 
@@ -39,9 +39,9 @@ namespace FendaRio.Controls.TempItems
         /// </summary>
         private void Grid_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (aux != null)
+            if (clickThisHandlers != null)
             {
-                aux();
+                clickThisHandlers();
             }
         }
     }
