@@ -37,8 +37,8 @@ namespace FendaRio.views {
                 // The flag "1" or "0" is put directly in front of the url with no separator, and
                 // the result is quoted as one argument.
                 Process.Start("SetupDownLoader.exe ", QuoteArgument(((BforceUpdate)?"1":"0")+ url));
-            } catch (Exception e1) {
-                MessageBox.Show(e1.Message);
+            } catch (Exception ex) {
+                MessageBox.Show(ex.Message);
             }
             this.Close();
         }

@@ -67,7 +67,7 @@ namespace FendaRio.views
                 Dispatcher.InvokeAsync(() =>
                 {
                     RetPackageList list = ret as RetPackageList;
-                    if (s == 0 && i == -3)
+                    if (s == 0 && i == ErrorCode.ERROR_NO_DATA)
                     {
                         // 没有这一页
                         packageList.ItemsSource = null;

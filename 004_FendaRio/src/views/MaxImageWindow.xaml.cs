@@ -357,14 +357,14 @@ namespace FendaRio.views
             }
             else if (deviceCount <= usedList.Count)
             {
-                int tmp = 0;
+                int summed = 0;
                 dManipulationOrigin_x = 0.0;
                 dManipulationOrigin_y = 0.0;
                 // Walks from the end so the newest entries are summed, and stops after deviceCount
                 // of them.
                 for (int i = usedList.Count - 1; i >= 0; i--)
                 {
-                    if (tmp < deviceCount)
+                    if (summed < deviceCount)
                     {
                         dManipulationOrigin_x += usedList[i].X;
                         dManipulationOrigin_y += usedList[i].Y;
@@ -373,7 +373,7 @@ namespace FendaRio.views
                     {
                         break;
                     }
-                    tmp++;
+                    summed++;
                 }
                 dManipulationOrigin_x /= deviceCount;
                 dManipulationOrigin_y /= deviceCount;

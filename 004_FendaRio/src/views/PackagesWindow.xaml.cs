@@ -12,11 +12,9 @@ namespace FendaRio.views
         /// </summary>
         public static int IsWin7WithSP1()
         {
-            var os = Environment.OSVersion;
             var ver = Environment.OSVersion.Version;
             Version sp1 = new Version(6, 1, 7601);
-            int x = ver.CompareTo(sp1);  // 等於 0 就是有安裝 SP1, 小於 0 就是沒安裝 SP1
-            return x;
+            return ver.CompareTo(sp1);  // 等於 0 就是有安裝 SP1, 小於 0 就是沒安裝 SP1
         }
         /// <summary>
         /// 檢查是否有安裝 VC 2015
@@ -104,12 +102,12 @@ namespace FendaRio.views
         {
             InitializeComponent();
 
-            var x = GetDotNetVersion.IsWin7WithSP1();
+            var sp1Comparison = GetDotNetVersion.IsWin7WithSP1();
 
             // The SP1 link is shown only below SP1; its installer and the VC runtime's follow the OS bitness.
             if(Environment.Is64BitOperatingSystem)
             {
-                if (x<0)
+                if (sp1Comparison<0)
                 {
                     sp1.NavigateUri = new Uri("https://download.microsoft.com/download/0/A/F/0AFB5316-3062-494A-AB78-7FB0D4461357/windows6.1-KB976932-X64.exe");
                     sp1TextBlock.Visibility = Visibility.Visible;
@@ -118,7 +116,7 @@ namespace FendaRio.views
             }
             else
             {
-                if (x < 0)
+                if (sp1Comparison < 0)
                 {
                     sp1.NavigateUri = new Uri("https://download.microsoft.com/download/0/A/F/0AFB5316-3062-494A-AB78-7FB0D4461357/windows6.1-KB976932-X86.exe");
                     sp1TextBlock.Visibility = Visibility.Visible;

@@ -103,8 +103,8 @@ namespace FendaRio.views
             {
                 // Taps within 150 ms of the last close anywhere in the app are ignored. The
                 // timestamp is shared through App.nLastFlagCloseTime.
-                ulong ntmp = Tool.GetMilliSecondTimeStamp() - App.nLastFlagCloseTime;
-                if (ntmp > 150) //防止误点舞台对象
+                ulong elapsed = Tool.GetMilliSecondTimeStamp() - App.nLastFlagCloseTime;
+                if (elapsed > 150) //防止误点舞台对象
                 {
                     App.nLastFlagCloseTime = Tool.GetMilliSecondTimeStamp();
                     // Closing only hides the background window and stops the timer. The instance
@@ -118,8 +118,8 @@ namespace FendaRio.views
             };
             this.parent.back.TouchDown += delegate (object sender, TouchEventArgs e)
             {
-                ulong ntmp = Tool.GetMilliSecondTimeStamp() - App.nLastFlagCloseTime;
-                if (ntmp > 150) //防止误点舞台对象
+                ulong elapsed = Tool.GetMilliSecondTimeStamp() - App.nLastFlagCloseTime;
+                if (elapsed > 150) //防止误点舞台对象
                 {
                     App.nLastFlagCloseTime = Tool.GetMilliSecondTimeStamp();
                     parent.Visibility = System.Windows.Visibility.Collapsed;
@@ -307,7 +307,7 @@ namespace FendaRio.views
                     // goes under "#", bucket 26, whatever its index letter is.
                     if (!Regex.IsMatch(s.username[0].ToString(), @"[\u4e00-\u9fa5]|[a-zA-Z]"))
                         index = 26;
-                    StackPanel color = parent.Children[index] as StackPanel;
+                    StackPanel letterGroup = parent.Children[index] as StackPanel;
                     string fileUri = Tool.GetLocalPath() + "\\" + App.publicUserData.userInfo.data.userAccount + "\\"
                          + classid + "\\stuAvator\\" + s.avator.Substring(s.avator.LastIndexOf('/') + 1);
                     // Local avatar copies are looked up as .png. For example, ".../123.jpg"
@@ -340,7 +340,7 @@ namespace FendaRio.views
                     cp.padReward.TouchDown += Reward_TouchDown;
                     cp.padReward.TouchLeave += Reward_TouchLeave;
                     cp.padReward.Visibility = System.Windows.Visibility.Visible;
-                    color.Children.Add(cp);
+                    letterGroup.Children.Add(cp);
                 }
             }
             else if (parent.Name == "offlineStudentView")
@@ -356,7 +356,7 @@ namespace FendaRio.views
                     var index = s.index[0] - 65;
                     if (!Regex.IsMatch(s.username[0].ToString(), @"[\u4e00-\u9fa5]|[a-zA-Z]"))
                         index = 26;
-                    StackPanel color = parent.Children[index] as StackPanel;
+                    StackPanel letterGroup = parent.Children[index] as StackPanel;
                     string fileUri = Tool.GetLocalPath() + "\\" + App.publicUserData.userInfo.data.userAccount + "\\"
                         + classid + "\\stuAvator\\" + s.avator.Substring(s.avator.LastIndexOf('/') + 1);
                     fileUri = fileUri.Replace("jpg", "png");
@@ -377,7 +377,7 @@ namespace FendaRio.views
                         }
                     }
                     StudentInfoItem cp = new StudentInfoItem(infoVm, false, false, IsOverNmae(s));
-                    color.Children.Add(cp);
+                    letterGroup.Children.Add(cp);
                 }
             }
             DelIndex(parent);
@@ -536,11 +536,11 @@ namespace FendaRio.views
         /// <param name="e"></param>
         private void DoReward(object sender, RoutedEventArgs e)
         {
-            ulong ntmp = Tool.GetMilliSecondTimeStamp() - this.nLastTime;
+            ulong elapsed = Tool.GetMilliSecondTimeStamp() - this.nLastTime;
             // An 800 ms debounce shared by touch and mouse. nLastTime starts at construction time,
             // so a reward tapped within 800 ms of the list being created is ignored and only
             // logged.
-            if (ntmp > 800)
+            if (elapsed > 800)
             {
                 nLastTime = Tool.GetMilliSecondTimeStamp();
                 Button b = sender as Button;
@@ -566,13 +566,13 @@ namespace FendaRio.views
                     imgDirection = ImgDirection.RIGHT,
                     nOperate = RewardType.Personal
                 };
-                FlagTipsControl tmp = new FlagTipsControl(pa, b);
+                FlagTipsControl tips = new FlagTipsControl(pa, b);
                 // Owning the pop-up by the background window keeps it above the list window.
-                tmp.parent.Owner = this.parent;
+                tips.parent.Owner = this.parent;
             }
             else
             {
-                logHelper.Info(this.GetType(), "DoReward:" + ntmp, null);
+                logHelper.Info(this.GetType(), "DoReward:" + elapsed, null);
             }
 
         }

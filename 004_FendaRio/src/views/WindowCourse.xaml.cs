@@ -439,7 +439,7 @@ namespace FendaRio.views
         private int AutoEndItem(ClassPackageModel model)
         {
             if (model == null || string.IsNullOrEmpty(model.AnsID))
-                return 100004;
+                return ErrorCode.ERROR_PULL_FAIL;
             ControlContainer container = whiteBoardCanvas.Children.OfType<ControlContainer>().FirstOrDefault(c => c.m_dataContext.ID == model.ID);
             if (container != null)
                 container.RequestPull();

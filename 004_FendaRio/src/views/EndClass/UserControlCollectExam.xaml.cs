@@ -31,7 +31,7 @@ namespace FendaRio.views.EndClass
         /// </summary>
         int nRightOffset = 80;
 
-        static private object oj = new object();
+        static private object okLock = new object();
 
         /// <summary>
         /// Reacts only to errors from the subject pull or end-class requests. During collection it
@@ -123,9 +123,7 @@ namespace FendaRio.views.EndClass
                 }
                 else
                 {
-                    State st1 = stateMachine.GetCurrentState();
-                    State st2 = stateMachine.NextState( STATUS.PRECOLLECT );
-                    PreCollect preCollect = st2 as PreCollect;
+                    PreCollect preCollect = stateMachine.NextState( STATUS.PRECOLLECT ) as PreCollect;
                     preCollect.DeleAction += OnPreCollect;
                 }
 
@@ -198,7 +196,6 @@ namespace FendaRio.views.EndClass
                             else if(model.PackType == "1")
                             {
 
-                                Action toAction = null;
                                 var metadata = GlobalPaperPenData.GetData(model.ID);
                                 if (metadata != null)
                                 {
@@ -216,7 +213,7 @@ namespace FendaRio.views.EndClass
                                         Thread.Sleep(3000);
                                     }
                                     Thread.Sleep(2000);
-                                    Dispatcher.InvokeAsync(toAction = () =>
+                                    Dispatcher.InvokeAsync(() =>
                                     {
                                         PrintLog(metadata.SubmitPointNumSet.Count);
                                         deleAutoEndClass();
@@ -238,7 +235,7 @@ namespace FendaRio.views.EndClass
 
 
                     }
-                }else if(res==100004)
+                }else if(res==Protocol.ErrorCode.ERROR_PULL_FAIL)
                 {
                     if (deleAutoEndClass != null)
                         deleAutoEndClass();
@@ -332,7 +329,7 @@ namespace FendaRio.views.EndClass
         public delegate void DeleCancelBtn();
         public DeleCancelBtn deleCancelBtn;
 
-        bool bTouchDownCancel = false;
+        bool bTouchDown = false;
 
         #region 网络请求响应
         private void btnOK_Click( object sender, RoutedEventArgs e )
@@ -357,7 +354,7 @@ namespace FendaRio.views.EndClass
                 {
                     // OK is disabled before moving to COLLECTING so a repeat press does not start
                     // collection twice; the handler is attached only after the state is created.
-                    lock (oj)
+                    lock (okLock)
                     {
                         btnOK.IsEnabled = false;
                         var st = stateMachine.NextState(STATUS.COLLECTING);
@@ -380,7 +377,7 @@ namespace FendaRio.views.EndClass
 
         private void btnCancel_TouchDown( object sender, TouchEventArgs e )
         {
-            bTouchDownCancel = true;
+            bTouchDown = true;
         }
 
         /// <summary>
@@ -389,7 +386,7 @@ namespace FendaRio.views.EndClass
         /// </summary>
         private void btnCancel_TouchLeave( object sender, TouchEventArgs e )
         {
-            if ( bTouchDownCancel )
+            if ( bTouchDown )
             {
                 if ( sender == btnCancel )
                 {
@@ -403,7 +400,7 @@ namespace FendaRio.views.EndClass
                     var delay = ToolNetwork.CheckNetworkReachable(uri.Host);
                     if (delay >= 0)
                     {
-                        lock (oj)
+                        lock (okLock)
                         {
                             btnOK.IsEnabled = false;
                             var st = stateMachine.NextState(STATUS.COLLECTING);
@@ -421,7 +418,7 @@ namespace FendaRio.views.EndClass
                     }
                 }
             }
-            bTouchDownCancel = false;
+            bTouchDown = false;
         }
         #endregion
         

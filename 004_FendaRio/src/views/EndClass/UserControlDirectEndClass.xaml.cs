@@ -18,7 +18,7 @@ namespace FendaRio.views.EndClass
         /// <summary>
         /// Static, so all instances share this one lock.
         /// </summary>
-        static  private object oj = new object();
+        static  private object okLock = new object();
         public delegate void DeleClickBtn( BTN_TYPE type );
         /// <summary>
         /// Receives OK or CANCEL; nothing is reported when no handler is attached.
@@ -29,7 +29,7 @@ namespace FendaRio.views.EndClass
         /// Set by a touch on either button, so a touch can begin on one button and end on the
         /// other.
         /// </summary>
-        bool bTouchDownCancel = false;
+        bool bTouchDown = false;
 
         public UserControlDirectEndClass( )
         {
@@ -56,7 +56,7 @@ namespace FendaRio.views.EndClass
             {
                 // OK is disabled before the handler runs, so a second click cannot send OK twice;
                 // the owner turns it back on when the request fails.
-                lock( oj )
+                lock( okLock )
                 {
                     btnOK.IsEnabled = false;
                     if ( deleClickBtn != null ) deleClickBtn( BTN_TYPE.OK );
@@ -66,7 +66,7 @@ namespace FendaRio.views.EndClass
 
         private void btnOK_TouchDown( object sender, TouchEventArgs e )
         {
-            bTouchDownCancel = true;
+            bTouchDown = true;
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace FendaRio.views.EndClass
         /// </summary>
         private void btnOK_TouchLeave( object sender, TouchEventArgs e )
         {
-            if ( bTouchDownCancel )
+            if ( bTouchDown )
             {
                 if ( sender == btnCancel )
                 {
@@ -83,14 +83,14 @@ namespace FendaRio.views.EndClass
                 }
                 else if ( sender == btnOK )
                 {
-                    lock ( oj )
+                    lock ( okLock )
                     {
                         btnOK.IsEnabled = false;
                         if ( deleClickBtn != null ) deleClickBtn( BTN_TYPE.OK );
                     }
                 }
             }
-            bTouchDownCancel = false;
+            bTouchDown = false;
         }
     }
 }

@@ -16,13 +16,12 @@ namespace FendaRio.views.Reward {
             if ((y.awarded - x.awarded) != 0)
                 return y.awarded - x.awarded;
             else {
-                byte[] num1 = new byte[1];
-                num1 = ASCIIEncoding.ASCII.GetBytes(x.index);
-                int iValue1 = num1[0];
-                num1 = ASCIIEncoding.ASCII.GetBytes(y.index);
-                int iValue2 = num1[0];
-                if ((iValue1 - iValue2) != 0)
-                    return iValue1 - iValue2;
+                byte[] indexBytes = ASCIIEncoding.ASCII.GetBytes(x.index);
+                int xIndexByte = indexBytes[0];
+                indexBytes = ASCIIEncoding.ASCII.GetBytes(y.index);
+                int yIndexByte = indexBytes[0];
+                if ((xIndexByte - yIndexByte) != 0)
+                    return xIndexByte - yIndexByte;
                 else
                     return x.uid - y.uid;
             }

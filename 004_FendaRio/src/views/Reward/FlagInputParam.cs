@@ -8,52 +8,52 @@ namespace FendaRio.views.Reward {
     /// caller's list reference.
     /// </summary>
     public class FlagInputParam {
-        private StudentInfoViewModel vm0;
+        private StudentInfoViewModel m_vm;
         public StudentInfoViewModel vm {
-            get { return vm0; }
-            set { vm0 = value; }
+            get { return m_vm; }
+            set { m_vm = value; }
         }
 
-        private double px0;
+        private double m_px;
         public double px {
-            get { return px0; }
-            set { px0 = value; }
+            get { return m_px; }
+            set { m_px = value; }
         }
 
-        private double py0;
+        private double m_py;
         public double py {
-            get { return py0; }
-            set { py0 = value; }
+            get { return m_py; }
+            set { m_py = value; }
         }
 
-        private string typeId0;
+        private string m_typeId;
         public string typeId {
-            get { return typeId0; }
-            set { typeId0 = value; }
+            get { return m_typeId; }
+            set { m_typeId = value; }
         }
 
-        private string typeName0;
+        private string m_typeName;
         public string typeName {
-            get { return typeName0; }
-            set { typeName0 = value; }
+            get { return m_typeName; }
+            set { m_typeName = value; }
         }
 
-        private List<string> userList0;
+        private List<string> m_userList;
         public List<string> userList {
-            get { return userList0; }
-            set { userList0 = value; }
+            get { return m_userList; }
+            set { m_userList = value; }
         }
 
-        private ImgDirection imgDirection0;
+        private ImgDirection m_imgDirection;
         public ImgDirection imgDirection {
-            get { return imgDirection0; }
-            set { imgDirection0 = value; }
+            get { return m_imgDirection; }
+            set { m_imgDirection = value; }
         }
 
-        private RewardType nOperate0;
+        private RewardType m_nOperate;
         public RewardType nOperate {
-            get { return nOperate0; }
-            set { nOperate0 = value; }
+            get { return m_nOperate; }
+            set { m_nOperate = value; }
         }
     }
 }

@@ -453,20 +453,20 @@ namespace FendaRio.views.Reward
                 int nSelIndex = parentPanel.Children.IndexOf(img) + 1;
                 for (int i = 0; i < parentPanel.Children.Count; i++)
                 {
-                    var i2 = parentPanel.Children[i] as Image;
+                    var flagImg = parentPanel.Children[i] as Image;
                     // Skips any child that is not an Image.
-                    if (i2 == null)
+                    if (flagImg == null)
                     {
                         continue;
                     }
 
                     if (i < nSelIndex)
                     {
-                        i2.Source = FlagTool.GetImage(ImgFlag.RED);
+                        flagImg.Source = FlagTool.GetImage(ImgFlag.RED);
                     }
                     else
                     {
-                        i2.Source = FlagTool.GetImage(ImgFlag.GRAY);
+                        flagImg.Source = FlagTool.GetImage(ImgFlag.GRAY);
                     }
                 }
 

@@ -74,29 +74,29 @@ namespace FendaRio.views.TimerControl
 
             // The first visible task window found becomes the owner. Any other window type resets
             // the owner, and this can happen before a later task window in the list is reached.
-            foreach (var i in App.Current.Windows)
+            foreach (var w in App.Current.Windows)
             {
-                if (i is Controls.TempItems.PenRandomChoiceHadPublish)
+                if (w is Controls.TempItems.PenRandomChoiceHadPublish)
                 {
-                    Controls.TempItems.PenRandomChoiceHadPublish p = i as Controls.TempItems.PenRandomChoiceHadPublish;
+                    Controls.TempItems.PenRandomChoiceHadPublish p = w as Controls.TempItems.PenRandomChoiceHadPublish;
                     if (p.Visibility == Visibility.Visible)
                     {
                        Common.Tool.SetWindowOwner(this, p);
                         break;
                     }
                 }
-                else if (i is Controls.TempItems.PractisingSubject)
+                else if (w is Controls.TempItems.PractisingSubject)
                 {
-                    Controls.TempItems.PractisingSubject p = i as Controls.TempItems.PractisingSubject;
+                    Controls.TempItems.PractisingSubject p = w as Controls.TempItems.PractisingSubject;
                     if (p.Visibility == Visibility.Visible)
                     {
                         Common.Tool.SetWindowOwner(this, p);
                         break;
                     }
                 }
-                else if (i is Controls.TempItems.WritingSubject.PenWritingControl)
+                else if (w is Controls.TempItems.WritingSubject.PenWritingControl)
                 {
-                    Controls.TempItems.WritingSubject.PenWritingControl p = i as Controls.TempItems.WritingSubject.PenWritingControl;
+                    Controls.TempItems.WritingSubject.PenWritingControl p = w as Controls.TempItems.WritingSubject.PenWritingControl;
                     if (p.Visibility == Visibility.Visible)
                     {
                         Common.Tool.SetWindowOwner(this, p);

@@ -108,10 +108,10 @@ namespace FendaRio.views.common
 						newtop = 0;
 					// DesiredSize is used so the whole ControlBar, not just 100 px, stays within
 					// the right and bottom edges.
-					if (newleft > (this.canvas.ActualWidth - (double)cwidth))
-						newleft = (this.canvas.ActualWidth - (double)cwidth);
-					if (newtop > (this.canvas.ActualHeight - (double)cheight))
-						newtop = (this.canvas.ActualHeight - (double)cheight);
+					if (newleft > (this.canvas.ActualWidth - cwidth))
+						newleft = (this.canvas.ActualWidth - cwidth);
+					if (newtop > (this.canvas.ActualHeight - cheight))
+						newtop = (this.canvas.ActualHeight - cheight);
 
 				}
 				// Canvas.Top and Canvas.Left only position the element when its parent is a
@@ -135,7 +135,7 @@ namespace FendaRio.views.common
 	/// </summary>
 	public class DragBehaviourGrid : Behavior<UIElement>
 	{
-		private Grid canvas;
+		private Grid grid;
 		private Point mouseOffset;
 		private bool isDragging = false;
 		protected override void OnAttached()
@@ -157,8 +157,8 @@ namespace FendaRio.views.common
 		}
 		private void AssociatedObject_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			if (this.canvas == null)
-				this.canvas = VisualTreeHelper.GetParent(this.AssociatedObject) as Grid;
+			if (this.grid == null)
+				this.grid = VisualTreeHelper.GetParent(this.AssociatedObject) as Grid;
 			this.isDragging = true;
 			this.mouseOffset = e.GetPosition(this.AssociatedObject);
 			this.AssociatedObject.CaptureMouse();
@@ -167,7 +167,7 @@ namespace FendaRio.views.common
 		{
 			if (this.isDragging)
 			{
-				Point mousePosition = e.GetPosition(this.canvas);
+				Point mousePosition = e.GetPosition(this.grid);
 				var width = this.AssociatedObject.GetValue(FrameworkElement.WidthProperty);
 				// Width and Height are read from the set properties, not the rendered size, so the
 				// element needs an explicit size.
@@ -182,11 +182,11 @@ namespace FendaRio.views.common
 					newleft = 100 - cwidth;
 				if (newtop < 0)
 					newtop = 0;
-				if (newleft > this.canvas.ActualWidth - 100)
-					newleft = this.canvas.ActualWidth - 100;
+				if (newleft > this.grid.ActualWidth - 100)
+					newleft = this.grid.ActualWidth - 100;
 				if (sender.GetType() != typeof(FendaRio.Controls.ControlBar))
-				if (newtop > this.canvas.ActualHeight - 100)
-					newtop =this.canvas.ActualHeight - 100;
+				if (newtop > this.grid.ActualHeight - 100)
+					newtop =this.grid.ActualHeight - 100;
 				// The grid child is moved through its left and top margin.
 				this.AssociatedObject.SetValue(Grid.MarginProperty, new Thickness(newleft, newtop, 0, 0));
 			}
