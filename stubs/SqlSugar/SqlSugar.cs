@@ -1,5 +1,5 @@
 // Small working replacement for the SqlSugar ORM (not served here), not the library itself: only the
-// members that 004_FendaRio/src/DB calls, doing the work over System.Data.SQLite. A model class is a
+// members that FendaRio/src/DB calls, doing the work over System.Data.SQLite. A model class is a
 // table of the same name; its public read/write properties are the columns, described by
 // [SugarColumn]. Values always go in as parameters, and Aop.OnLogExecuting sees each statement first.
 using System;
